@@ -1,0 +1,16 @@
+using Microsoft.VisualBasic;
+using AgentInstitution;
+
+namespace Institutionsummary
+{
+    public partial class CashderInstsummary : BLL.BllDisposable
+    {
+        /// <summary>
+        /// Does no setup itself; only the BllDisposable base constructor runs.
+        /// </summary>
+        public CashderInstsummary()
+        {
+
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace transum
+{
+    public partial class transumdetails : BLL.BllDisposable
+    {
+
+        public transumdetails()
+        {
+        }
+    }
+}
