@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Data;
 using System.Reflection;
-using System.Data.SqlClient;
-using System.Data.OleDb;
 using Oracle.ManagedDataAccess.Client;
 using System.IO;
 using System.Text.RegularExpressions;
@@ -12,7 +10,7 @@ using BLL;
 
 namespace Bse6a7a_Otr_cpdeals
 {
-    public class Exchangeexport : BllDisposable
+    public partial class Exchangeexport : BllDisposable
     {
         public DataTable Cpdeals_mismatch(int tnDatasessionid, string tcExchangecode, string tcBooktypecode, int tnSettlement, Ldcommon.ldclasslibrary loLdcommon, DateTime tdTransactiondate, string tcBooktype, string tcExchangeOperation, string tcOddlotbooktypecode, string tcOddlotBooktype, int tnOddlotSettlement, LdAddon.ldclasslibrary loLdAddon, Ldmasters.ldclasslibrary loLdmasters, string tcFilepath, out string tcClientcodeFiletoimport, string tcT1booktypecode, int tnT1Settlement , string tcOddlotT1booktypecode, int tnT1OddlotSettlement)
         {

@@ -9,7 +9,7 @@ using Oracle.ManagedDataAccess.Client;
 
 namespace Bse6a7a_Otr_cpdeals
 {
-    public class Exchangeexport : BLL.BllDisposable
+    public partial class Exchangeexport : BLL.BllDisposable
     {
         public DataTable FoCpdeals_mismatch(int tnDatasessionid, string tcExchangecode, string tcBooktypecode, int tnSettlement, Ldcommon.ldclasslibrary loLdcommon, DateTime tdTransactiondate, string tcBooktype, string tcExchangeOperation, LdAddon.ldclasslibrary loLdAddon, Ldmasters.ldclasslibrary loLdmasters, string tcFilepath, out string tcClientcodeFiletoimport)
         {

@@ -6,7 +6,7 @@ using Oracle.ManagedDataAccess.Client;
 using System.Data;
 using System.Text.RegularExpressions;
 namespace Bse6a7a_Otr_cpdeals {
-    public class Exchangeexport : BLL.BllDisposable {
+    public partial class Exchangeexport : BLL.BllDisposable {
 
 
         /// <summary>

@@ -1,4 +1,3 @@
-using System.Data.OleDb;
 
 namespace Bse6a7a_Otr_cpdeals
 {

@@ -9,7 +9,7 @@ using System.Text.RegularExpressions;
 
 namespace Bse6a7a_Otr_cpdeals
 {
-	public class Exchangeexport : BllDisposable
+	public partial class Exchangeexport : BllDisposable
 	{
 		/// <summary>
 		/// Returns a DataSet holding "ldoutputdata" (dealer rows) and "exchangedata" (exchange

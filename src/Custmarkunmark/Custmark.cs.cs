@@ -1,6 +1,3 @@
-using Common;
-using MyDataLib;
-using Lib;
 namespace Custmarkunmark
 {
     public partial class Custodiantomarkorunmark : BLL.BllDisposable

@@ -11,7 +11,7 @@ using Oracle.ManagedDataAccess.Client;
 
 namespace Custmarkunmark
 {
-    public class Custodiantomarkorunmark : BllDisposable
+    public partial class Custodiantomarkorunmark : BllDisposable
     {
         public string UpdateCustmarkunmark(ldclasslibrary loLdcommon, DateTime tdTransactiondate, string tcTransactionType, string tcXmlFilename)
         {

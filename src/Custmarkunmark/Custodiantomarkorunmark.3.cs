@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Microsoft.VisualBasic.CompilerServices;
-using Custcontract;
 using Ldcommon;
 using System.Data;
 using System.Dynamic;

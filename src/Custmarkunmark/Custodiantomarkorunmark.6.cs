@@ -10,7 +10,6 @@ using System.Reflection;
 using System.Text.RegularExpressions;
 using Microsoft.VisualBasic.CompilerServices;
 using Oracle.ManagedDataAccess.Client;
-using BusinesslogicDBcon;
 
 
 namespace Custmarkunmark

@@ -4,7 +4,7 @@ namespace Custmarkunmark
     using System.Linq;
     using Loader;
 
-    public class Custodiantomarkorunmark : BLL.BllDisposable
+    public partial class Custodiantomarkorunmark : BLL.BllDisposable
     {
         /// <summary>
         /// Checks that the text is a whole number within the range of long before it goes into the

@@ -8,7 +8,7 @@ using System.Text.RegularExpressions;
 
 namespace Custmarkunmark
 {
-    public class Custodiantomarkorunmark:BLL.BllDisposable
+    public partial class Custodiantomarkorunmark:BLL.BllDisposable
     {
    
        

@@ -1,5 +1,3 @@
-using DAL;
-using VarList;
 
 namespace Institutionondemandexcel
 {

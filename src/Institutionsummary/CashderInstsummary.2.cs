@@ -5,21 +5,18 @@ using System.Diagnostics;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Reflection;
-using System.Data.SqlClient;
 using System.Data.Common;
-using System.Data.OleDb;
 using Oracle.ManagedDataAccess.Client;
 using Microsoft.VisualBasic;
 using Ldcommon;
 using BLL;
-using DAL;
 namespace Institutionsummary
 {
     /// <summary>
     /// Builds the filtered instruction summary query for one trade date and returns its rows as a
     /// DataTable. State is shared with the caller through the ldclasslibrary object passed in.
     /// </summary>
-    public class CashderInstsummary : BLL.BllDisposable
+    public partial class CashderInstsummary : BLL.BllDisposable
     {
         public System.Data.DataTable getInstsumfilter(ldclasslibrary loLdcommon, string tcExchgroupvallan, DateTime tdTransactiondate, int tnAngleselection, string tcFamily, int tnClearingmethod)
         {

@@ -2,7 +2,6 @@ using Microsoft.VisualBasic;
 using System;
 using System.Linq;
 using System.Text;
-using initConnect;
 using BLL;
 using System.Data;
 using System.IO.Compression;

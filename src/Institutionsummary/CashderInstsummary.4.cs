@@ -2,14 +2,13 @@ using System;
 using System.Data;
 
 using Oracle.ManagedDataAccess.Client;
-using initConnect;
 using System.Text.RegularExpressions;
 using System.Reflection;
 using Loader;
 
 namespace Institutionsummary
 {
-    public class CashderInstsummary : BLL.BllDisposable
+    public partial class CashderInstsummary : BLL.BllDisposable
     {
 
         public bool setDerInstrateupdate(Ldcommon.ldclasslibrary loLdcommon, string tcContractxmlfile, string tcClientcode, string tcScripcode, string tcBuysellindicator, string tcClearFosettlementfilter,

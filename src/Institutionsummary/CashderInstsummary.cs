@@ -1,5 +1,4 @@
 using Microsoft.VisualBasic;
-using AgentInstitution;
 
 namespace Institutionsummary
 {

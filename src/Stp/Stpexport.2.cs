@@ -3,7 +3,6 @@ using System.Data;
 using System.Text.RegularExpressions;
 using Oracle.ManagedDataAccess.Client;
 using System.Diagnostics;
-using System.Data.OleDb;
 using BLL;
 
 namespace Stp
@@ -12,7 +11,7 @@ namespace Stp
     /// Writes the export batch number onto matching STP order rows and holds a decimal truncation
     /// helper.
     /// </summary>
-    public class Stpexport : BllDisposable
+    public partial class Stpexport : BllDisposable
     {
         /// <summary>
         /// Function to update batch number in stporders_gen

@@ -1,5 +1,4 @@
 using BLL;
-using Comm;
 using System.Data.Common;
 
 namespace Stp

@@ -3,7 +3,6 @@ using System.Data;
 using System.IO;
 using System.Reflection;
 using System.Text.RegularExpressions;
-using initconnect;
 using Microsoft.VisualBasic;
 using Oracle.ManagedDataAccess.Client;
 

@@ -9,14 +9,10 @@ using System.Security.Cryptography.X509Certificates;
 using Ldcommon; //Generic reusable functions like writedebug info & writeerrorlog 
 using System.Text.RegularExpressions;
 using System.Net.Mail;
-using System.Web.Mail;
 using OracleErrortrap;
 using System.IO.Compression;
 using System.Resources;
 using System.Reflection.Emit;
-using DocumentFormat.OpenXml.Spreadsheet;
-using DocumentFormat.OpenXml.Drawing.Charts;
-using Spire.Xls;
 using System.Net.Http;
 
 

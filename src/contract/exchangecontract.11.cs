@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.OleDb;
 using Oracle.ManagedDataAccess.Client;
 using System.Text.RegularExpressions;
 using Ldcommon;
@@ -10,7 +9,7 @@ using System.Reflection;
 
 namespace contract
 {
-    public class exchangecontract : BLL.BllDisposable
+    public partial class exchangecontract : BLL.BllDisposable
     {
         public DataTable Contractcancellation(Ldcommon.ldclasslibrary loLdcommon, DateTime tdStartdate, DateTime tdEnddate)
         {

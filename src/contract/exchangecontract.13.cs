@@ -1,9 +1,6 @@
 using System;
 using Ldcommon;
 using LdAddon;
-using AddMessageSend;
-using AddMessageCaller;
-using contract.Class;
 using BLL;
 
 namespace contract

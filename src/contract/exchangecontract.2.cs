@@ -10,7 +10,7 @@ using Oracle.ManagedDataAccess.Client;
 namespace contract
 {
     #region exchangecontract
-    public class exchangecontract : BLL.BllDisposable
+    public partial class exchangecontract : BLL.BllDisposable
     {
         public DataTable ContractAnnexure(ldclasslibrary loLdcommon, string tcCashsettlementfilter, string tcFosettlementfilter, string tcSettlementfilter, string tcClientfilter, string tcCustCashsettlementfilter, string tcCustFosettlementfilter)
         {

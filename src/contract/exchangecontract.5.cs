@@ -8,7 +8,7 @@ using System.Diagnostics;
 namespace contract
 {
     #region "Class exchangecontract"
-    public class exchangecontract : BLL.BllDisposable
+    public partial class exchangecontract : BLL.BllDisposable
     {
         #region "Contclifilter"
         public DataTable Contclifilter(Ldcommon.ldclasslibrary loLdcommon ,string tcClientfilter , DateTime tdTransactiondate ,int tnPrintbouncedcontract , int tnOnlyfailures ,int tnAngleselection  ,int tnEntirecontract ,double tnStartcontractno , double tnEndcontractno  ,string tcContractselfilter ,int tnIgnoresubbroker  ,int tnIgnoreeconfirm  ,int tnIgnoreFamily ,string tcCashclientfilter,string tcfoclientfilter , string tcDigitalfilter, string tcNameFilter)

@@ -11,7 +11,7 @@ using Oracle.ManagedDataAccess.Client;
 
 namespace contract
 {
-    public class exchangecontract : BllDisposable
+    public partial class exchangecontract : BllDisposable
     {
         public DataTable Basket(ldclasslibrary loLdcommon, string tcCashsettlementfilter, string tcClientfilter, DateTime tdTransactiondate)
         {

@@ -3,12 +3,12 @@ using System.Data;
 using System.IO;
 using System.Reflection;
 using System.Text.RegularExpressions;
-using Localization;
+using Loader;
 
 namespace contract
 {
 
-    public class exchangecontract : BLL.BllDisposable
+    public partial class exchangecontract : BLL.BllDisposable
     {
         public DataTable Contdigitalclifilter(DateTime tdTransactiondate, Ldcommon.ldclasslibrary loLdcommon, int tnAngleselection, int tnDatasessionid, string tcClientfilter, string tcClientnamefilter, string tcDigitalprovider, string tcFilepath, int tnPrintonlybounced, int tnPrintonlyFailures, LdAddon.ldclasslibrary loLdAddon, string tcCashsettlementfilter, string tcFosettlementfilter, int tnIgnoreeconfirm, int tnIgnoreFamily, int tnMergecontract, int tnEntirecontract, double tnStartcontractno, double tnEndcontractno, string tcContractselfilter, int tnIgnoresubbroker, string tcFodbillfilter, string tcFocbillfilter, int tnGlobalcontract, int tnIgnoreinstitution, int tnSegment, int tnOnlyQrcodeclients, int tnOnlyCommodityclients)
         {

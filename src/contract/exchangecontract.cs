@@ -1,7 +1,4 @@
 using BLL;
-using DBHelperOra;
-using DBUtility;
-using InitConnect.DbFactory;
 using Oracle.ManagedDataAccess.Client;
 using System.Data;
 
