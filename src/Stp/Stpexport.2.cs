@@ -106,7 +106,7 @@ namespace Stp
             {
                 // This always runs, so the caller's connection and data adapter are disposed after
                 // every call and gcConn is left null.
-                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.gcConn.Dispose();
                 loLdcommon.gcConn = null;
             }

@@ -1,5 +1,16 @@
 -- Part of the stand-in for the Oracle database server: the Oracle built-ins that the jobs' SQL calls and that
 -- MariaDB's Oracle mode lacks, as stored functions of the database the jobs connect to.
 DELIMITER //
+
+-- TO_DATE(text, format) with Oracle's format elements DD, MM, MON, YYYY, YY, RR, HH24, HH, MI, SS.
+CREATE OR REPLACE FUNCTION TO_DATE(p_text VARCHAR2, p_format VARCHAR2) RETURN DATE
+AS
+BEGIN
+  RETURN STR_TO_DATE(p_text,
+    REPLACE(REPLACE(REPLACE(REPLACE(REPLACE(REPLACE(REPLACE(REPLACE(REPLACE(REPLACE(UPPER(p_format),
+      'YYYY', '%Y'), 'YY', '%y'), 'RR', '%y'), 'MON', '%b'), 'MM', '%m'), 'DD', '%d'),
+      'HH24', '%H'), 'HH', '%h'), 'MI', '%i'), 'SS', '%s'));
+END;
 //
+
 DELIMITER ;
