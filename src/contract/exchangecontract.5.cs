@@ -197,7 +197,6 @@ namespace contract
                     lcPrintbouncedfilter += " OR (P.SEBI_NO <> 'C' AND NVL(C.ECN, 'B') <> 'E')";
                     lcPrintbouncedfilter += " OR (P.SEBI_NO <> 'C' and C.FAMILY is not null " ;
                     lcPrintbouncedfilter = lcPrintbouncedfilter + " and C.BRANCH_CD in (select code from sbudhi where firmnumber='" + loLdcommon.gcFirmnumber + "'  and id like '%H_O'))";
-                    lcPrintbouncedfilter = lcPrintbouncedfilter + tcDigitalfilter + "'" + lcclientfilter;
                     lcPrintbouncedfilter += "))";
                 }
                 else if (tnOnlyfailures == 1)
@@ -205,12 +204,12 @@ namespace contract
                     string lcclientfilter = " AND P.CD IN (" + tcClientfilter.Replace(",", "','") + ") " + "  AND P.TRAMODE='OL'" ;
                     lcPrintbouncedfilter += " (P.SEBI_NO <> 'B'" ;
                     lcPrintbouncedfilter = lcPrintbouncedfilter + " OR (P.SEBI_NO = 'B' AND to_number(REPLACE(SUBSTR(P.DP_ID, 2, 1), '-', '0')) = " + loLdcommon.gcFirmnumber + " AND P.L_ADDRESS1 = '";
-                    lcPrintbouncedfilter = lcPrintbouncedfilter + tcDigitalfilter + "'";
+                    lcPrintbouncedfilter = lcPrintbouncedfilter + tcDigitalfilter + "')";
                     lcPrintbouncedfilter = lcPrintbouncedfilter + " OR (P.SEBI_NO <> 'C' " + lcclientfilter + "))";
                 }
                 else
                 {
-                    lcPrintbouncedfilter += " and P.SEBI_NO <> 'B'";
+                    lcPrintbouncedfilter += " P.SEBI_NO <> 'B'";
                     lcPrintbouncedfilter = lcPrintbouncedfilter + " AND to_number(REPLACE(SUBSTR(P.DP_ID, 2, 1), '-', '0')) = " + loLdcommon.gcFirmnumber + "";
                     lcPrintbouncedfilter = lcPrintbouncedfilter + "" + tcCashclientfilter + "" + lcCliclicquery + "" ;
                     lcPrintbouncedfilter = lcPrintbouncedfilter + " and CURRENCY = (SELECT CURRENCYCODE FROM SYSMAST WHERE PRONAME = 'FINANCE')";
@@ -310,7 +309,7 @@ namespace contract
 						lcsqlcommand += " AND P.FORACID IS NOT NULL";
 						if (tnIgnoresubbroker == 1) 
                         {
-						lcsqlcommand =lcsqlcommand+ "and case when nvl(P.LINKCD,'')!='' then NVL(FO.BROKER_ID,'¿') end <>'¿'";
+						lcsqlcommand =lcsqlcommand+ " and case when nvl(P.LINKCD,'')!='' then NVL(FO.BROKER_ID,'¿') end <>'¿'";
 						}
 						if (tnIgnoreFamily == 1) 
 						{

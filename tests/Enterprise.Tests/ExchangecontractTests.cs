@@ -1,0 +1,56 @@
+using System;
+using System.Data;
+using System.Linq;
+using contract;
+using Xunit;
+
+namespace Enterprise.Tests
+{
+    public class ExchangecontractTests
+    {
+        private static readonly DateTime Day = new DateTime(2026, 12, 14);
+
+        private static void Clients()
+        {
+            Db.Exec("DELETE FROM party", "DELETE FROM client_master", "DELETE FROM client1", "DELETE FROM client2", "DELETE FROM sbudhi",
+                "DELETE FROM fo_client_clients", "DELETE FROM sysmast",
+                "INSERT INTO sysmast (proname, currencycode) VALUES ('FINANCE', 'INR')",
+                "INSERT INTO sbudhi (code, firmnumber, branch_cd, id) VALUES ('S1', '1', 'B1', 'B1HO')");
+            foreach (var (code, sebi, dp) in new[] { ("C1", "N", "X1"), ("C2", "B", "X2") })
+                Db.Exec($"INSERT INTO party (cd, cl_type, sebi_no, l_name, trading_limit, tramode, foracid, linkcd, dp_id, l_address1, l_address2, seg_fg, currency) VALUES ('{code}', 'I', '{sebi}', 'Name {code}', 1000, 'OL', 'F{code}', '{code}', '{dp}', 'DIG', '1', 'N', 'INR')",
+                    $"INSERT INTO client_master (party_code, firmnumber, ecn, branch_cd, effect_from, printf_srl_num) VALUES ('F{code}', '1', 'P', 'B1', TO_DATE('01/01/2026', 'DD/MM/YYYY'), 5)",
+                    $"INSERT INTO client1 (cl_code, ecn, branch_cd) VALUES ('{code}', 'P', 'B1')",
+                    $"INSERT INTO client2 (cl_code, sbdcd_srl_no, firmnumber, client_group) VALUES ('{code}', 'S1', '1', 'N')",
+                    $"INSERT INTO fo_client_clients (client_id, firmnumber, contract_no, broker_id, print_status, dp_id) VALUES ('{code}', '1', 9, 'BR', 'N', 'X1')");
+        }
+
+        private static string[] Contclifilter(int bounced, int failures, int angle, string digital = "DIG", double start = 0, double end = 0, int ignoreSubbroker = 0)
+        {
+            Ldcommon.ldclasslibrary session = Db.Session();
+            DataTable rows = new exchangecontract().Contclifilter(session, "'C1,C2'", Day, bounced, failures, angle, 1, start, end, "", ignoreSubbroker, 0, 0,
+                " AND P.CD IN ('C1','C2')", " AND FO.CLIENT_ID IN ('C1','C2')", digital, "");
+            Assert.Null(session.gcConn);
+            return rows == null ? new[] { session.gcErrormessage } : rows.Rows.Cast<DataRow>().Select(r => (string)r["CD"]).ToArray();
+        }
+
+        [Fact]
+        public void Contclifilter_returns_the_clients_of_each_print_mode()
+        {
+            Clients();
+            Assert.Equal(new[] { "C1" }, Contclifilter(1, 0, 2));
+            Assert.Equal(new[] { "C1", "C2" }, Contclifilter(0, 1, 2));
+            Assert.Equal(new[] { "C1" }, Contclifilter(0, 0, 1));
+            Assert.Equal(new[] { "C1" }, Contclifilter(1, 0, 3));
+            Assert.Equal(new[] { "No Record found For This Selection" }, Contclifilter(0, 0, 1, ignoreSubbroker: 1));
+        }
+
+        [Fact]
+        public void Contclifilter_checks_its_filters_first()
+        {
+            Assert.Equal(new[] { "Digital client filter must not be empty" }, Contclifilter(0, 0, 2, digital: ""));
+            var session = Db.Session();
+            Assert.Null(new exchangecontract().Contclifilter(session, "'C1'", Day, 0, 0, 2, 0, 9, 3, "x", 0, 0, 0, "", "", "DIG", ""));
+            Assert.Equal("Start contract no should be less than End Contract no", session.gcErrormessage);
+        }
+    }
+}
