@@ -2,12 +2,19 @@
 // :name placeholders, and turns into MariaDB's form only what MariaDB's Oracle mode and its stored functions
 // (stubs/oracle-db/oracle-builtins.sql) cannot take as it is.
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 
 namespace Oracle.ManagedDataAccess.Client
 {
     internal static class OracleSql
     {
-        internal static string ToMariaDb(string sql) => sql;
+        // Column aliases that Oracle allows and MariaDB reserves (type names), quoted.
+        private static readonly Regex ReservedAlias = new Regex(@"\bas\s+(int1|int2|int3|int4|int8)\b", RegexOptions.IgnoreCase);
+
+        internal static string ToMariaDb(string sql)
+        {
+            return ReservedAlias.Replace(sql, m => "as \"" + m.Groups[1].Value + "\"");
+        }
 
         /// <summary>Start, length and name of each :name placeholder outside quotes and comments.</summary>
         internal static IEnumerable<(int start, int length, string name)> Placeholders(string sql)

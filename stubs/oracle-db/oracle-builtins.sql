@@ -5,11 +5,16 @@ DELIMITER //
 -- TO_DATE(text, format) with Oracle's format elements DD, MM, MON, YYYY, YY, RR, HH24, HH, MI, SS.
 CREATE OR REPLACE FUNCTION TO_DATE(p_text VARCHAR2, p_format VARCHAR2) RETURN DATE
 AS
+  l_date DATE;
 BEGIN
-  RETURN STR_TO_DATE(p_text,
+  l_date := STR_TO_DATE(p_text,
     REPLACE(REPLACE(REPLACE(REPLACE(REPLACE(REPLACE(REPLACE(REPLACE(REPLACE(REPLACE(UPPER(p_format),
       'YYYY', '%Y'), 'YY', '%y'), 'RR', '%y'), 'MON', '%b'), 'MM', '%m'), 'DD', '%d'),
       'HH24', '%H'), 'HH', '%h'), 'MI', '%i'), 'SS', '%s'));
+  IF p_text IS NOT NULL AND (l_date IS NULL OR DAYOFMONTH(l_date) = 0 OR MONTH(l_date) = 0) THEN
+    SIGNAL SQLSTATE '22008' SET MESSAGE_TEXT = 'ORA-01858: the date does not fit its format';
+  END IF;
+  RETURN l_date;
 END;
 //
 

@@ -52,5 +52,36 @@ namespace Enterprise.Tests
             Assert.Null(new exchangecontract().Contclifilter(session, "'C1'", Day, 0, 0, 2, 0, 9, 3, "x", 0, 0, 0, "", "", "DIG", ""));
             Assert.Equal("Start contract no should be less than End Contract no", session.gcErrormessage);
         }
+        [Fact]
+        public void Basket_returns_the_settlement_lines_due_for_payin()
+        {
+            Db.Exec("DELETE FROM FIRM1.clientbasket2026", "DELETE FROM FIRM1.cashsettlementsbill2026", "DELETE FROM FIRM1.securities",
+                "DELETE FROM FIRM1.clients", "DELETE FROM FIRM1.dispatchbanks", "DELETE FROM FIRM1.companies",
+                "INSERT INTO FIRM1.securities (custodianscrip, isin, lot_size_val, recommendedperc_val) VALUES ('INFY', 'INE009A01021', 1, '10')",
+                "INSERT INTO FIRM1.clients (client_code, client_name1, settbankname) VALUES ('C1', 'Client One', 'BK')",
+                "INSERT INTO FIRM1.dispatchbanks (bank_id) VALUES ('BK')",
+                "INSERT INTO FIRM1.companies (company_code, segment, payin_day) VALUES ('FIRM1', 'C', 'T+1')");
+            foreach (var (basket, payin) in new[] { (11, "2026/12/10"), (12, "2026/12/20") })
+                Db.Exec($"INSERT INTO FIRM1.clientbasket2026 (clientbasket_no, contractno, cinno, client_code, ign_code, custodianscrip, amount) VALUES ({basket}, {basket}, 'N1', 'C1', 'G', 'INFY', 500)",
+                    $"INSERT INTO FIRM1.cashsettlementsbill2026 (contractno, cinno, client_code, ign_code, company_code, segment, contractdate, clientpayindate, method, settled_posted) VALUES ({basket}, 'N1', 'C1', 'G', 'FIRM1', 'C', '2026/12/09', '{payin}', 'B', 1)");
+            var session = Db.Session();
+            session.gcFirmnumber = "FIRM1";
+
+            DataTable rows = new exchangecontract().Basket(session, " and FIRM1.CASHSETTLEMENTSBILL2026.segment = 'C'", "", Day);
+
+            DataRow line = Assert.Single(rows.Rows.Cast<DataRow>());
+            Assert.Equal(11m, line["Int1"]);
+            Assert.Equal(50m, line["dNum3"]);
+            Assert.Equal(new DateTime(2026, 12, 10), line["MDATE1"]);
+            Assert.Equal(new DateTime(1990, 1, 1), line["date3"]);
+        }
+
+        [Fact]
+        public void Basket_needs_a_cash_settlement_filter()
+        {
+            var session = Db.Session();
+            Assert.Null(new exchangecontract().Basket(session, "", "", Day));
+            Assert.Equal("Error Message: Customer Cash filter is empty", session.gcErrormessage);
+        }
     }
 }
