@@ -362,10 +362,9 @@ namespace contract
             }
             finally
             {
-                // This runs on every return, including the early ones. If moDataadapter or gcConn
-                // is already null, it throws a NullReferenceException that replaces the null
-                // return value.
-                loLdcommon.moDataadapter.Dispose();
+                // This runs on every return, including the early ones. If gcConn is already null,
+                // it throws a NullReferenceException that replaces the null return value.
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
 
                 loLdcommon.gcConn.Dispose();

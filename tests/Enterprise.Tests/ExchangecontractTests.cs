@@ -83,5 +83,38 @@ namespace Enterprise.Tests
             Assert.Null(new exchangecontract().Basket(session, "", "", Day));
             Assert.Equal("Error Message: Customer Cash filter is empty", session.gcErrormessage);
         }
+        private static string Clientcodechangeexport(string operation, out Ldcommon.ldclasslibrary session)
+        {
+            Db.Exec("DELETE FROM exchangemaster", "DELETE FROM settlementmaster",
+                "INSERT INTO exchangemaster (exchangecode, exchange_operation) VALUES ('KLSE', 'EXPORT')",
+                "INSERT INTO settlementmaster (exchangecode, booktypecode, settlement) VALUES ('KLSE', 'N', 12)",
+                "INSERT INTO settlementmaster (exchangecode, booktypecode, settlement) VALUES ('KLSE', 'O', 13)");
+            string folder = Db.Folder(), xml = System.IO.Path.Combine(folder, "clichn.xml");
+            var input = new DataTable("Clichn");
+            foreach (string column in new[] { "Clientcode", "Lastname", "Suffixcode", "Branch", "Firstname", "Address2", "Icnumber", "Nationality", "Joinedexchange" })
+                input.Columns.Add(column);
+            input.Rows.Add("C1", "Tan", "S1", "B1", "Ali", "Street 2", "IC9", "1", "0");
+            input.WriteXml(xml, XmlWriteMode.WriteSchema);
+            session = Db.Session();
+            new exchangecontract().Clientcodechangeexport(1, "KLSE", "N", 12, session, Day, folder, "Normal", operation, out string file, "O", "Oddlot", 13,
+                new LdAddon.ldclasslibrary(), new Ldmasters.ldclasslibrary(), 0, 0, xml);
+            return file == null ? null : System.IO.File.ReadAllText(file);
+        }
+
+        [Fact]
+        public void Clientcodechangeexport_writes_each_layout()
+        {
+            Assert.Equal("EXPORT,KLSE,20261214,SOStoCLICHN,I,000001\nDC1,Tan,S1,B1\n", Clientcodechangeexport("EXPORT", out var session).Replace("\r", ""));
+            Assert.Equal("OK.Total Number of Lines Generated : 1", session.gcErrormessage);
+            Assert.Null(session.gcConn);
+            Assert.Equal("C1,S1,S1,B1,Ali,B1,Street 2,IC9,Y,C1,N\n", Clientcodechangeexport("MOVEMENT", out _).Replace("\r", ""));
+        }
+
+        [Fact]
+        public void Clientcodechangeexport_refuses_other_operations()
+        {
+            Assert.Null(Clientcodechangeexport("IMPORT", out var session));
+            Assert.Equal("Please specify the exchange operation between export/movement", session.gcErrormessage);
+        }
     }
 }
