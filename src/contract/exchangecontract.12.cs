@@ -101,7 +101,7 @@ namespace contract
                 lcSqlcmd += "b.ssetcode,a.gets_share_of ";
                 lcSqlcmd += "from invmst_asctl a, chqlst b, multi_bank c ";
                 lcSqlcmd += "where a.branch_code=b.branch_code and a.av_code=b.av_Code and c.branch_code(+)=b.branch_code and b.nbank_code=c.nbank_code(+) ";
-                lcSqlcmd += "and a.inv_type=b.rec_type and (a.prefix) in ('E','M') and b.xn_mode<>'FT' ";
+                lcSqlcmd += "and a.inv_no=b.rec_no and a.inv_type=b.rec_type and (a.prefix) in ('E','M') and b.xn_mode<>'FT' ";
                 lcSqlcmd += "and a.branch_code='" + loLdcommon.gcFirmnumber?.Replace("'", "''") + "' ";
                 lcSqlcmd += " " + tcSettlementfilter + " ";
                 lcSqlcmd += "and a.trans_date <= ";
@@ -248,14 +248,14 @@ namespace contract
                             }
                             if (lnUgstamount != 0)
                             {
-                                gsw.WriteLine(lcLine + "|" + tdJournaldate.ToString("dd/MM/yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + lcParty + "|" + tcSpecialjv + "|" + tcIgstoffsetaccount +
+                                gsw.WriteLine(lcLine + "|" + tdJournaldate.ToString("dd/MM/yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + lcParty + "|" + tcSpecialjv + "|" + tcUgstoffsetaccount +
                                     "|" + lnUgstamount.ToString() + "|C|" + tcNarrationline1 + "|" + tcNarrationline2 + "|" + tcNarrationline3 + "|" + tcNarrationline4 +
                                     "||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||" +
                                     "||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||");
                             }
                             if (lnIgstamount != 0)
                             {
-                                gsw.WriteLine(lcLine + "|" + tdJournaldate.ToString("dd/MM/yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + lcParty + "|" + tcSpecialjv + "|" + tcUgstoffsetaccount +
+                                gsw.WriteLine(lcLine + "|" + tdJournaldate.ToString("dd/MM/yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + lcParty + "|" + tcSpecialjv + "|" + tcIgstoffsetaccount +
                                     "|" + lnIgstamount.ToString() + "|C|" + tcNarrationline1 + "|" + tcNarrationline2 + "|" + tcNarrationline3 + "|" + tcNarrationline4 +
                                     "||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||" +
                                     "||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||");
@@ -358,14 +358,14 @@ namespace contract
                 }
                 if (lnUgstamount != 0)
                 {
-                    gsw.WriteLine(lcLine + "|" + tdJournaldate.ToString("dd/MM/yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + lcParty + "|" + tcSpecialjv + "|" + tcIgstoffsetaccount +
+                    gsw.WriteLine(lcLine + "|" + tdJournaldate.ToString("dd/MM/yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + lcParty + "|" + tcSpecialjv + "|" + tcUgstoffsetaccount +
                         "|" + lnUgstamount.ToString() + "|C|" + tcNarrationline1 + "|" + tcNarrationline2 + "|" + tcNarrationline3 + "|" + tcNarrationline4 +
                         "||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||" +
                         "||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||");
                 }
                 if (lnIgstamount != 0)
                 {
-                    gsw.WriteLine(lcLine + "|" + tdJournaldate.ToString("dd/MM/yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + lcParty + "|" + tcSpecialjv + "|" + tcUgstoffsetaccount +
+                    gsw.WriteLine(lcLine + "|" + tdJournaldate.ToString("dd/MM/yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + lcParty + "|" + tcSpecialjv + "|" + tcIgstoffsetaccount +
                         "|" + lnIgstamount.ToString() + "|C|" + tcNarrationline1 + "|" + tcNarrationline2 + "|" + tcNarrationline3 + "|" + tcNarrationline4 +
                         "||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||" +
                         "||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||");
@@ -405,7 +405,7 @@ namespace contract
             }
             finally
             {
-                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
                 loLdcommon.gcConn.Dispose();
                 loLdcommon.gcConn = null;

@@ -116,5 +116,45 @@ namespace Enterprise.Tests
             Assert.Null(Clientcodechangeexport("IMPORT", out var session));
             Assert.Equal("Please specify the exchange operation between export/movement", session.gcErrormessage);
         }
+        private static string[] Contractcharges(double charge, out Ldcommon.ldclasslibrary session)
+        {
+            Db.Exec("DELETE FROM invmst", "DELETE FROM invmst_asctl", "DELETE FROM chqlst", "DELETE FROM mclient", "DELETE FROM vw_trn_seriesgen",
+                "INSERT INTO vw_trn_seriesgen (series_code, year_code, seriescode, seriestag, currvalue) VALUES ('1', '2026', 'JV', 'T', 101)",
+                "INSERT INTO mclient (branch_code, client_code, start_date, end_date) VALUES ('1', 'C1', TO_DATE('01/01/2026', 'DD/MM/YYYY'), TO_DATE('31/12/2026', 'DD/MM/YYYY'))",
+                "INSERT INTO chqlst (branch_code, av_code, rec_no, rec_type, nbank_code, exch_code, xn_mode) VALUES ('1', 'AV1', 1, 'I', 'NB', 'NSE', 'CQ')",
+                "INSERT INTO chqlst (branch_code, av_code, rec_no, rec_type, nbank_code, exch_code, xn_mode) VALUES ('1', 'AV1', 2, 'I', 'NB', 'NSE', 'CQ')");
+            foreach (string table in new[] { "invmst", "invmst_asctl" })
+                Db.Exec($"INSERT INTO {table} (branch_code, av_code, inv_no, inv_type, prefix, client_code, cgst, sgst, ugst, igst, inv_no_date, trans_date) "
+                    + $"VALUES ('1', 'AV1', {(table == "invmst" ? 1 : 2)}, 'I', 'E', 'C1', 9, 9, 1, 2, TO_DATE('10/12/2026', 'DD/MM/YYYY'), TO_DATE('10/12/2026', 'DD/MM/YYYY'))");
+            session = Db.Session();
+            new exchangecontract().contractcharges(new DateTime(2026, 12, 1), Day, session, 1, charge, Db.Folder(), "JV", "T", "NSE", "n1", "n2", "n3", "n4",
+                "SJV", "OFF", Day, "N", 12, out string file, 0, "CGST", "SGST", "IGST", "UGST", "", "");
+            return file == null ? null : System.IO.File.ReadAllLines(file).Select(l => l.TrimEnd('|')).ToArray();
+        }
+
+        [Fact]
+        public void contractcharges_writes_the_branch_journal_with_its_tax_credits()
+        {
+            string[] journal = Contractcharges(100, out var session);
+
+            Assert.Equal("Total records read.. 2", session.gcErrormessage);
+            Assert.Equal(new[]
+            {
+                "SSJV   0000100|14/12/2026|NSE|12|N|AV1|SJV|1|242|D|n1|n2|n3|n4",
+                "SSJV   0000100|14/12/2026|NSE|12|N|AV1|SJV|OFF|200|C|n1|n2|n3|n4",
+                "SSJV   0000100|14/12/2026|NSE|12|N|AV1|SJV|CGST|18|C|n1|n2|n3|n4",
+                "SSJV   0000100|14/12/2026|NSE|12|N|AV1|SJV|SGST|18|C|n1|n2|n3|n4",
+                "SSJV   0000100|14/12/2026|NSE|12|N|AV1|SJV|UGST|2|C|n1|n2|n3|n4",
+                "SSJV   0000100|14/12/2026|NSE|12|N|AV1|SJV|IGST|4|C|n1|n2|n3|n4",
+            }, journal);
+        }
+
+        [Fact]
+        public void contractcharges_refuses_a_zero_charge()
+        {
+            Assert.Null(Contractcharges(0, out var session));
+            Assert.Equal("Amount is 0 cannot proceed with contract charges", session.gcErrormessage);
+            Assert.Null(session.gcConn);
+        }
     }
 }
