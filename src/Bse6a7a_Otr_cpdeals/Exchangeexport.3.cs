@@ -57,11 +57,11 @@ namespace Bse6a7a_Otr_cpdeals
 
                 int lnParamid = 5;
                 DataTable loExchangetable = loLdAddon.getExchangeparameter(1, 1, "", "", "Active", "ALL", tcExchangecode, "", loLdcommon);
-                // The lookup signals success by leaving a message that starts with "67". Any other
+                // The lookup signals success by leaving a message that starts with "OK". Any other
                 // prefix means the lookup already set the error text, so the method only cleans up
                 // and returns null. A message shorter than two characters would make Substring
                 // throw, and the catch block would handle it.
-                if (loLdcommon.gcErrormessage.Substring(0, 2) != "67")
+                if (loLdcommon.gcErrormessage.Substring(0, 2) != "OK")
                 {
                     if (loLdcommon.gcConn.State == ConnectionState.Open)
                     {
@@ -98,7 +98,7 @@ namespace Bse6a7a_Otr_cpdeals
                 // The T+1 settlement of the normal book must be active and inside its period. An
                 // empty result stops the export with error 2307.
                 loBook = loLdAddon.getSettlementmaster(tnDatasessionid, lnParamid, tcExchangecode, tcT1booktypecode, tnT1Settlement, DateTime.Now, loLdcommon);
-                if (loLdcommon.gcErrormessage.Substring(0, 2) != "67")
+                if (loLdcommon.gcErrormessage.Substring(0, 2) != "OK")
                 {
                     if (loLdcommon.gcConn.State == ConnectionState.Open)
                     {
@@ -147,7 +147,7 @@ namespace Bse6a7a_Otr_cpdeals
                 loBook?.Clear();
                 lnParamid = 5;
                 loBook = loLdAddon.getSettlementmaster(tnDatasessionid, lnParamid, tcExchangecode, tcOddlotT1booktypecode, tnT1OddlotSettlement, DateTime.Now, loLdcommon);
-                if (loLdcommon.gcErrormessage.Substring(0, 2) != "67")
+                if (loLdcommon.gcErrormessage.Substring(0, 2) != "OK")
                 {
                     if (loLdcommon.gcConn.State == ConnectionState.Open)
                     {
@@ -204,13 +204,13 @@ namespace Bse6a7a_Otr_cpdeals
                         {
                             int j = 1;
                             // Up to 75 sub-branch heads, or an individual login, are bound one
-                            // parameter each, as ":pSubbranchho0 , :pSubbranchho1 ...". The list
+                            // parameter each, as "B.Entryby IN (:pSubbranchho0 , ...". The list
                             // closes at the first blank entry after the current one. Longer lists
                             // are resolved by a subquery on subbrokers for the current user
                             // instead.
                             if (loLdcommon.gaSubbranchho.Length <= 75 || loLdcommon.gnIndividuallogin == 1)
                             {
-                                lcSubhoname = "(";
+                                lcSubhoname = " AND B.Entryby IN (";
                                 for (j = 0; j <= loLdcommon.gaSubbranchho.Length - 1; j++)
                                 {
                                     lcSubhoname = lcSubhoname + ":pSubbranchho" + j.ToString() + " ";
@@ -287,7 +287,7 @@ namespace Bse6a7a_Otr_cpdeals
                             }
                             else
                             {
-                                lcSubhoname = "(SELECT subbranchho FROM subbrokers";
+                                lcSubhoname = " AND B.Entryby IN (SELECT subbranchho FROM subbrokers";
                                 lcSubhoname = lcSubhoname + " WHERE Firmnumber =:pFirmnumber AND Userid =:pUserid  ";
                                 lcSubhoname += " )";
                                 loParams.Add(new OracleParameter("pUserid", loLdcommon.gcUserid));
@@ -537,7 +537,7 @@ namespace Bse6a7a_Otr_cpdeals
 
                     for (int j = 0; j <= loExpcpdealmismatch.Rows.Count - 1; j++)
                     {
-                        loSw.WriteLine("~" + Convert.ToString(loExpcpdealmismatch.Rows[j]["Contract_Number"]).Trim() + "~" + Convert.ToString(loExpcpdealmismatch.Rows[j]["Client_code"]).Trim() + "~" + Convert.ToString(loExpcpdealmismatch.Rows[j]["Clientname"]).Trim());
+                        loSw.WriteLine("~" + Convert.ToString(loExpcpdealmismatch.Rows[j]["Trade_Reference"]).Trim() + "~" + Convert.ToString(loExpcpdealmismatch.Rows[j]["Saud_Client_id"]).Trim() + "~" + Convert.ToString(loExpcpdealmismatch.Rows[j]["Party_BP_Name"]).Trim());
                         lnTotaloutputrecords++;
                     }
 
@@ -557,8 +557,8 @@ namespace Bse6a7a_Otr_cpdeals
                 tcClientcodeFiletoimport = lcTextFileName;
 
                 // Success is reported by setting the message to "67" followed by the row count.
-                // For example, 12 exported rows give "6712". Callers, and the checks above, treat
-                // a "67" prefix as success.
+                // For example, 12 exported rows give "6712". Callers treat a "67" prefix as
+                // success.
                 loLdcommon.gcErrormessage = "67" + loExpcpdealmismatch.Rows.Count.ToString();
 
                 if (loLdcommon.gcConn.State == ConnectionState.Open)

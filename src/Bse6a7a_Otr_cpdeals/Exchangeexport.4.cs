@@ -234,7 +234,7 @@ namespace Bse6a7a_Otr_cpdeals
                 lcSql.AppendFormat("{0}", "Select Distinct cl.cCpCode, Cl.CClCode,Cl.CClied,Cl.cApType,Cl.CDele,Cl.CIntro,Cl.CClLevel ,Spm.CStproc ,Spm.NSFlag ,");
                 lcSql.AppendFormat("{0}", "Dpm.CDetCat||' - '||Dt1.CDescript CSih,");
                 lcSql.AppendFormat("{0}", "Tridk1.CCoCode,To_Char(Tridk1.DTrdate,'Dd/Mm/yyyy') as dTrdate,TriDk1.NtRate,TriDk1.NtAmount,TriDk1.CRemarks as dkremarks,");
-                lcSql.AppendFormat("{0}", "tr1.CCoCode Tri1Cocode,(Case When tr1.Ctrantype Is Null Then 'D' Else tr1.Ctrantype End) Ctrantype,tr1.Crefno,Tr1.Ntrate Tri1nTran, tr1.Ntstt NtrdStt,Tr1.NtAmount,");
+                lcSql.AppendFormat("{0}", "tr1.CCoCode Tri1Cocode,(Case When tr1.Ctrantype Is Null Then 'D' Else tr1.Ctrantype End) Ctrantype,tr1.Crefno,Tr1.Ntrate Tri1nTran, tr1.Ntrdstt NtrdStt,Tr1.NtAmount,");
                 lcSql.AppendFormat("{0}", " ");
                 lcSql.AppendFormat("{0}", "tr1.DTrdate tr1dTrdate,To_Char(tr1.DSeldate,'DD/MM/YYYY') DSeldate,To_Char(tr1.DPaydate,'DD/MM/YYYY') DPaydate ,");
                 lcSql.AppendFormat("{0}", "(Case When tr1.Mother > 0 Then 1 Else 0 End) Nreveresed,");
@@ -303,10 +303,10 @@ namespace Bse6a7a_Otr_cpdeals
                 lcSql.AppendFormat("{0}", ") V On V.CCpCode = Cl.CCpCode");
                 lcSql.AppendFormat("{0}", " Left Outer Join Subproducttype Spv On Spv.Cproduct = Clp.Cproduct");
                 lcSql.AppendFormat("{0}", " Left Outer Join (Select Cclcode From Climaster");
-                // This join limits the rows to clients in the allowed branches. The Where clause
-                // below requires Clr.Cclcode to be not null, so clients outside the list are
-                // dropped.
-                lcSql.AppendFormat("{0}", " Where Cclbranid In " + lcSubbranchhos + " ");
+                // This join limits the rows to clients in the allowed branches; a user with no
+                // branch restriction gets every client. The Where clause below requires
+                // Clr.Cclcode to be not null, so clients outside the list are dropped.
+                lcSql.AppendFormat("{0}", (lcSubbranchhos == "" ? "" : " Where Cclbranid In " + lcSubbranchhos) + " ");
                 lcSql.AppendFormat("{0}", ") Clr On Clr.Cclcode = Cl.Cclcode");
                 lcSql.AppendFormat("{0}", " Left Outer Join (");
                 lcSql.AppendFormat("{0}", "Select Scheme1.CScheme,");

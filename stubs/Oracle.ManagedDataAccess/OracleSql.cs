@@ -15,9 +15,13 @@ namespace Oracle.ManagedDataAccess.Client
         private static readonly Regex CommaFrom = new Regex(@"\bfrom\s+((?:[\w.]+\s+\w+\s*,\s*)+[\w.]+\s+\w+)\s+where\s", RegexOptions.IgnoreCase);
         private static readonly Regex OuterColumn = new Regex(@"(\w+)\.\w+\s*\(\+\)");
 
+        // TO_CHAR(x) with no format: Oracle's text of a number, which MariaDB's TO_CHAR does not give.
+        private static readonly Regex PlainToChar = new Regex(@"\bto_char\s*\(\s*([\w.]+)\s*\)", RegexOptions.IgnoreCase);
+
         internal static string ToMariaDb(string sql)
         {
             sql = ReservedAlias.Replace(sql, m => "as \"" + m.Groups[1].Value + "\"");
+            sql = PlainToChar.Replace(sql, "CAST($1 AS CHAR)");
             while (sql.Contains("(+)"))
             {
                 string joined = OuterJoins(sql);

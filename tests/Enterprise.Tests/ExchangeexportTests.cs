@@ -1,5 +1,7 @@
+using System;
 using System.Data;
 using System.IO;
+using System.Linq;
 using Bse6a7a_Otr_cpdeals;
 using Xunit;
 
@@ -40,6 +42,88 @@ namespace Enterprise.Tests
             var session = Db.Session();
             Assert.Null(new Exchangeexport().OtrFilecomparision(1, session, "", "dealer.csv"));
             Assert.Equal("Exchange OTR File Name is missing. Exiting", session.gcErrormessage);
+        }
+        private static readonly DateTime Day = new DateTime(2026, 12, 14);
+
+        private static void Masters(params string[] settlements)
+        {
+            Db.Exec("DELETE FROM exchangemaster", "DELETE FROM settlementmaster", "INSERT INTO exchangemaster (exchangecode, exchange_operation) VALUES ('BSE', 'CP & DEALS')");
+            foreach (string settlement in settlements)
+                Db.Exec("INSERT INTO settlementmaster (exchangecode, booktypecode, settlement) VALUES ('BSE', " + settlement + ")");
+        }
+
+        private static string[] Cpdeals_mismatch(Ldcommon.ldclasslibrary session, string operation = "CP & DEALS")
+        {
+            Masters("'T1', 21", "'OT', 22");
+            string folder = Db.Folder() + "/";
+            DataTable rows = new Exchangeexport().Cpdeals_mismatch(1, "BSE", "N", 20, session, Day, "Normal", operation, "O", "Oddlot", 30,
+                new LdAddon.ldclasslibrary(), new Ldmasters.ldclasslibrary(), folder, out string file, "T1", 21, "OT", 22);
+            Assert.Equal(rows == null, file == null);
+            return file == null ? new[] { session.gcErrormessage } : File.ReadAllLines(file);
+        }
+
+        [Fact]
+        public void Cpdeals_mismatch_writes_the_client_file_of_the_buys_a_user_may_see()
+        {
+            Db.Exec("DELETE FROM client01", "DELETE FROM buysell1", "DELETE FROM companymaster", "DELETE FROM client05", "DELETE FROM branches",
+                "DELETE FROM groupcompany", "DELETE FROM instrumenttran1", "DELETE FROM securityloan1", "DELETE FROM userimportfilesstat",
+                "INSERT INTO client01 (firmnumber, clientcode, clientname, branchcode, cpdeals, enabled) VALUES ('1', 'C1', 'Client One', 'B1', 1, 1)",
+                "INSERT INTO companymaster (firmnumber, isin, companyname) VALUES ('1', 'INE001', 'Infosys')",
+                "INSERT INTO client05 (firmnumber, clientcode, isin, boaccountid, branchcode, permitteddelivery, cpdeals) VALUES ('1', 'C1', 'INE001', 'BO1', 'B1', 'EQ', 1)",
+                "INSERT INTO branches (firmnumber, branchcode, groupcode) VALUES ('1', 'B1', 'G1')",
+                "INSERT INTO groupcompany (firmnumber, groupcode, brokernumber) VALUES ('1', 'G1', '123')");
+            foreach (var (contract, entry) in new[] { ("CN1", "B1"), ("CN2", "B2") })
+                Db.Exec("INSERT INTO buysell1 (firmnumber, clientcode, isin, boaccountid, exchangecode, booktypecode, settlementnumber, contractnumber, contractdate, settlementdate, netamount, sharesdone, entryby) "
+                    + $"VALUES ('1', 'C1', 'INE001', 'BO1', 'BSE', 'N', '20', '{contract}', TO_DATE('14/12/2026', 'DD/MM/YYYY'), TO_DATE('15/12/2026', 'DD/MM/YYYY'), 1000, 10, '{entry}')");
+
+            var session = Db.Session();
+            Assert.Equal(new[] { "H~CMBP_ID~00A2CLT~Brokernumber~00125123~Trade_Date~141226~Total Records~2", "~CN1~C1~Client One", "~CN2~C1~Client One" },
+                Cpdeals_mismatch(session).OrderBy(line => line, StringComparer.Ordinal));
+            Assert.Equal("672", session.gcErrormessage);
+            Assert.Equal(2, Convert.ToInt32(Db.Scalar("SELECT COUNT(*) FROM userimportfilesstat WHERE filetype = 'CLIENT_CODE_IMPORT'")));
+
+            session = Db.Session();
+            session.gcBranchid = "5000";
+            session.gnSubho = 1;
+            session.gaSubbranchho = new[] { "B1", "" };
+            Assert.Equal(new[] { "H~CMBP_ID~00A2CLT~Brokernumber~00125123~Trade_Date~141226~Total Records~1", "~CN1~C1~Client One" }, Cpdeals_mismatch(session));
+        }
+
+        [Fact]
+        public void Cpdeals_mismatch_is_only_for_cp_and_deals()
+        {
+            Assert.Equal(new[] { "004 - This procedure is only for Clearing corporation (CP & DEALS) exchange operations!" }, Cpdeals_mismatch(Db.Session(), "OTR"));
+        }
+
+        private static string[] FoCpdeals_mismatch(out Ldcommon.ldclasslibrary session)
+        {
+            session = Db.Session();
+            DataTable rows = new Exchangeexport().FoCpdeals_mismatch(1, "BSE", "N", 20, session, Day, "Normal", "1", new LdAddon.ldclasslibrary(),
+                new Ldmasters.ldclasslibrary(), Db.Folder(), out string file);
+            Assert.Equal(rows == null, file == null);
+            return file == null ? null : File.ReadAllLines(file);
+        }
+
+        [Fact]
+        public void FoCpdeals_mismatch_writes_the_dk_client_with_a_buy_delivery()
+        {
+            Masters("'N', 20");
+            Db.Exec("DELETE FROM climaster", "DELETE FROM trantable", "DELETE FROM data010t",
+                "INSERT INTO climaster (nfirmnumber, ccpcode, cclcode, cirstatus, ssicai, cexchid, cclname, nlvl4code, cclstatus, cactstatus, cclbranid) VALUES ('1', 'CP1', 'DK1', 'I', 'S1', 'EX1', 'Dk Client', 4, 'N', '1', 'B1')",
+                "INSERT INTO climaster (nfirmnumber, ccpcode, cclcode, cirstatus, ssicai, cexchid, cclname, nlvl4code, cclstatus, cactstatus, cclbranid) VALUES ('1', 'CP2', 'DK2', 'I', 'S1', 'EX1', 'No Buys', 4, 'N', '1', 'B1')",
+                "INSERT INTO data010t (cinstype, cinsid, substatus) VALUES ('01', 'S1', 'A')",
+                "INSERT INTO trantable (nfirmnumber, cexchangecode, cbooktypecode, nsettlement, ccpcode, ccocode, ctranmode, ctrantype, adt_srno, ntrdstt, cpro) VALUES ('1', 'BSE', 'N', 20, 'CP1', 'CL01', 'DVP1', 'B', 1, 1, 'X1')");
+
+            Assert.Equal(new[] { "EXTERNAL CLIENT BROWSING -D-EX1-14/12/2026-1", "C3_DKDK1-Dk Client-4-N-Active" }, FoCpdeals_mismatch(out var session));
+            Assert.Equal("Report generated for1", session.gcErrormessage);
+        }
+
+        [Fact]
+        public void FoCpdeals_mismatch_needs_the_settlement_set_up()
+        {
+            Masters();
+            Assert.Null(FoCpdeals_mismatch(out var session));
+            Assert.Equal("Settlement details not found.Kindly setup settlements for Exchange - BSE Booktype -Normal20 via exchange settings form.", session.gcErrormessage);
         }
     }
 }
