@@ -339,7 +339,7 @@ namespace Custmarkunmark
                         while (i <= lnHdrFkCustseq.Count() - 1)
                         {
                             loDS = new DataTable();
-                            lcSqlStatement = "SELECT NEXT VALUE FOR FIRMADMIN.SEQXMLSEQ";
+                            lcSqlStatement = "SELECT FIRMADMIN.SEQXMLSEQ.NEXTVAL AS NEXTVAL FROM DUAL";
                             loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlStatement, loLdcommon.gcConn);
                             loLdcommon.moDataadapter.Fill(loDS);
                             pnXmlseqstart = Convert.ToInt64(loDS.Rows[0]["NEXTVAL"]);
@@ -677,6 +677,7 @@ namespace Custmarkunmark
                     oCommand.ArrayBindCount = Convert.ToInt32(lnDetmarkFkCustseq.Count());
                     var oCommand_DetFkCustseq = new OracleParameter("R_FKCUSTSEQ", OracleDbType.Int64, 10, ParameterDirection.Input);
                     oCommand_DetFkCustseq.Value = lnDetmarkFkCustseq.ToArray();
+                    oCommand.Parameters?.Clear();
                     oCommand.Parameters.Add(oCommand_DetFkCustseq);
                     oCommand.ExecuteNonQuery();
 
@@ -1330,7 +1331,7 @@ namespace Custmarkunmark
             }
             finally
             {
-                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
                 loLdcommon.gcConn.Dispose();
                 loLdcommon.gcConn = null;

@@ -75,5 +75,58 @@ namespace Enterprise.Tests
             Assert.False(new Custodiantomarkorunmark().Tradeupload(session, "NSE", "02", 12, "/no/trades.xml", "D", Day, "", "Normal", 0, "M1", false, "NSCCL"));
             Assert.Equal("File not available : /no/trades.xml For Converting in to Text File.", session.gcErrormessage);
         }
+        private static readonly string[] MarkColumns = { "HDRLINESEQ", "TYPE", "FKCUSTSEQ", "FKNMLBSTMSTHDRSEQ", "FKACCTTYPCDE", "CREATEDBY", "DETBOXQTY", "SACODE",
+            "DETLINESEQ", "ITEMCODE", "ACCTNO", "AUNIT", "IDTYPE", "AGENCYID", "FCYAMT", "LCYAMT", "CSIDCODE", "BOXQTY", "REFERENCE", "ADMINFEERATE", "ITEMSTATUS",
+            "FKCONTCODE", "PRODUCTGRPSEQ", "PROCESSINGFEERATE" };
+
+        /// <summary>Runs UpdateCustmarkunmark on an XML of lines (line, type, custseq, operator, boxes, sacode).</summary>
+        private static string UpdateCustmarkunmark(string transactionType, params (string line, string type, int custseq, string createdby, int boxes, string sacode)[] lines)
+        {
+            var table = new DataTable("Lines");
+            foreach (string column in MarkColumns) table.Columns.Add(column);
+            foreach (var l in lines)
+                table.Rows.Add(l.line, l.type, l.custseq, l.custseq + 10, "01", l.createdby, l.boxes, l.sacode, "D" + l.custseq, "IT", "AC", "3", "ID", "1", "10", "20",
+                    "CS", l.boxes, "RF", "1.5", "A", "FC", "7", "0.5");
+            string xml = Path.Combine(Db.Folder(), "marks.xml");
+            table.WriteXml(xml, XmlWriteMode.WriteSchema);
+            var session = Db.Session();
+            string result = new Custodiantomarkorunmark().UpdateCustmarkunmark(session, Day, transactionType, xml);
+            Assert.Null(session.gcConn);
+            return result ?? session.gcErrormessage;
+        }
+
+        private static void ClearVault() =>
+            Db.Exec("DELETE FROM nmentrvault", "DELETE FROM gencust", "DELETE FROM gencustdepostdtl", "DELETE FROM wauncustintelligenttomarkunmark");
+
+        [Fact]
+        public void UpdateCustmarkunmark_marks_headers_details_and_vault_entries()
+        {
+            ClearVault();
+            Db.Exec("INSERT INTO nmentrvault (fknmentrvaultseq, gcfirm, fknmlbstmsthdrseq, fkaccttypcde, operid, altedby, refid, totnoofboxes, psid) VALUES (12, '1', 22, '01', 'OP2', 'OP2', '-1', 4, 'SA2')");
+
+            Assert.Equal("Successful", UpdateCustmarkunmark("Mark", ("-1", "GENERAL", 11, "OP1", 2, "SA1"), ("-1", "MarkNEA", 12, "OP2", 4, "SA2"), ("1", "GENERAL", 13, "OP3", 1, "SA3")));
+
+            Assert.Equal(2, Convert.ToInt32(Db.Scalar("SELECT COUNT(*) FROM wauncustintelligenttomarkunmark WHERE fkcustseq = 11 AND fktranreasoncode = 'CUSTODIANMARK'")));
+            Assert.Equal(2, Convert.ToInt32(Db.Scalar("SELECT COUNT(*) FROM wauncustintelligenttomarkunmark WHERE fkcustseq = 13 AND postseq >= 1000 AND mainseq >= 5000")));
+            Assert.Equal("1-OP2", Db.Scalar("SELECT procid FROM wauncustintelligenttomarkunmark WHERE fkcustseq = 12 AND filetype = 'CUSTODIANMARK'"));
+            Assert.Equal("M", Db.Scalar("SELECT status FROM nmentrvault WHERE fknmentrvaultseq = 12"));
+            Assert.Equal(2, Convert.ToInt32(Db.Scalar("SELECT COUNT(*) FROM gencustdepostdtl WHERE fkprocesstype = 'CUSTODIANMARK'")));
+        }
+
+        [Fact]
+        public void UpdateCustmarkunmark_unmarks_queued_headers_and_details()
+        {
+            ClearVault();
+            Db.Exec("INSERT INTO gencust (fkcustseq, gcfirm) VALUES (32, '1')",
+                "INSERT INTO wauncustintelligenttomarkunmark (procid, procidhostmode, gcfirm, fkcustseq, fknmlbstmsthdrseq, fkaccttypcde, refno, boxqty, fksacode, createdby, pstflag) VALUES ('P31', 'HOSTMODE', '1', 31, 41, '01', '-1', 5, 'SA3', 'OP3', 'N')",
+                "INSERT INTO wauncustintelligenttomarkunmark (procid, procidhostmode, gcfirm, fkcustseq, fknmlbstmsthdrseq, fkaccttypcde, refno, unit, fksacode, altedby, pstflag) VALUES ('P32', 'HOSTMODE', '1', 32, 42, '01', '1', 6, 'SA4', 'OP4', 'N')");
+
+            Assert.Equal("Successful", UpdateCustmarkunmark("Unmark", ("-1", "CUSTODIANUNMARK", 31, "OP3", 5, "SA3"), ("1", "CUSTODIANUNMARK", 32, "OP4", 6, "SA4")));
+
+            Assert.Equal("CUSTODIANUNMARK", Db.Scalar("SELECT filetype FROM gencust WHERE fkcustseq = 32"));
+            Assert.Equal("00", Db.Scalar("SELECT fkaccttypcde FROM wauncustintelligenttomarkunmark WHERE fkcustseq = 31 AND filetype = 'CUSTODIANUNMARK'"));
+            Assert.Equal("P32", Db.Scalar("SELECT procid FROM wauncustintelligenttomarkunmark WHERE fkcustseq = 32 AND filetype = 'CUSTODIANUNMARK'"));
+            Assert.Equal(2, Convert.ToInt32(Db.Scalar("SELECT COUNT(*) FROM wauncustintelligenttomarkunmark WHERE procidhostmode = 'HOSTMODE' AND pstflag = 'P'")));
+        }
     }
 }
