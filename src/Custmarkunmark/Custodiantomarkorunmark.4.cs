@@ -69,7 +69,7 @@ namespace Custmarkunmark
                 OracleCommand loSelectcommand = new OracleCommand(lcSql1, loLdcommon.gcConn);
                 loSelectcommand.BindByName = true;
                 loSelectcommand.Parameters.Add("firmnumber", loLdcommon.gcFirmnumber);
-                loSelectcommand.Parameters.Add("branchcode", loLdcommon.gcFirmnumber);
+                loSelectcommand.Parameters.Add("branchcode", loLdcommon.gcBranchcode);
                 loLdcommon.moDataadapter = new OracleDataAdapter(loSelectcommand);
                 loLdcommon.moDataadapter.Fill(loDatatable);
 
@@ -154,6 +154,7 @@ namespace Custmarkunmark
                             lcSql1 += ", a.Custom3Numeric ";
 
                             lcSql1 += ", b.cpd_ref_no ";
+                            lcSql1 += ", b.outturnline_amount, b.expense_ratepct, b.outturnline_quantity, b.qty, b.outturnline_price_beforeexpense, a.payertypecode ";
                             lcSql1 += " FROM Obligation_parameter a inner join Obligation_details  b  on (a.Firmnumber=b.Firmnumber and a.Stockexchangecode=b.Stockexchangecode and a.Sysdocid=b.Sysdocid and a.Exchsegmentcode=b.Exchsegmentcode and a.Termnumber=b.Termnumber and a.Obl_Settno=b.Obl_Settno and a.Slipno =b.Slipno) ";
                             lcSql1 += " left outer join";
                             lcSql1 += " (Select distinct firmnumber,custcode,taxcode,Custom1flag,Custom2flag,Custom3flag from tds_custtax_map ";
@@ -444,7 +445,7 @@ namespace Custmarkunmark
                 // This runs after every return, including the early validation exits. The caller's
                 // connection is always disposed and set to null, so each call needs a fresh
                 // connection on the caller's object.
-                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
                 loLdcommon.gcConn.Dispose();
                 loLdcommon.gcConn = null;

@@ -128,5 +128,39 @@ namespace Enterprise.Tests
             Assert.Equal("P32", Db.Scalar("SELECT procid FROM wauncustintelligenttomarkunmark WHERE fkcustseq = 32 AND filetype = 'CUSTODIANUNMARK'"));
             Assert.Equal(2, Convert.ToInt32(Db.Scalar("SELECT COUNT(*) FROM wauncustintelligenttomarkunmark WHERE procidhostmode = 'HOSTMODE' AND pstflag = 'P'")));
         }
+        [Fact]
+        public void Bsecustmarkup_uploads_the_days_obligations_and_stamps_them()
+        {
+            string server = FileServer();
+            Db.Exec("DELETE FROM client_master", "DELETE FROM branch_master", "DELETE FROM obligation_parameter", "DELETE FROM obligation_details",
+                "DELETE FROM tds_details", "DELETE FROM budget_details",
+                "INSERT INTO client_master (firmnumber, customfieldslist) VALUES ('1', 1)",
+                "INSERT INTO branch_master (firmnumber, branchcode, customfieldslist) VALUES ('1', 'HO', 1)",
+                "INSERT INTO obligation_parameter (firmnumber, stockexchangecode, sysdocid, exchsegmentcode, termnumber, obl_settno, slipno, clientsettypecode, "
+                + "tdsable_amount, accrued_tdsable_amount, other_docrefno, custom1date, custom1numeric, obldate, cpd_mainbusinessocode, mailsentflag, cpd_ref_no, enterby, payertypecode) "
+                + "VALUES ('1', 'NSE', 'S1', 'E', 'T', 'O', 'SL1', 'C', 1000, 400, 'REF1', TO_DATE('14/12/2026', 'DD/MM/YYYY'), 7, TO_DATE('14/12/2026 10:30', 'DD/MM/YYYY HH24:MI'), 'C', 'N', 555, 'TRADER', 'PT')",
+                "INSERT INTO obligation_details (firmnumber, stockexchangecode, sysdocid, exchsegmentcode, termnumber, obl_settno, slipno, tds_percentage, cpd_ref_no, "
+                + "outturnline_amount, expense_ratepct, outturnline_quantity, qty, outturnline_price_beforeexpense) VALUES ('1', 'NSE', 'S1', 'E', 'T', 'O', 'SL1', 10, 555, 50, 0, 3, 3, 12.5)",
+                "INSERT INTO tds_details (firmnumber, cpd_ref_no) VALUES ('1', 555)",
+                "INSERT INTO budget_details (firmnumber, cpd_ref_no) VALUES ('1', 555)");
+            var session = Db.Session();
+
+            Assert.True(new Custodiantomarkorunmark().Bsecustmarkup(session, "NSE,", "C,", "12,", "555,", "C", Day, Db.Folder(), "Normal", "C"));
+
+            Assert.Equal("EODEND", session.gcErrormessage);
+            Assert.Equal(new[] { "C|NSE|C|12|REF1|20032|M|REF1|14/12/2026|||F|3|C|NA|F|3|12.5|12.5|555|PT|2026-12-14|0||-10||7|C|0||0|2026-12-14|0||2026-12-14|1000|400", "EODEND" },
+                File.ReadAllLines(Assert.Single(Directory.GetFiles(server))));
+            foreach (string table in new[] { "obligation_parameter", "tds_details", "budget_details" })
+                Assert.StartsWith("OMD", (string)Db.Scalar($"SELECT transcustdid FROM {table} WHERE cpd_ref_no = 555"));
+            Assert.Equal(1, Convert.ToInt32(Db.Scalar("SELECT COUNT(*) FROM markingdetails WHERE exchangecode = 'NSE' AND settlement = 12")));
+        }
+
+        [Fact]
+        public void Bsecustmarkup_needs_a_transaction_filter()
+        {
+            var session = Db.Session();
+            Assert.False(new Custodiantomarkorunmark().Bsecustmarkup(session, "NSE,", "C,", "12,", "", "C", Day, "", "Normal", "C"));
+            Assert.Equal("Transaction code is required.", session.gcErrormessage);
+        }
     }
 }
