@@ -545,7 +545,7 @@ namespace Bse6a7a_Otr_cpdeals
             {
                 // This runs on every path, success included. After it the caller's connection and
                 // adapter are null and must be created again before reuse.
-                loLdcommon.moDataadapter.Dispose();  loLdcommon.moDataadapter = null;
+                loLdcommon.moDataadapter?.Dispose();  loLdcommon.moDataadapter = null;
                 loLdcommon.gcConn.Dispose(); loLdcommon.gcConn = null; 
 
             }

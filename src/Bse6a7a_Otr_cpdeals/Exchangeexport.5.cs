@@ -555,7 +555,7 @@ namespace Bse6a7a_Otr_cpdeals {
             } finally {
                 // This runs on every exit, including the early returns, so the shared adapter and
                 // connection never outlive the call.
-                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
                 loLdcommon.gcConn.Dispose();
                 loLdcommon.gcConn = null;

@@ -912,7 +912,7 @@ namespace Custmarkunmark
             {
                 // This runs after every return, early ones included. Afterwards loLdcommon holds
                 // no adapter and no connection.
-                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
                 loLdcommon.gcConn.Dispose();
                 loLdcommon.gcConn = null;

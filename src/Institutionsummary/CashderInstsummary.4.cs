@@ -799,7 +799,7 @@ namespace Institutionsummary
 
             finally
             {
-                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.gcConn.Dispose();
                 loLdcommon.gcConn = null;
             }

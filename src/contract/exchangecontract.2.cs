@@ -269,7 +269,7 @@ namespace contract
             }
             finally
             {
-                loLdcommon.moDataadapter.Dispose(); loLdcommon.moDataadapter = null;
+                loLdcommon.moDataadapter?.Dispose(); loLdcommon.moDataadapter = null;
                 loLdcommon.gcConn.Dispose(); loLdcommon.gcConn = null;
 
             }

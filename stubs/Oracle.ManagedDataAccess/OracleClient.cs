@@ -199,6 +199,8 @@ namespace Oracle.ManagedDataAccess.Client
                 for (int i = 0; i < Parameters.Count; i++) command.Parameters.AddWithValue("@p" + i, ValueOf(Parameters[i], arrayIndex));
                 return command;
             }
+            if (CommandText.Contains("(...)"))
+                throw new OracleException(936, "ORA-00936: the statement's text is elided as (...) in this build: " + CommandText);
             string sql = OracleSql.ToMariaDb(CommandText);
             var text = new System.Text.StringBuilder();
             int last = 0, position = 0;
