@@ -12,7 +12,7 @@ using MySqlConnector;
 
 namespace Oracle.ManagedDataAccess.Client
 {
-    public enum OracleDbType { Char, NChar, Varchar2, NVarchar2, Double, Int32, Int64, Date, Decimal }
+    public enum OracleDbType { Char, NChar, Varchar2, Double, Int32, Int64, Date }
 
     public sealed class OracleException : Exception
     {
@@ -30,7 +30,6 @@ namespace Oracle.ManagedDataAccess.Client
     {
         private MySqlConnection _inner;
 
-        public OracleConnection() { }
         public OracleConnection(string connectionString) { ConnectionString = connectionString; }
 
         /// <summary>The ODP.NET form: User Id=…;Password=…;Data Source=host:port/database.</summary>
@@ -73,12 +72,10 @@ namespace Oracle.ManagedDataAccess.Client
             _inner = null;
         }
 
-        public OracleTransaction BeginTransaction() => BeginTransaction(IsolationLevel.ReadCommitted);
-
-        public OracleTransaction BeginTransaction(IsolationLevel level)
+        public OracleTransaction BeginTransaction()
         {
             if (State != ConnectionState.Open) throw new InvalidOperationException("Connection must be open");
-            return new OracleTransaction(this, Run(() => _inner.BeginTransaction(level)));
+            return new OracleTransaction(this, Run(() => _inner.BeginTransaction(IsolationLevel.ReadCommitted)));
         }
 
         public OracleCommand CreateCommand() => new OracleCommand { Connection = this };
@@ -112,7 +109,6 @@ namespace Oracle.ManagedDataAccess.Client
 
     public sealed class OracleParameter : IDisposable
     {
-        public OracleParameter() { }
         public OracleParameter(string name, object value) { ParameterName = name; Value = value; }
         public OracleParameter(string name, OracleDbType type) { ParameterName = name; OracleDbType = type; }
         public OracleParameter(string name, OracleDbType type, int size) : this(name, type) { Size = size; }
@@ -135,11 +131,9 @@ namespace Oracle.ManagedDataAccess.Client
 
         public int Count => _items.Count;
         public OracleParameter this[int index] => _items[index];
-        public OracleParameter this[string name] => Find(name);
 
         public OracleParameter Add(OracleParameter parameter) { _items.Add(parameter); return parameter; }
         public OracleParameter Add(string name, object value) => Add(new OracleParameter(name, value));
-        public OracleParameter Add(string name, OracleDbType type) => Add(new OracleParameter(name, type));
         public void AddRange(OracleParameter[] parameters) => _items.AddRange(parameters);
         public void Clear() => _items.Clear();
 
@@ -156,7 +150,6 @@ namespace Oracle.ManagedDataAccess.Client
     public sealed class OracleCommand : IDisposable
     {
         public OracleCommand() { }
-        public OracleCommand(string commandText) { CommandText = commandText; }
         public OracleCommand(string commandText, OracleConnection connection) { CommandText = commandText; Connection = connection; }
 
         public string CommandText { get; set; }
@@ -227,7 +220,6 @@ namespace Oracle.ManagedDataAccess.Client
 
     public sealed class OracleDataAdapter : IDisposable
     {
-        public OracleDataAdapter() { }
         public OracleDataAdapter(OracleCommand selectCommand) { SelectCommand = selectCommand; }
         public OracleDataAdapter(string selectCommandText, OracleConnection connection) { SelectCommand = new OracleCommand(selectCommandText, connection); }
         public OracleDataAdapter(string selectCommandText, string connectionString)
@@ -239,7 +231,6 @@ namespace Oracle.ManagedDataAccess.Client
 
         public int Fill(DataTable table) => Fill(adapter => adapter.Fill(table));
         public int Fill(DataSet dataSet) => Fill(adapter => adapter.Fill(dataSet));
-        public int Fill(DataSet dataSet, string tableName) => Fill(adapter => adapter.Fill(dataSet, tableName));
 
         private int Fill(Func<MySqlDataAdapter, int> fill)
         {
