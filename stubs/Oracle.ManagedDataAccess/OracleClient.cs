@@ -174,8 +174,13 @@ namespace Oracle.ManagedDataAccess.Client
         public object ExecuteScalar()
         {
             using (MySqlCommand command = Build(-1))
-                return OracleConnection.Run(() => command.ExecuteScalar());
+                return Number(OracleConnection.Run(() => command.ExecuteScalar()));
         }
+
+        /// <summary>ODP.NET gives every Oracle NUMBER (columns, literals, sums, counts) as decimal.</summary>
+        internal static bool IsNumber(Type type) => Type.GetTypeCode(type) is >= TypeCode.SByte and <= TypeCode.Double;
+
+        internal static object Number(object value) => value != null && IsNumber(value.GetType()) ? Convert.ToDecimal(value) : value;
 
         public void Dispose() { }
 
@@ -229,10 +234,11 @@ namespace Oracle.ManagedDataAccess.Client
 
         public OracleCommand SelectCommand { get; set; }
 
-        public int Fill(DataTable table) => Fill(adapter => adapter.Fill(table));
-        public int Fill(DataSet dataSet) => Fill(adapter => adapter.Fill(dataSet));
+        public int Fill(DataSet dataSet) => Fill(dataSet.Tables["Table"] ?? dataSet.Tables.Add("Table"));
 
-        private int Fill(Func<MySqlDataAdapter, int> fill)
+        /// <summary>Reads the rows as MariaDB gives them, then adds them to <paramref name="table"/> with its
+        /// numbers as decimal columns.</summary>
+        public int Fill(DataTable table)
         {
             OracleConnection connection = SelectCommand.Connection;
             bool opened = connection.State != ConnectionState.Open;
@@ -241,7 +247,21 @@ namespace Oracle.ManagedDataAccess.Client
             {
                 using (MySqlCommand command = SelectCommand.Build(-1))
                 using (var adapter = new MySqlDataAdapter(command))
-                    return OracleConnection.Run(() => fill(adapter));
+                using (var read = new DataTable())
+                {
+                    int rows = OracleConnection.Run(() => adapter.Fill(read));
+                    foreach (DataColumn column in read.Columns)
+                        if (!table.Columns.Contains(column.ColumnName))
+                            table.Columns.Add(column.ColumnName, OracleCommand.IsNumber(column.DataType) ? typeof(decimal) : column.DataType);
+                    foreach (DataRow row in read.Rows)
+                    {
+                        DataRow added = table.NewRow();
+                        foreach (DataColumn column in read.Columns) added[column.ColumnName] = row[column];
+                        table.Rows.Add(added);
+                        added.AcceptChanges();
+                    }
+                    return rows;
+                }
             }
             finally
             {
