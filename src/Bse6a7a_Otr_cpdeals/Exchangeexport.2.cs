@@ -74,8 +74,8 @@ namespace Bse6a7a_Otr_cpdeals
                int lnQueryoption=5;
                 DataTable loExg = loLdAddon.getExchangeparameter(1, 1, "", "", "*", "O", tcExchangecode, "", loLdcommon);
                // The called routine reports success through gcErrormessage, which starts with
-               // "00". Any other prefix means failure, and its message is kept for the caller.
-               if (loLdcommon.gcErrormessage.Substring(0,2)!="00")
+               // "OK". Any other prefix means failure, and its message is kept for the caller.
+               if (loLdcommon.gcErrormessage.Substring(0,2)!="OK")
                {
 
                     if ( loLdcommon.gcConn.State ==ConnectionState.Open)
@@ -106,7 +106,7 @@ namespace Bse6a7a_Otr_cpdeals
               // The T1 settlement of the regular book must exist in the settlement master before
               // any trades are read.
               loSettlementmaster = loLdAddon.getSettlementmaster(tnDatasessionid, lnQueryoption, tcExchangecode,tcT1booktypecode, tnT1Settlement, DateTime.Now, loLdcommon);
-             if (loLdcommon.gcErrormessage.Substring(0,2)!="00")
+             if (loLdcommon.gcErrormessage.Substring(0,2)!="OK")
                {
 
                     if ( loLdcommon.gcConn.State ==ConnectionState.Open)
@@ -141,7 +141,7 @@ namespace Bse6a7a_Otr_cpdeals
             
               lnQueryoption=5;
               loSettlementmaster = loLdAddon.getSettlementmaster(tnDatasessionid, lnQueryoption, tcExchangecode, tcOddlotT1booktypecode, tnT1OddlotSettlement, DateTime.Now, loLdcommon);
-             if (loLdcommon.gcErrormessage.Substring(0,2)!="00")
+             if (loLdcommon.gcErrormessage.Substring(0,2)!="OK")
                {
 
                     if ( loLdcommon.gcConn.State ==ConnectionState.Open)

@@ -252,7 +252,7 @@ namespace Bse6a7a_Otr_cpdeals
 					    // oem_model_code is matched against the dealer model_code, and the
 					    // exchange year_desc against the dealer oem_model_code. Single quotes are
 					    // doubled so a value holding one cannot break the filter expression.
-					    DataRow[] loDataRow = loDataTableLdileExpOtr.Select("model_code = '" + lcmodelcode.Replace("'", "''") + "' and pli_price_line_item = '" + lcpliaitemcode.Replace("'", "''") + "' and oem_model_code = '" + lcoemmodelcode.Replace("'", "''") + "' and pli_item_type = '" + lcpliitemtype.Replace("'", "''") + "'");
+					    DataRow[] loDataRow = loDataTableLdileExpOtr.Select("model_code = '" + lcmodelcode.Replace("'", "''") + "' and pli_price_line_item = '" + lcpliaitemcode.Replace("'", "''") + "' and oem_model_code = '" + lcoemmodelcode.Replace("'", "''") + "' and first_char = '" + lcpliitemtype.Replace("'", "''") + "'");
 					    if (loDataRow != null)
 					    {
 						    if (loDataRow.Length != 0)
@@ -318,7 +318,7 @@ namespace Bse6a7a_Otr_cpdeals
     			{
     				if (Regex.Match(loErr.StackTrace, "line [0-9]*").Index > 0)
     				{
-    					linenum = Convert.ToInt32(loErr.StackTrace.Substring(loErr.StackTrace.IndexOf("line", 0) + 6));
+    					linenum = Convert.ToInt32(loErr.StackTrace.Substring(loErr.StackTrace.IndexOf("line", 0) + 5));
     				}
     			}
     			loLdcommon.gcErrormessage = "Error Encountered in OtrFilecomparision file... " + loErr.Message + Environment.NewLine + "Additional Technical information: Method =>" + MethodBase.GetCurrentMethod().Name + "Line number - " + linenum;

@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Bse6a7a_Otr_cpdeals;
 using Xunit;
 
@@ -10,7 +11,7 @@ namespace Enterprise.Tests
     public class ExchangeexportTests
     {
         [Fact]
-        public void OtrFilecomparision_flags_the_exchange_row_that_a_dealer_row_matches()
+        public void OtrFilecomparision_flags_the_exchange_row_that_dealer_lines_match()
         {
             Db.Exec("DELETE FROM vehicle_otr_proposal_export",
                 "INSERT INTO vehicle_otr_proposal_export (trim_desc, year_desc, model_code, oem_model_code, pli_price_line_item, pli_item_type, amount, first_char, process_level) "
@@ -18,7 +19,7 @@ namespace Enterprise.Tests
             string folder = Db.Folder();
             string exchangeFile = Path.Combine(folder, "exchange.csv"), dealerFile = Path.Combine(folder, "dealer.csv");
             File.WriteAllLines(exchangeFile, new[] { "header", "Z,Y1,MC,1,M1,P1,PL,0,120,1,0,0,L", "A,skipped" });
-            File.WriteAllLines(dealerFile, new[] { "header", "T,Y2,M2,1,O2,D2,PLD,0,80,P2,7,N" });
+            File.WriteAllLines(dealerFile, new[] { "header", "T,Y1,M1,1,Y1,D1,PLD,0,100,P1,7,L", "T,Y1,M1,1,Y1,D1,PLD,0,50.25,P1,8,L", "T,Y1,M1,1,Y1,D1,PLD,0,80,P1,7,O" });
             var session = Db.Session();
 
             DataSet result = new Exchangeexport().OtrFilecomparision(1, session, exchangeFile, dealerFile);
@@ -27,13 +28,13 @@ namespace Enterprise.Tests
             Assert.Null(session.gcConn);
             DataTable exchange = result.Tables["exchangedata"], dealer = result.Tables["ldoutputdata"];
             Assert.Equal(2, exchange.Rows.Count);
+            Assert.Equal(0, Convert.ToInt32(exchange.Rows[0]["match_flag"]));
             DataRow matched = exchange.Rows[1];
             Assert.Equal("Z", matched["trim_desc"]);
-            Assert.Equal(100m, System.Convert.ToDecimal(matched["exp_amount"]));
-            Assert.Equal(1, System.Convert.ToInt32(matched["match_flag"]));
-            Assert.Equal("L", matched["pli_item_type"]);
-            Assert.Equal(1, System.Convert.ToInt32(dealer.Rows[0]["match_flag"]));
-            Assert.Equal(0, System.Convert.ToInt32(dealer.Rows[1]["match_flag"]));
+            Assert.Equal(150.25m, matched["exp_amount"]);
+            Assert.Equal(1, Convert.ToInt32(matched["match_flag"]));
+            Assert.Equal("7", matched["pli_item_type"]);
+            Assert.Equal(new[] { 0, 1, 1, 0 }, dealer.Rows.Cast<DataRow>().Select(row => Convert.ToInt32(row["match_flag"])));
         }
 
         [Fact]
@@ -42,6 +43,27 @@ namespace Enterprise.Tests
             var session = Db.Session();
             Assert.Null(new Exchangeexport().OtrFilecomparision(1, session, "", "dealer.csv"));
             Assert.Equal("Exchange OTR File Name is missing. Exiting", session.gcErrormessage);
+        }
+
+        [Fact]
+        public void OtrFilecomparision_reports_the_line_that_failed()
+        {
+            string folder = Db.Folder();
+            string exchangeFile = Path.Combine(folder, "exchange.csv"), dealerFile = Path.Combine(folder, "dealer.csv");
+            File.WriteAllLines(exchangeFile, new[] { "header" });
+            File.WriteAllLines(dealerFile, new[] { "header", "T,Y1" });
+            var session = Db.Session();
+            Environment.SetEnvironmentVariable("ENTERPRISE_ERRORLOG_DIR", folder);
+            try
+            {
+                Assert.Null(new Exchangeexport().OtrFilecomparision(1, session, exchangeFile, dealerFile));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("ENTERPRISE_ERRORLOG_DIR", null);
+            }
+            string stackLine = Regex.Match(File.ReadAllText(Path.Combine(folder, "ErrorLog.txt")), @":line (\d+)").Groups[1].Value;
+            Assert.EndsWith("Method =>OtrFilecomparisionLine number - " + stackLine, session.gcErrormessage);
         }
         private static readonly DateTime Day = new DateTime(2026, 12, 14);
 
@@ -52,11 +74,11 @@ namespace Enterprise.Tests
                 Db.Exec("INSERT INTO settlementmaster (exchangecode, booktypecode, settlement) VALUES ('BSE', " + settlement + ")");
         }
 
-        private static string[] Cpdeals_mismatch(Ldcommon.ldclasslibrary session, string operation = "CP & DEALS")
+        private static string[] Cpdeals_mismatch(Ldcommon.ldclasslibrary session, string operation = "CP & DEALS", int datasession = 1)
         {
             Masters("'T1', 21", "'OT', 22");
             string folder = Db.Folder() + "/";
-            DataTable rows = new Exchangeexport().Cpdeals_mismatch(1, "BSE", "N", 20, session, Day, "Normal", operation, "O", "Oddlot", 30,
+            DataTable rows = new Exchangeexport().Cpdeals_mismatch(datasession, "BSE", "N", 20, session, Day, "Normal", operation, "O", "Oddlot", 30,
                 new LdAddon.ldclasslibrary(), new Ldmasters.ldclasslibrary(), folder, out string file, "T1", 21, "OT", 22);
             Assert.Equal(rows == null, file == null);
             return file == null ? new[] { session.gcErrormessage } : File.ReadAllLines(file);
@@ -93,6 +115,25 @@ namespace Enterprise.Tests
         public void Cpdeals_mismatch_is_only_for_cp_and_deals()
         {
             Assert.Equal(new[] { "004 - This procedure is only for Clearing corporation (CP & DEALS) exchange operations!" }, Cpdeals_mismatch(Db.Session(), "OTR"));
+        }
+
+        [Fact]
+        public void Cpdeals_mismatch_reports_a_database_error()
+        {
+            string[] message = Cpdeals_mismatch(Db.Session(), datasession: 99);
+            Assert.StartsWith("Application Error: ", message[0]);
+            Assert.Contains("buysell99", message[0], StringComparison.OrdinalIgnoreCase);
+            Assert.Matches(@"Error Module: Cpdeals_mismatch Error Line: [1-9][0-9]*$", message[0]);
+        }
+
+        [Fact]
+        public void Cpdeals_passes_its_lookups_and_stops_at_its_sql()
+        {
+            Masters("'T1', 21", "'OT', 22");
+            var session = Db.Session();
+            Assert.Null(new Exchangeexport().Cpdeals(1, "BSE", "N", 20, session, Day, "Normal", "O", "O", "Oddlot", 30,
+                new LdAddon.ldclasslibrary(), new Ldmasters.ldclasslibrary(), Db.Folder(), out string file, "T1", 21, "OT", 22, 1));
+            Assert.StartsWith("Failed in Function Execution  : ", session.gcErrormessage);
         }
 
         private static string[] FoCpdeals_mismatch(out Ldcommon.ldclasslibrary session)
