@@ -39,6 +39,16 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void getInstsumfilter_view_2_returns_only_the_family_asked_for()
+        {
+            Db.Exec("UPDATE cblh_cashe_clr_instr_angle SET client_family = 'OTHER' WHERE client = 'C2'");
+            var session = Db.Session();
+            DataTable rows = new CashderInstsummary().getInstsumfilter(session, "NSE-12-3;BSE-7-1", Day, 2, "F AM", 0);
+
+            Assert.Equal("C1", ((DataRow)Assert.Single(rows.Rows))["client"]);
+        }
+
+        [Fact]
         public void getInstsumfilter_reads_the_bare_exchange_column_for_other_clearing_methods_and_skips_short_keys()
         {
             var session = Db.Session();
