@@ -174,7 +174,7 @@ namespace Custmarkunmark
                             // The record date falls back from the guardian date to the obligation
                             // date, then the transaction time, then the system time. From and to
                             // are the same day, so the window covers exactly one date.
-                            lcSql1 += " AND Nvl(trunc(a.tds_guardian_date),nvl(trunc(a.Obldate),nvl(a.Transactiondate_time,a.Sysdate_time)))  between to_date(:fromdate,'yyyy-mm-dd') and to_date(:todate,'yyyy-mm-dd') ";
+                            lcSql1 += " AND Nvl(trunc(a.tds_guardian_date),nvl(trunc(a.Obldate),trunc(nvl(a.Transactiondate_time,a.Sysdate_time))))  between to_date(:fromdate,'yyyy-mm-dd') and to_date(:todate,'yyyy-mm-dd') ";
                             lcSql1 += " and a.Cpd_mainbusinessocode = :mainoperation ";
                             // Only records not yet mailed that match this entry's reference number
                             // are picked.

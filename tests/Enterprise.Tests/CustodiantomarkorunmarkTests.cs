@@ -137,7 +137,7 @@ namespace Enterprise.Tests
                 "INSERT INTO client_master (firmnumber, customfieldslist) VALUES ('1', 1)",
                 "INSERT INTO branch_master (firmnumber, branchcode, customfieldslist) VALUES ('1', 'HO', 1)",
                 "INSERT INTO obligation_parameter (firmnumber, stockexchangecode, sysdocid, exchsegmentcode, termnumber, obl_settno, slipno, clientsettypecode, "
-                + "tdsable_amount, accrued_tdsable_amount, other_docrefno, custom1date, custom1numeric, obldate, cpd_mainbusinessocode, mailsentflag, cpd_ref_no, enterby, payertypecode) "
+                + "tdsable_amount, accrued_tdsable_amount, other_docrefno, custom1date, custom1numeric, transactiondate_time, cpd_mainbusinessocode, mailsentflag, cpd_ref_no, enterby, payertypecode) "
                 + "VALUES ('1', 'NSE', 'S1', 'E', 'T', 'O', 'SL1', 'C', 1000, 400, 'REF1', TO_DATE('14/12/2026', 'DD/MM/YYYY'), 7, TO_DATE('14/12/2026 10:30', 'DD/MM/YYYY HH24:MI'), 'C', 'N', 555, 'TRADER', 'PT')",
                 "INSERT INTO obligation_details (firmnumber, stockexchangecode, sysdocid, exchsegmentcode, termnumber, obl_settno, slipno, tds_percentage, cpd_ref_no, "
                 + "outturnline_amount, expense_ratepct, outturnline_quantity, qty, outturnline_price_beforeexpense) VALUES ('1', 'NSE', 'S1', 'E', 'T', 'O', 'SL1', 10, 555, 50, 0, 3, 3, 12.5)",
