@@ -290,6 +290,7 @@ namespace Custmarkunmark
                         lcSqlStatement = lcSqlStatement + "WHERE GCFIRM = '" + loLdcommon.gcFirmnumber + "' " + cFilterVault;
 
                         oCommand.CommandText = lcSqlStatement;
+                        oCommand.Parameters?.Clear();
                         oCommand.ArrayBindCount = (int)Convert.ToInt16(1);
                         oCommand.ExecuteNonQuery();
 
@@ -313,6 +314,7 @@ namespace Custmarkunmark
                         lcSqlStatement = lcSqlStatement + "AND PROCIDHOSTMODE = '" + cCreatedBy + "' " + cFilterQueue;
 
                         oCommand.CommandText = lcSqlStatement;
+                        oCommand.Parameters?.Clear();
                         oCommand.ArrayBindCount = (int)Convert.ToInt16(1);
                         oCommand.ExecuteNonQuery();
 
@@ -730,6 +732,7 @@ namespace Custmarkunmark
                         lcSqlStatement = lcSqlStatement + "WHERE GCFIRM = '" + loLdcommon.gcFirmnumber + "' " + cDetFilterVault;
 
                         oCommand.CommandText = lcSqlStatement;
+                        oCommand.Parameters?.Clear();
                         oCommand.ArrayBindCount = (int)Convert.ToInt16(1);
                         oCommand.ExecuteNonQuery();
 
@@ -739,6 +742,7 @@ namespace Custmarkunmark
 
                         oCommand.CommandText = lcSqlStatement;
                         oCommand.ArrayBindCount = Convert.ToInt32(lnDetmarkFkCustseq.Count());
+                        oCommand.Parameters.Add(oCommand_DetFkCustseq);
                         oCommand.ExecuteNonQuery();
                     }
                     else
@@ -752,6 +756,7 @@ namespace Custmarkunmark
                         lcSqlStatement = lcSqlStatement + "AND PROCIDHOSTMODE = '" + cCreatedBy + "' " + cDetFilterQueue;
 
                         oCommand.CommandText = lcSqlStatement;
+                        oCommand.Parameters?.Clear();
                         oCommand.ArrayBindCount = (int)Convert.ToInt16(1);
                         oCommand.ExecuteNonQuery();
 

@@ -73,10 +73,9 @@ namespace Custmarkunmark
 						if (loLdcommon.gnSubho == 1)
 						{
 							int i = 1;
-							lcBranchfilter = "AND sub_broker_code_0 IN (";
-							// The IN list is closed only when a later slot is blank. If every
-							// entry is filled, the loop ends without a closing ")" and the SQL
-							// will not parse. An empty array leaves a bare "IN (".
+							lcBranchfilter = "AND pos.feed_b_code IN (";
+							// The IN list is closed at the first blank slot, or after the loop
+							// when every entry is filled; an empty array gives "IN (NULL)".
 							for (i = 0; i <= loLdcommon.gaSubbranchho.Length - 1; i++)
 							{
 								lcBranchfilter = lcBranchfilter + ":subho" + i;
@@ -99,10 +98,11 @@ namespace Custmarkunmark
 									}
 								}
 							}
+							if (!lcBranchfilter.EndsWith(" ) ")) lcBranchfilter += (loLdcommon.gaSubbranchho.Length == 0 ? "NULL" : "") + " ) ";
 							if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1)
 							{
 								i = 0;
-								lcSubBranchFilter += " AND grp_code IN (";
+								lcSubBranchFilter += " AND pos.cust_code IN (";
 								for (i = 0; i <= loLdcommon.gaSubbranchcode.Length - 1; i++)
 								{
 									// Every branch appends the same placeholder, so which filter
@@ -141,12 +141,13 @@ namespace Custmarkunmark
 										}
 									}
 								}
+								if (!lcSubBranchFilter.EndsWith(" ) ")) lcSubBranchFilter += (loLdcommon.gaSubbranchcode.Length == 0 ? "NULL" : "") + " ) ";
 							}
 						}
 
 						else
 						{
-							lcBranchfilter += "AND sub_broker_code_0 = :branchcode ";
+							lcBranchfilter += "AND pos.feed_b_code = :branchcode ";
 							loParameters.Add(new OracleParameter("branchcode", loLdcommon.gcBranchcode));
 						}
 					}
@@ -246,9 +247,9 @@ namespace Custmarkunmark
 				// When :cashclient is a single space, this condition matches any client. An empty
 				// cashclient is rejected earlier, so that case never arrives here.
 				lcSql += "AND (CASE WHEN :cashclient <> ' ' THEN bal.object_code1 ELSE ' ' END) = :cashclient ";
-				lcSql += "AND IIF('0000100' = 1,DECODE(account_level,2,object_code1,object_code1), object_code1) = '0000100' ";
+				lcSql += "AND CASE WHEN '0000100' = 1 THEN DECODE(account_level,2,object_code1,object_code1) ELSE object_code1 END = :cashclient ";
 				lcSql += "AND   (CASE WHEN :cashclient <> ' ' THEN bal.object_code1 ELSE ' ' END) = :cashclient ";
-				lcSql += "AND   (CASE WHEN '0000100' <> ' ' THEN object_code2 ELSE ' ' END) = '0000100' ";
+				lcSql += "AND   (CASE WHEN :clientboid <> ' ' THEN object_code2 ELSE ' ' END) = :clientboid ";
 				// UNION ALL needs matching column order and compatible types in both branches. Add
 				// or reorder columns in both selects together.
 				lcSql += "UNION ALL ";
@@ -265,16 +266,16 @@ namespace Custmarkunmark
 				lcSql += "'' free_bal_flag,";
 				lcSql += "grp_code as sub_broker_code_0,";
 				lcSql += "'' as sub_code3 ,";
-				lcSql += "'0' free_qty  ,";
-				lcSql += "'' trans_book_type,";
-				lcSql += "'' as scheme ";
-				lcSql += "FROM cust_peni_rel_stat_os ";
+				lcSql += "0 free_qty  ,";
+				lcSql += "penrel.rel_trans_book_type trans_book_type,";
+				lcSql += "penrel.rel_scheme as scheme ";
+				lcSql += "FROM cust_peni_rel_stat_os penrel ";
 				lcSql += "WHERE  firm_code = :firmno ";
 				lcSql += "AND  rel_status not in ('RETURNED','REJECTED') ";
 				lcSql += "AND (CASE WHEN :cashclient <> ' ' THEN cust_code ELSE ' ' END) = :cashclient ";
-				lcSql += "AND (CASE WHEN 'tUCaCashFamilyFilter.Text.Trim()' <> ' ' THEN cust_code ELSE ' ' END) = 'tUCaCashFamilyFilter.Text.Trim()' ";
+				lcSql += "AND (CASE WHEN :cashclient <> ' ' THEN cust_code ELSE ' ' END) = :cashclient ";
 				lcSql += "GROUP BY penrel.cust_pos_date, penrel.cust_pos_date, penrel.isin_code, penrel.cust_code, penrel.cust_bo_id, penrel.hld_bk_code,";
-				lcSql += "DECODE (penrel.trans_sign, '+', 1, -1) * penrel.cust_peni_rel_qty, '0', ";
+				lcSql += "'0', ";
 				lcSql += "penrel.grp_code, null, '0', '0', penrel.rel_trans_book_type, penrel.rel_scheme ";
 
 				// Positions are kept only when a receivable or release row matches on every key
@@ -289,7 +290,7 @@ namespace Custmarkunmark
 				lcSql += "AND calc.scheme = NVL2(TRIM(pos.trans_code),  '000', calc.scheme) ";
 				lcSql += "AND calc.scheme = NVL2(NVL(TRIM(pos.trans_code), '000'), '000', calc.scheme) ";
 
-				lcSql = lcSql + "ORDER BY range_max DESC,pos.trans_code,pos.isin_code,pos.feed_b_code,pos.cust_code,pos.trans_book_type,pos.cust_bo_id,pos.hld_bk_code,pos.ben_status DESC, isin_desc ";
+				lcSql = lcSql + "ORDER BY range_max DESC,pos.trans_code,pos.isin_code,pos.sub_broker_code_0,pos.grp_code,pos.trans_book_type,pos.cust_bo_id,pos.hld_bk_code,pos.ben_status DESC, isin_desc ";
 
 				// Parameters are bound by name (BindByName), so :firmno and :cashclient are each
 				// added once even though they appear several times in the SQL.

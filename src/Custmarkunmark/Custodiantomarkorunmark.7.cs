@@ -250,9 +250,9 @@ namespace Custmarkunmark
                 }
                 // Every XML row is compared with every slip row. A slip that matches an XML row
                 // goes into the matched lists, and the continue skips the unmatched lists.
-                // Otherwise it is added to the unmatched lists for that XML row. With 2 XML rows
-                // and 3 slips, where one pair matches, the matched lists get 1 entry and the
-                // unmatched lists get 5.
+                // A slip that no XML row matches is added to the unmatched lists once, at the
+                // last XML row. With 2 XML rows and 3 slips, where one pair matches, the matched
+                // lists get 1 entry and the unmatched lists get 2.
                 for (int xmlRow = 0; xmlRow <= xmlTable.Rows.Count - 1; xmlRow++)
                 {
                     for (int slipRow = 0; slipRow <= slipTable.Rows.Count - 1; slipRow++)
@@ -294,6 +294,7 @@ namespace Custmarkunmark
                                 }
                             }
                         }
+                        if (xmlRow < xmlTable.Rows.Count - 1 || matchedSlipIds.Contains(Convert.ToInt64(slipTable.Rows[slipRow][StringTable.Get(987719)]))) continue;
                         slipIds.Add(Convert.ToInt64(slipTable.Rows[slipRow][StringTable.Get(987719)]));
                         blockSlipIds.Add(Convert.ToInt64(slipTable.Rows[slipRow][StringTable.Get(987742)]));
                         exchangeValues.Add(Convert.ToString(slipTable.Rows[slipRow][StringTable.Get(987759)]));
@@ -520,8 +521,8 @@ namespace Custmarkunmark
                         // plus 1. For example, 500 is stored with 501.
                         System.Collections.Generic.List<long> sequenceValues = new System.Collections.Generic.List<long>();
                         System.Collections.Generic.List<long> nextSequenceValues = new System.Collections.Generic.List<long>();
-                        // The bound is <=, so this loop runs slipIds.Count() + 1 times.
-                        for (int counter = 0; counter <= slipIds.Count(); counter++)
+                        // One pass a slip, so the arrays match ArrayBindCount.
+                        for (int counter = 0; counter < slipIds.Count(); counter++)
                         {
                             // Each pass runs a new query and replaces the adapter on loLdcommon.
                             System.Data.DataTable sequenceTable = new System.Data.DataTable();

@@ -168,13 +168,13 @@ namespace Custmarkunmark
                 string lcScripfilterSett = string.Empty;
                 if(!string.IsNullOrWhiteSpace(tcClientfilter))
                 {
-                    lcClientfilter = StringTable.gfGetValueFromOLEDBConnection(588748) + tcClientfilter.Replace(StringTable.gfGetValueFromOLEDBConnection(488719), StringTable.gfGetValueFromOLEDBConnection(588793)) + StringTable.gfGetValueFromOLEDBConnection(588836);
-                    lcClientfilterSett = StringTable.gfGetValueFromOLEDBConnection(973482) + tcClientfilter.Replace(StringTable.gfGetValueFromOLEDBConnection(488719), StringTable.gfGetValueFromOLEDBConnection(973531)) + StringTable.gfGetValueFromOLEDBConnection(588836);
+                    lcClientfilter = StringTable.gfGetValueFromOLEDBConnection(588748) + tcClientfilter.Replace("'", "''").Replace(StringTable.gfGetValueFromOLEDBConnection(488719), StringTable.gfGetValueFromOLEDBConnection(588793)) + StringTable.gfGetValueFromOLEDBConnection(588836);
+                    lcClientfilterSett = StringTable.gfGetValueFromOLEDBConnection(973482) + tcClientfilter.Replace("'", "''").Replace(StringTable.gfGetValueFromOLEDBConnection(488719), StringTable.gfGetValueFromOLEDBConnection(973531)) + StringTable.gfGetValueFromOLEDBConnection(588836);
                 }
                 if (!string.IsNullOrWhiteSpace(tcScripfilter))
                 {
-                    lcScripfilter = StringTable.gfGetValueFromOLEDBConnection(588843) + tcScripfilter.Replace(StringTable.gfGetValueFromOLEDBConnection(488719), StringTable.gfGetValueFromOLEDBConnection(588888)) + StringTable.gfGetValueFromOLEDBConnection(588836);
-                    lcScripfilterSett = StringTable.gfGetValueFromOLEDBConnection(973578) + tcScripfilter.Replace(StringTable.gfGetValueFromOLEDBConnection(488719), StringTable.gfGetValueFromOLEDBConnection(973627)) + StringTable.gfGetValueFromOLEDBConnection(588836);
+                    lcScripfilter = StringTable.gfGetValueFromOLEDBConnection(588843) + tcScripfilter.Replace("'", "''").Replace(StringTable.gfGetValueFromOLEDBConnection(488719), StringTable.gfGetValueFromOLEDBConnection(588888)) + StringTable.gfGetValueFromOLEDBConnection(588836);
+                    lcScripfilterSett = StringTable.gfGetValueFromOLEDBConnection(973578) + tcScripfilter.Replace("'", "''").Replace(StringTable.gfGetValueFromOLEDBConnection(488719), StringTable.gfGetValueFromOLEDBConnection(973627)) + StringTable.gfGetValueFromOLEDBConnection(588836);
                 }
 
                 string lcDateformat = StringTable.gfGetValueFromOLEDBConnection(220200);

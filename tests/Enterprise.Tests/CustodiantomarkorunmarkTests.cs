@@ -162,5 +162,33 @@ namespace Enterprise.Tests
             Assert.False(new Custodiantomarkorunmark().Bsecustmarkup(session, "NSE,", "C,", "12,", "", "C", Day, "", "Normal", "C"));
             Assert.Equal("Transaction code is required.", session.gcErrormessage);
         }
+
+        [Fact]
+        public void Custmarkupsum_joins_positions_to_receivables_and_pending_releases()
+        {
+            const string Bo = "       12345";
+            Db.Exec("DELETE FROM position_view", "DELETE FROM minvestor.scheme_surv_hldr_position", "DELETE FROM comp_prfl", "DELETE FROM sett_receivable_gtt",
+                "DELETE FROM cust_peni_rel_stat_os",
+                $"INSERT INTO position_view VALUES ('1', '+', 100, 'T1', 'INE001', 'SB1', 'C1', 'NSDL', '{Bo}', '00001311', '01')",
+                $"INSERT INTO position_view VALUES ('1', '-', 30, 'T1', 'INE001', 'SB1', 'C1', 'NSDL', '{Bo}', '00001311', '01')",
+                "INSERT INTO minvestor.scheme_surv_hldr_position VALUES ('1', 'INE001', 'C1')",
+                "INSERT INTO comp_prfl VALUES ('1', 'INE001', 'SH', 'T1', 'NSDL', 'INE001', 'Infosys')",
+                $"INSERT INTO sett_receivable_gtt VALUES ('1', DATE '2026-12-14', DATE '2026-12-14', 'INE001', 'C1', '{Bo}', '00001311', NULL, 'SB1', 'NSDL', '+', 40, '000', 'B1', 2, '00001311')",
+                $"INSERT INTO sett_receivable_gtt VALUES ('1', DATE '2026-12-14', DATE '2026-12-14', 'INE001', 'C2', '{Bo}', '00001311', NULL, 'SB1', 'NSDL', '+', 90, '000', 'B1', 2, '00001311')",
+                $"INSERT INTO cust_peni_rel_stat_os VALUES ('1', DATE '2026-12-13', 'INE001', 'C1', '{Bo}', '00001311', 15, 'SB1', 'PENDING', '+', 'NSDL', '000')");
+
+            DataTable rows = new Custodiantomarkorunmark().Custmarkupsum(Db.Session(), "12345", Day, "C1", "NSDL");
+            Assert.Equal(new[] { "70 40", "70 15" }, rows.Rows.Cast<DataRow>().Select(r => $"{r["range_max"]} {r["tot_balance"]}").OrderByDescending(t => t));
+
+            // A sub-HO branch user whose sub-branch and family lists are full.
+            var session = Db.Session();
+            session.gcBranchid = "B0000000002"; session.gnSubho = 1; session.gnFamilyfilter = 1;
+            session.gaSubbranchho = new[] { "SB1" }; session.gaSubbranchcode = new[] { "C1" };
+            Assert.Equal(2, new Custodiantomarkorunmark().Custmarkupsum(session, "12345", Day, "C1", "NSDL")?.Rows.Count);
+            session = Db.Session();
+            session.gcBranchid = "B0000000002"; session.gnSubho = 1;
+            Assert.Null(new Custodiantomarkorunmark().Custmarkupsum(session, "12345", Day, "C1", "NSDL"));
+            Assert.Equal("No Records found For the specificed criteria", session.gcErrormessage);
+        }
     }
 }
