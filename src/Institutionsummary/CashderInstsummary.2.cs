@@ -123,6 +123,8 @@ namespace Institutionsummary
                     }
                 }
 
+                // An empty exchange/valan/group filter sets no exchange condition.
+                if (string.IsNullOrWhiteSpace(tcExchgroupvallan)) lcGroupValanBuild = "1=1";
                 // Views 1, 2 and 3 select the same columns and use the same ordering. Any other
                 // view leaves the SQL text empty, and the command is still built and filled from
                 // it.

@@ -146,11 +146,14 @@ namespace Institutionsummary
 
                 string tcScripcode_Old = string.Empty;
                 int lnDissemination_count = 0;
+                bool lncheckcount = false;
+                // The times go into the SQL text: a quote in them is doubled so that it stays text.
+                tcStarttime = tcStarttime?.Replace("'", "''");
+                tcEndtime = tcEndtime?.Replace("'", "''");
 
                 for (int i = 0; i <= loDtbl.Rows.Count - 1; i++)
                 {
 
-                    bool lncheckcount = false;
                     if (Convert.ToString(loDtbl.Rows[i]["PUSH_YN"]).Trim() == "Y" || Convert.ToString(loDtbl.Rows[i]["PULL_YN"]).Trim() == "Y" || Convert.ToString(loDtbl.Rows[i]["SQUARE_OFF_YN"]).Trim() == "Y")
                     {
                         double ln_confprice = Convert.ToDouble(loDtbl.Rows[i]["CONFIRMED_PRICE"]);

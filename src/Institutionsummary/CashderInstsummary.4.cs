@@ -141,9 +141,12 @@ namespace Institutionsummary
 
                 string lcDer_instrutment = string.Empty;
                 int lnOrderno = 0;
+                bool llUpdate = false;
+                // The times go into the SQL text: a quote in them is doubled so that it stays text.
+                tcStarttime = tcStarttime?.Replace("'", "''");
+                tcEndtime = tcEndtime?.Replace("'", "''");
                 for (int i = 0; i <= loContract.Rows.Count - 1; i++)
                 {
-                    bool llUpdate = false;
                     if (Convert.ToString(loContract.Rows[i]["User Tag1"]).Trim() != "#")
                     {
                         if (Convert.ToString(loContract.Rows[i]["User Tag2"]).Trim() != "#")

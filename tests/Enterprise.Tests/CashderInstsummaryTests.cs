@@ -36,6 +36,8 @@ namespace Enterprise.Tests
             Assert.Equal("EOF-B", rows.Rows[0]["eod"]);
             Assert.Equal("Business group one", rows.Rows[0]["CFIBG"]);
             Assert.Equal(0, Convert.ToInt32(rows.Rows[0]["unsettlementaffected"]));
+            // No filter: every exchange group of the day.
+            Assert.Equal(2, new CashderInstsummary().getInstsumfilter(Db.Session(), "", Day, 1, "", 0)?.Rows.Count);
         }
 
         [Fact]
