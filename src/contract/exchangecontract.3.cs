@@ -29,6 +29,13 @@ namespace contract
                     }
                     return null;
                 }
+                // The filters go into the SQL text: a quote in them is doubled so that it stays text.
+                tcClientfilter = tcClientfilter?.Replace("'", "''");
+                tcStartclientcode = tcStartclientcode?.Replace("'", "''");
+                tcEndclientcode = tcEndclientcode?.Replace("'", "''");
+                tcStartclientname = tcStartclientname?.Replace("'", "''");
+                tcEndclientname = tcEndclientname?.Replace("'", "''");
+                tcDeliverystatus = tcDeliverystatus?.Replace("'", "''");
                 if (Operators.CompareString(tcCashsettlementfilter, "", false) == 0 & Operators.CompareString(tcFosettlementfilter, "", false) == 0)
                 {
                     loLdcommon.gcErrormessage = "No Global Settlement filter parameter passed, mergecontract_gst()";
@@ -239,7 +246,7 @@ namespace contract
                     {
                         if (Convert.ToString(loDatachk.Rows[i][StringTable.Get(1221010)]) != StringTable.Get(477314))
                         {
-                            if (tnSegment == 0 || tnSegment == 1 && tnSegment == 5 && Convert.ToString(loDatachk.Rows[i][StringTable.Get(1683774)]) != StringTable.Get(987643))
+                            if (tnSegment == 0 || (tnSegment == 1 || tnSegment == 5) && Convert.ToString(loDatachk.Rows[i][StringTable.Get(1683774)]) != StringTable.Get(987643))
                             {
                                 if (tlBlankRecordFound)
                                 {
@@ -534,7 +541,7 @@ namespace contract
                     lcSqlStatement += StringTable.Get(1689571);
                     lcSqlStatement += StringTable.Get(1689666);
                     lcSqlStatement += StringTable.Get(1224300) + loLdcommon.gcFirmnumber + StringTable.Get(556);
-                    lcSqlStatement += StringTable.Get(5273) + lcClientFilter + StringTable.Get(5273) + tcStartclientname + StringTable.Get(5273);
+                    lcSqlStatement += StringTable.Get(5273) + lcClientFilter + StringTable.Get(5273) + StringTable.Get(5273);
                     lcSqlStatement += StringTable.Get(1689755) + tdStartdate.ToString(StringTable.Get(220200)) + StringTable.Get(259489);
                     lcSqlStatement += StringTable.Get(1689820) + tdEnddate.ToString(StringTable.Get(220200)) + StringTable.Get(259489);
                     if (!string.IsNullOrEmpty(tcStartclientname) && !string.IsNullOrEmpty(tcEndclientname))
@@ -563,8 +570,8 @@ namespace contract
                     lcSqlStatement += StringTable.Get(1691151);
                     lcSqlStatement += StringTable.Get(1691252);
                     lcSqlStatement += StringTable.Get(1691351);
-                    lcSqlStatement += StringTable.Get(585883) + loLdcommon.gcFirmnumber + StringTable.Get(556) + tcStartclientname;
-                    lcSqlStatement += StringTable.Get(5273) + lcClientFilterC + StringTable.Get(5273) + tcStartclientname + StringTable.Get(5273);
+                    lcSqlStatement += StringTable.Get(585883) + loLdcommon.gcFirmnumber + StringTable.Get(556);
+                    lcSqlStatement += StringTable.Get(5273) + lcClientFilterC + StringTable.Get(5273) + StringTable.Get(5273);
                     if (!string.IsNullOrEmpty(tcStartclientname) && !string.IsNullOrEmpty(tcEndclientname))
                     {
                         lcSqlStatement += StringTable.Get(1710336) + tcStartclientname + StringTable.Get(1710385) + tcEndclientname + StringTable.Get(556);
@@ -602,7 +609,7 @@ namespace contract
                         lcSqlStatement += StringTable.Get(1692918);
                         lcSqlStatement += StringTable.Get(1693019);
                         lcSqlStatement += StringTable.Get(1693118);
-                        lcSqlStatement += StringTable.Get(1693211) + loLdcommon.gcFirmnumber + StringTable.Get(556) + tcStartclientname;
+                        lcSqlStatement += StringTable.Get(1693211) + loLdcommon.gcFirmnumber + StringTable.Get(556);
                         lcSqlStatement += StringTable.Get(5273) + lcClientFilterL + StringTable.Get(5273);
                         lcSqlStatement += StringTable.Get(1689755) + tdStartdate.ToString(StringTable.Get(220200)) + StringTable.Get(259489);
                         lcSqlStatement += StringTable.Get(1689820) + tdEnddate.ToString(StringTable.Get(220200)) + StringTable.Get(259489);
@@ -631,7 +638,7 @@ namespace contract
                         lcSqlStatement += StringTable.Get(1694321);
                         lcSqlStatement += StringTable.Get(1694422);
                         lcSqlStatement += StringTable.Get(1694521);
-                        lcSqlStatement += StringTable.Get(1345792) + loLdcommon.gcFirmnumber + StringTable.Get(556) + tcStartclientname;
+                        lcSqlStatement += StringTable.Get(1345792) + loLdcommon.gcFirmnumber + StringTable.Get(556);
                         lcSqlStatement += StringTable.Get(5273) + lcClientFilterEl + StringTable.Get(5273);
                         if (!string.IsNullOrEmpty(tcStartclientname) && !string.IsNullOrEmpty(tcEndclientname))
                         {
@@ -656,7 +663,7 @@ namespace contract
                         lcSqlStatement += StringTable.Get(1689110);
                         lcSqlStatement += StringTable.Get(1689209);
                     }
-                    lcSqlStatement += StringTable.Get(1224300) + loLdcommon.gcFirmnumber + StringTable.Get(556) + tcStartclientname;
+                    lcSqlStatement += StringTable.Get(1224300) + loLdcommon.gcFirmnumber + StringTable.Get(556);
                     lcSqlStatement += StringTable.Get(5273) + tcCashsettlementfilter + StringTable.Get(5273) + lcClientFilter + StringTable.Get(5273);
                     lcSqlStatement += StringTable.Get(1689885);
                     lcSqlStatement += StringTable.Get(1689964);
@@ -679,7 +686,7 @@ namespace contract
                         lcSqlStatement += StringTable.Get(1690844);
                         lcSqlStatement += StringTable.Get(1690947);
                     }
-                    lcSqlStatement += StringTable.Get(585883) + loLdcommon.gcFirmnumber + StringTable.Get(556) + tcStartclientname;
+                    lcSqlStatement += StringTable.Get(585883) + loLdcommon.gcFirmnumber + StringTable.Get(556);
                     lcSqlStatement += StringTable.Get(5273) + tcFosettlementfilter + StringTable.Get(5273) + lcClientFilterC + StringTable.Get(5273);
                     lcSqlStatement += StringTable.Get(1691444);
                     lcSqlStatement += StringTable.Get(1691527);
@@ -711,7 +718,7 @@ namespace contract
                             lcSqlStatement += StringTable.Get(1692623);
                             lcSqlStatement += StringTable.Get(1692720);
                         }
-                        lcSqlStatement += StringTable.Get(1693211) + loLdcommon.gcFirmnumber + StringTable.Get(556) + tcStartclientname;
+                        lcSqlStatement += StringTable.Get(1693211) + loLdcommon.gcFirmnumber + StringTable.Get(556);
                         lcSqlStatement += StringTable.Get(5273) + tcFodbillfilter + StringTable.Get(5273) + lcClientFilterL + StringTable.Get(5273);
                         if (!string.IsNullOrEmpty(tcStartclientname) && !string.IsNullOrEmpty(tcEndclientname))
                         {
@@ -733,7 +740,7 @@ namespace contract
                             lcSqlStatement += StringTable.Get(1694026);
                             lcSqlStatement += StringTable.Get(1694123);
                         }
-                        lcSqlStatement += StringTable.Get(1345792) + loLdcommon.gcFirmnumber + StringTable.Get(556) + tcStartclientname;
+                        lcSqlStatement += StringTable.Get(1345792) + loLdcommon.gcFirmnumber + StringTable.Get(556);
                         lcSqlStatement += StringTable.Get(5273) + tcFocbillfilter + StringTable.Get(5273) + lcClientFilterEl + StringTable.Get(5273);
                         lcSqlStatement += StringTable.Get(1694614);
                         lcSqlStatement += StringTable.Get(1694697) + lcBranchGst;
@@ -1303,7 +1310,7 @@ namespace contract
                     lcSqlStatement += StringTable.Get(1710231);
                 }
                 lcSqlStatement += StringTable.Get(1237947) + loLdcommon.gcFirmnumber + StringTable.Get(556) + lcBranchCode + lcSortOrder;
-                lcSqlStatement += StringTable.Get(2199044) + lcContractClientFilter + tcStartclientname;
+                lcSqlStatement += StringTable.Get(2199044) + lcContractClientFilter;
                 if (!string.IsNullOrEmpty(tcStartclientname) && !string.IsNullOrEmpty(tcEndclientname))
                 {
                     lcSqlStatement += StringTable.Get(1710336) + tcStartclientname + StringTable.Get(1710385) + tcEndclientname + StringTable.Get(556);

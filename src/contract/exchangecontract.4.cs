@@ -33,6 +33,12 @@ namespace contract
                         return;
                     }
                 }
+                // The filters go into the SQL text: a quote in them is doubled so that it stays text.
+                tcClientfilter = tcClientfilter.Replace("'", "''");
+                tcStartclientcode = tcStartclientcode.Replace("'", "''");
+                tcEndclientcode = tcEndclientcode.Replace("'", "''");
+                tcScripfilter = tcScripfilter.Replace("'", "''");
+                tcBuysellindicator = tcBuysellindicator.Replace("'", "''");
                 string lcClientselection = string.Empty;
                 string lcFoclientselection = string.Empty;
                 string lcClientselection1 = string.Empty;

@@ -92,15 +92,15 @@ namespace contract
                         if (loLdcommon.gnSubho == 1)
                         {
                             int loinner = 1;
-                            lcsubbrquery = " (";
-                            lcCliclicquery = " (";
-                            lcCurSubbrquery = " (";
+                            lcsubbrquery = " AND (";
+                            lcCliclicquery = " AND (";
+                            lcCurSubbrquery = " AND (";
                             loinner = 0;
                             while (loinner <= loLdcommon.gaSubbranchho.Length - 1)
                             {
                                 lcsubbrquery = lcsubbrquery + "S.BRANCH_CD IN (" + "'" + loLdcommon.gaSubbranchho[loinner] + "'" + ")";
                                 lcCliclicquery = lcCliclicquery + "CLICLIC.BRANCH_CD IN (" + "'" + loLdcommon.gaSubbranchho[loinner] + "'" + ")";
-                                lcCurSubbrquery = lcCurSubbrquery + "OS.BRANCH_CD IN (" + "'" + loLdcommon.gaSubbranchho[loinner] + "'" + ")";
+                                lcCurSubbrquery = lcCurSubbrquery + "S.BRANCH_CD IN (" + "'" + loLdcommon.gaSubbranchho[loinner] + "'" + ")";
                                 if ((loinner + 1) <= loLdcommon.gaSubbranchho.Length - 1)
                                 {
                                     if (loLdcommon.gaSubbranchho[loinner + 1].Trim() != string.Empty)
@@ -111,19 +111,21 @@ namespace contract
                                     }
                                     else
                                     {
-                                        lcsubbrquery =lcsubbrquery + ") AND ";
-                                        lcCliclicquery =lcCliclicquery + ") AND ";
-                                        lcCurSubbrquery =lcCurSubbrquery + ") AND ";
+                                        lcsubbrquery =lcsubbrquery + ")";
+                                        lcCliclicquery =lcCliclicquery + ")";
+                                        lcCurSubbrquery =lcCurSubbrquery + ")";
                                         break;
                                     }
 
                                 }
                                 loinner += 1;
                             }
+                            // A list with no blank entry is closed here.
+                            if (loinner == loLdcommon.gaSubbranchho.Length) { lcsubbrquery += ")"; lcCliclicquery += ")"; lcCurSubbrquery += ")"; }
                             if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1)
                             {
                                 loinner = 0;
-                                lcCurCliclicquery =lcCurCliclicquery + " (";
+                                lcCurCliclicquery =lcCurCliclicquery + " AND (";
                                 loinner = 0;
                                 while (loinner <= loLdcommon.gaSubbranchcode.Length - 1)
                                 {
@@ -164,21 +166,24 @@ namespace contract
                                         }
                                         else
                                         {
-                                            lcCurCliclicquery = lcCurCliclicquery + ") AND ";
+                                            lcCurCliclicquery = lcCurCliclicquery + ")";
                                             break;
                                         }
 
                                     }
                                     loinner += 1;
                                 }
+                                if (loinner == loLdcommon.gaSubbranchcode.Length) lcCurCliclicquery += ")";
                             }
+                            // 75: the family, dealer or introducer restriction goes with the branch restriction.
+                            lcsubbrquery = lcsubbrquery + lcCurCliclicquery;
 
                         }
                         else
                         {
-                            lcsubbrquery = " S.BRANCH_CD IN (" + "'" + loLdcommon.gcBranchcode + "'" + ") " + "AND ";
-                            lcCliclicquery = lcCliclicquery + "CLICLIC.BRANCH_CD IN (" + "'" + loLdcommon.gcBranchcode + "'" + ") " + "AND ";
-                            lcCurSubbrquery = lcCurSubbrquery + "OS.BRANCH_CD IN (" + "'" + loLdcommon.gcBranchcode + "'" + ") " + "AND ";
+                            lcsubbrquery = " AND S.BRANCH_CD IN (" + "'" + loLdcommon.gcBranchcode + "'" + ") ";
+                            lcCliclicquery = lcCliclicquery + " AND CLICLIC.BRANCH_CD IN (" + "'" + loLdcommon.gcBranchcode + "'" + ") ";
+                            lcCurSubbrquery = lcCurSubbrquery + " AND S.BRANCH_CD IN (" + "'" + loLdcommon.gcBranchcode + "'" + ") ";
                         }
 
                     }
@@ -186,14 +191,27 @@ namespace contract
                 }
                 lcsqlcommand = string.Empty;
                 string lcPrintbouncedfilter = string.Empty;
+                // The client codes (given as 'C1,C2') and the digital filter are bound, not put into the text.
+                OracleCommand loCommand = new OracleCommand(string.Empty, loLdcommon.gcConn) { BindByName = true };
+                string lcClientbinds = string.Empty;
+                if (tnPrintbouncedcontract == 1 || tnOnlyfailures == 1)
+                {
+                    string[] laClients = tcClientfilter.Trim().Trim('\'').Split(',');
+                    for (int lnClient = 0; lnClient < laClients.Length; lnClient++)
+                    {
+                        lcClientbinds += (lnClient == 0 ? ":client" : ",:client") + lnClient;
+                        loCommand.Parameters.Add("client" + lnClient, laClients[lnClient]);
+                    }
+                    loCommand.Parameters.Add("digital", tcDigitalfilter);
+                }
                 if (tnPrintbouncedcontract == 1)
                 {
-                    string lcclientfilter = " AND P.CD IN (" + tcClientfilter.Replace(",", "','") + ") " + "  AND P.TRAMODE='OL'" ;
+                    string lcclientfilter = " AND P.CD IN (" + lcClientbinds + ") " + "  AND P.TRAMODE='OL'" ;
                     lcPrintbouncedfilter += " (P.SEBI_NO <> 'B'" ;
                     lcPrintbouncedfilter = lcPrintbouncedfilter + " OR (P.SEBI_NO = 'B' AND to_number(REPLACE(SUBSTR(P.DP_ID, 2, 1), '-', '0')) = " + loLdcommon.gcFirmnumber + ")";
                     lcPrintbouncedfilter += " OR (P.SEBI_NO = 'B' AND P.DP_ID='T')";
-                    lcPrintbouncedfilter += " AND (P.SEBI_NO = 'C' AND P.L_Address1='";
-                    lcPrintbouncedfilter = lcPrintbouncedfilter + tcDigitalfilter + "'" + lcclientfilter;
+                    lcPrintbouncedfilter += " AND (P.SEBI_NO = 'C' AND P.L_Address1=";
+                    lcPrintbouncedfilter = lcPrintbouncedfilter + ":digital" + lcclientfilter;
                     lcPrintbouncedfilter += " OR (P.SEBI_NO <> 'C' AND NVL(C.ECN, 'B') <> 'E')";
                     lcPrintbouncedfilter += " OR (P.SEBI_NO <> 'C' and C.FAMILY is not null " ;
                     lcPrintbouncedfilter = lcPrintbouncedfilter + " and C.BRANCH_CD in (select code from sbudhi where firmnumber='" + loLdcommon.gcFirmnumber + "'  and id like '%H_O'))";
@@ -201,10 +219,10 @@ namespace contract
                 }
                 else if (tnOnlyfailures == 1)
                 {
-                    string lcclientfilter = " AND P.CD IN (" + tcClientfilter.Replace(",", "','") + ") " + "  AND P.TRAMODE='OL'" ;
+                    string lcclientfilter = " AND P.CD IN (" + lcClientbinds + ") " + "  AND P.TRAMODE='OL'" ;
                     lcPrintbouncedfilter += " (P.SEBI_NO <> 'B'" ;
-                    lcPrintbouncedfilter = lcPrintbouncedfilter + " OR (P.SEBI_NO = 'B' AND to_number(REPLACE(SUBSTR(P.DP_ID, 2, 1), '-', '0')) = " + loLdcommon.gcFirmnumber + " AND P.L_ADDRESS1 = '";
-                    lcPrintbouncedfilter = lcPrintbouncedfilter + tcDigitalfilter + "')";
+                    lcPrintbouncedfilter = lcPrintbouncedfilter + " OR (P.SEBI_NO = 'B' AND to_number(REPLACE(SUBSTR(P.DP_ID, 2, 1), '-', '0')) = " + loLdcommon.gcFirmnumber + " AND P.L_ADDRESS1 = ";
+                    lcPrintbouncedfilter = lcPrintbouncedfilter + ":digital" + ")";
                     lcPrintbouncedfilter = lcPrintbouncedfilter + " OR (P.SEBI_NO <> 'C' " + lcclientfilter + "))";
                 }
                 else
@@ -256,11 +274,11 @@ namespace contract
 						lcsqlcommand = lcsqlcommand + " AND C.FIRMNUMBER = '" + loLdcommon.gcFirmnumber + "'";
 						lcsqlcommand = lcsqlcommand + " and C.EFFECT_FROM <= SYSDATE ";
 						lcsqlcommand = lcsqlcommand + " AND p.seg_fg <> 'A' ";
-						lcsqlcommand = lcsqlcommand + " AND CLICLIC .ECN ='E' ";
+						if (tnIgnoreeconfirm != 1) lcsqlcommand = lcsqlcommand + " AND CLICLIC .ECN ='E' ";
 						lcsqlcommand =lcsqlcommand+ " AND P.TRAMODE='OL' " + lcsubbrquery;
 						if (tnIgnoresubbroker == 1) 
                         {
-						lcsqlcommand =lcsqlcommand+ "and case when nvl(P.LINKCD,'')!='' then NVL(FO.BROKER_ID,'¿') end <>'¿'";
+						lcsqlcommand =lcsqlcommand+ "and case when P.LINKCD is not null then NVL(FO.BROKER_ID,'¿') end <>'¿'";
 						}
 						if (tnIgnoreeconfirm == 1) 
                         {
@@ -309,7 +327,7 @@ namespace contract
 						lcsqlcommand += " AND P.FORACID IS NOT NULL";
 						if (tnIgnoresubbroker == 1) 
                         {
-						lcsqlcommand =lcsqlcommand+ " and case when nvl(P.LINKCD,'')!='' then NVL(FO.BROKER_ID,'¿') end <>'¿'";
+						lcsqlcommand =lcsqlcommand+ " and case when P.LINKCD is not null then NVL(FO.BROKER_ID,'¿') end <>'¿'";
 						}
 						if (tnIgnoreFamily == 1) 
 						{
@@ -329,7 +347,8 @@ namespace contract
 						lcsqlcommand =lcsqlcommand+ " ORDER BY 1 ";
 
                 }
-                loLdcommon.moDataadapter=new OracleDataAdapter(lcsqlcommand,loLdcommon.gcConn);
+                loCommand.CommandText = lcsqlcommand;
+                loLdcommon.moDataadapter=new OracleDataAdapter(loCommand);
 
                 DataTable lodatatable=new DataTable();
                 

@@ -24,10 +24,12 @@ namespace Enterprise.Tests
                     $"INSERT INTO fo_client_clients (client_id, firmnumber, contract_no, broker_id, print_status, dp_id) VALUES ('{code}', '1', 9, 'BR', 'N', 'X1')");
         }
 
-        private static string[] Contclifilter(int bounced, int failures, int angle, string digital = "DIG", double start = 0, double end = 0, int ignoreSubbroker = 0)
+        private static string[] Contclifilter(int bounced, int failures, int angle, string digital = "DIG", double start = 0, double end = 0, int ignoreSubbroker = 0,
+            int ignoreEconfirm = 0, Action<Ldcommon.ldclasslibrary> user = null)
         {
             Ldcommon.ldclasslibrary session = Db.Session();
-            DataTable rows = new exchangecontract().Contclifilter(session, "'C1,C2'", Day, bounced, failures, angle, 1, start, end, "", ignoreSubbroker, 0, 0,
+            user?.Invoke(session);
+            DataTable rows = new exchangecontract().Contclifilter(session, "'C1,C2'", Day, bounced, failures, angle, 1, start, end, "", ignoreSubbroker, ignoreEconfirm, 0,
                 " AND P.CD IN ('C1','C2')", " AND FO.CLIENT_ID IN ('C1','C2')", digital, "");
             Assert.Null(session.gcConn);
             return rows == null ? new[] { session.gcErrormessage } : rows.Rows.Cast<DataRow>().Select(r => (string)r["CD"]).ToArray();
@@ -41,7 +43,23 @@ namespace Enterprise.Tests
             Assert.Equal(new[] { "C1", "C2" }, Contclifilter(0, 1, 2));
             Assert.Equal(new[] { "C1" }, Contclifilter(0, 0, 1));
             Assert.Equal(new[] { "C1" }, Contclifilter(1, 0, 3));
-            Assert.Equal(new[] { "No Record found For This Selection" }, Contclifilter(0, 0, 1, ignoreSubbroker: 1));
+            Assert.Equal(new[] { "C1" }, Contclifilter(0, 0, 1, ignoreSubbroker: 1));
+            Assert.Equal(new[] { "C1" }, Contclifilter(1, 0, 2, digital: "D'G"));
+            Assert.Equal(new[] { "C1" }, Contclifilter(0, 0, 4, ignoreEconfirm: 1));
+        }
+
+        [Fact]
+        public void Contclifilter_keeps_a_branch_user_to_the_branch_and_family_rights()
+        {
+            Clients();
+            Db.Exec("UPDATE client_master SET family = 'FAM' || party_code");
+            Assert.Equal(new[] { "C1" }, Contclifilter(0, 0, 1, user: s => { s.gcBranchid = "H0000000002"; s.gcBranchcode = "B1"; }));
+            Assert.Equal(new[] { "No Record found For This Selection" }, Contclifilter(0, 1, 2, user: s => { s.gcBranchid = "H0000000002"; s.gcBranchcode = "B2"; }));
+            Assert.Equal(new[] { "C1" }, Contclifilter(0, 1, 2, user: s =>
+            {
+                s.gcBranchid = "H0000000002"; s.gnSubho = 1; s.gnFamilyfilter = 1;
+                s.gaSubbranchho = new[] { "B1" }; s.gaSubbranchcode = new[] { "FAMFC1" };
+            }));
         }
 
         [Fact]
