@@ -75,12 +75,14 @@ namespace contract
                                     }
                                 }
                             }
+                            // A list with no blank entry is closed here; an empty one matches nothing.
+                            if (!lcSBNumberho.EndsWith(" ) ")) lcSBNumberho += (loLdcommon.gaSubbranchho.Length == 0 ? "NULL" : "") + " ) ";
 
                             if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1
                                 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1)
                             {
                                 i = 0;
-                                lcSBNumberclient += " and Client_branchid in( ";
+                                lcSBNumberclient += " and ( ";
 
                                 for (i = 0; i <= loLdcommon.gaSubbranchcode.Length - 1; i++)
                                 {
@@ -102,7 +104,7 @@ namespace contract
                                     if (i + 1 <= loLdcommon.gaSubbranchcode.Length - 1)
                                     {
                                         if (loLdcommon.gaSubbranchcode[i + 1].Trim() != string.Empty)
-                                            lcSBNumberclient += ",";
+                                            lcSBNumberclient += " or ";
                                         else
                                         {
                                             lcSBNumberclient += " ) ";
@@ -110,6 +112,7 @@ namespace contract
                                         }
                                     }
                                 }
+                                if (!lcSBNumberclient.EndsWith(" ) ")) lcSBNumberclient += (loLdcommon.gaSubbranchcode.Length == 0 ? "1 = 0" : "") + " ) ";
                             }
                         }
                         else
@@ -179,7 +182,7 @@ namespace contract
                 lcBasket = lcBasket + "" + tcCashsettlementfilter + " ";
                 lcBasket = lcBasket + "and " + loLdcommon.gcFirmnumber + ".CASHSETTLEMENTSBILL" + loLdcommon.gcFinancialyear + ".clientpayindate <= to_date('" + tdTransactiondate.ToString("yyyy/MM/dd") + "', 'YYYY/MM/DD') ";
                 lcBasket = lcBasket + "" + tcClientfilter + " ";
-                lcBasket = lcBasket + lcSBNumberho;
+                lcBasket = lcBasket + lcSBNumberho + lcSBNumberclient;
                 lcBasket = lcBasket + "and (((" + loLdcommon.gcFirmnumber + ".CASHSETTLEMENTSBILL" + loLdcommon.gcFinancialyear + ".settled_posted = 1) ";
                 lcBasket = lcBasket + "and " + loLdcommon.gcFirmnumber + ".CASHSETTLEMENTSBILL" + loLdcommon.gcFinancialyear + ".method in ('B', 'C', 'D', 'F')) ";
                 lcBasket = lcBasket + "or (NVL2(" + loLdcommon.gcFirmnumber + ".CASHSETTLEMENTSBILL" + loLdcommon.gcFinancialyear + ".proclientpayindate, to_date(" + loLdcommon.gcFirmnumber + ".CASHSETTLEMENTSBILL" + loLdcommon.gcFinancialyear + ".proclientpayindate, 'YYYY/MM/DD'),NULL) IS NOT NULL ";

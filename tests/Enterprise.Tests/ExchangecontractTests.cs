@@ -92,6 +92,16 @@ namespace Enterprise.Tests
             Assert.Equal(50m, line["dNum3"]);
             Assert.Equal(new DateTime(2026, 12, 10), line["MDATE1"]);
             Assert.Equal(new DateTime(1990, 1, 1), line["date3"]);
+
+            // A sub-HO user: the full branch list and the family rights both hold.
+            Db.Exec("UPDATE FIRM1.clients SET client_branchid = 'BR1', family_code = 'F1'");
+            foreach (var (family, count) in new[] { ("F1", 1), ("F2", 0) })
+            {
+                session = Db.Session();
+                session.gcFirmnumber = "FIRM1"; session.gcBranchid = "1B"; session.gnSubho = 1; session.gnFamilyfilter = 1;
+                session.gaSubbranchho = new[] { "BR1" }; session.gaSubbranchcode = new[] { family };
+                Assert.Equal(count, new exchangecontract().Basket(session, " and FIRM1.CASHSETTLEMENTSBILL2026.segment = 'C'", "", Day)?.Rows.Count ?? 0);
+            }
         }
 
         [Fact]
