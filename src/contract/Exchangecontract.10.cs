@@ -239,6 +239,8 @@ namespace contract
                                     }
                                 }
                             }
+                            // A list with no blank entry is closed here.
+                            if (lnI == loLdcommon.gaSubbranchho.Length) lcBranchcondition = lcBranchcondition + ") and ";
                             // Only one column is used for the whole list. The else-if chain
                             // decides it in this order: family, subfamily, dealer, current dealer,
                             // team leader, introducer, then broker code. With several flags set,
@@ -293,6 +295,7 @@ namespace contract
                                         }
                                     }
                                 }
+                                if (lnI == loLdcommon.gaSubbranchcode.Length) lcBrokercondition = lcBrokercondition + ") and ";
                             }
                         }
                         else
@@ -313,7 +316,7 @@ namespace contract
                 lcSql = "Select op.ltp,op.Trade_no as Contractno,op.BuySell," +
                     " op.Conclusiondate,op.OrderNo,op.exchangecode,op.booktypecode,op.settno,op.securityid,op.symbol,op.expirydate,op.OrderType," +
                     "op.PARTY,:pFirmnumber||'_'||op.client||'_'||op.brokerID as branchcode,op.quantity as qty,op.dp_trans_end_date,op.dp_cm_credit_date  from FoparFile_old op" +
-                    " Where op.Exchangecode=:pExchangecode And BOOKTYPECODE=:pBooktypecode  and Settno=" + tnSettlement.ToString() +
+                    " Where " + lcBranchcondition + lcBrokercondition + "op.Exchangecode=:pExchangecode And BOOKTYPECODE=:pBooktypecode  and Settno=" + tnSettlement.ToString() +
                     " and substr(nvl(Error_description,''),0,1) =' '";
 
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSql, loLdcommon.gcConn);
@@ -391,7 +394,7 @@ namespace contract
                 {
                     if (Regex.Match(oErr.StackTrace, @":line [0-9]+").Index > 0)
                     {
-                        lnLinenumber = Convert.ToInt32(oErr.StackTrace.Substring(oErr.StackTrace.IndexOf(@":line ", 0) + 6));
+                        lnLinenumber = Convert.ToInt32(Regex.Match(oErr.StackTrace, @":line [0-9]+").Value.Substring(6));
                     }
                 }
                 loLdcommon.gcErrormessage = "Problem Cripping data. Error Message:" + oErr.Message + Environment.NewLine + "Method:" + MethodBase.GetCurrentMethod().Name + "Line No " + lnLinenumber.ToString();
@@ -488,7 +491,7 @@ namespace contract
                     // start of the trace is accepted.
                     if (Conversion.Val(Regex.Match(oErr.StackTrace, @":line [0-9]+").Index) > 0)
                     {
-                        lnLinenumber = Convert.ToInt32(oErr.StackTrace.Substring(oErr.StackTrace.IndexOf(@":line ", 0) + 6));
+                        lnLinenumber = Convert.ToInt32(Regex.Match(oErr.StackTrace, @":line [0-9]+").Value.Substring(6));
                     }
                 }
                 oLdCommon.gcErrormessage = "Problem Cripping data. Error Message:" + oErr.Message + Environment.NewLine + "Method:" + MethodBase.GetCurrentMethod().Name + "Line No " + lnLinenumber.ToString();

@@ -68,9 +68,9 @@ namespace contract
                 lccmd.Parameters.Add(prmObj6).Value = loLdcommon.gcOracledmpdir;
 
 
-                // No commit follows in this method, so the insert stays pending on loTran until
-                // the caller commits.
+                // The record is committed here: the caller has no hold of loTran.
                 int lnRowscount4 = lccmd.ExecuteNonQuery();
+                loTran.Commit();
                 if (prmObj1 != null)
                 {
                     prmObj1.Dispose();

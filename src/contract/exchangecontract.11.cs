@@ -66,10 +66,9 @@ namespace contract
                             {
                                 lcBranchstr += "A.Branchcode in(:pBranchho" + i + ")";
                                 loParameters.Add(new OracleParameter("pBranchho" + i, (object)loLdcommon.gaSubbranchho[i] ?? DBNull.Value));
-                                // The closing " ) )" is appended only when a blank entry follows.
-                                // If the array is full to the end with no blank entry, the group
-                                // is never closed. A null element at i + 1 throws on Trim and ends
-                                // in the catch block.
+                                // The group is closed at the first blank entry, or after the loop
+                                // when the array is full. A null element at i + 1 throws on Trim
+                                // and ends in the catch block.
                                 if ((i + 1) <= (loLdcommon.gaSubbranchho.Length - 1))
                                 {
                                     if (loLdcommon.gaSubbranchho[i + 1].Trim() != String.Empty)
@@ -78,11 +77,12 @@ namespace contract
                                     }
                                     else
                                     {
-                                        lcBranchstr += " ) )";
+                                        lcBranchstr += " )";
                                         break;
                                     }
                                 }
                             }
+                            if (i == loLdcommon.gaSubbranchho.Length) lcBranchstr += " )";
                             // Only the first set flag in the else-if chain decides which column is
                             // matched. For example, with both gnFamilyfilter and gnDealerfilter
                             // equal to 1, only Upperfamilycode is used. The final else branch on
@@ -137,11 +137,12 @@ namespace contract
                                         }
                                         else
                                         {
-                                            lcFamilystr += " ) )";
+                                            lcFamilystr += " )";
                                             break;
                                         }
                                     }
                                 }
+                                if (i == loLdcommon.gaSubbranchcode.Length) lcFamilystr += " )";
 
                             }
                         }
@@ -149,7 +150,7 @@ namespace contract
                         {
                             // When the sub-branch flag is off, results are limited to the single
                             // branch code in gcBranchcode.
-                            lcBranchstr = "And (A.Branchcode in(:pBranchcode" + ")";
+                            lcBranchstr = "And (A.Branchcode in(:pBranchcode" + "))";
                             loParameters.Add(new OracleParameter("pBranchcode", (object)loLdcommon.gcBranchcode ?? DBNull.Value));
                         }
                     }
@@ -177,11 +178,10 @@ namespace contract
                 lcSqlstr += "    Nvl(Decode(I.Mankind, 'B', Round(Cfmanfamilygubun(Z.Agreementnumber, A.Branchcode, 'F') * (H.Brokerratio / 100)), 'S', Round(H.Supportamt * (H.Brokerratio / 100)),  Round((Decode(H.Supporttruck, 0,  (Select sum(P.Distwon) from Tsbomdist P  where P.Contractnumber=A.Contractnumber and p.distmankind = 'B') ,'99',0,Cfvalueservicefamilygubun(Z.Agreementnumber, A.Branchcode, 'F', Decode(H.Supporttruck,1,'1',2,'K',Decode(H.Supporttruck,3,'K',Decode(H.Supporttruck,4,'2','K')))))) * (H.Brokerratio / 100))),  0) AS Branchvalue, ";
                 lcSqlstr += "    Decode(H.Supporttruck, 99,0,Nvl(Decode(I.Mankind, 'B', Round(Cfmanfamilygubun(Z.Agreementnumber, A.Branchcode, 'FS') * (H.Brokerratio / 100)),'S', Round(H.Supportamt * (H.Brokerratio / 100)), Round(Cfvalueservicefamilygubun(Z.Agreementnumber, A.Branchcode, 'FS', Decode(H.Supporttruck,1,'1',2,'K',Decode(H.Supporttruck,3,'K',Decode(H.Supporttruck,4,'2','K')))) * (H.Brokerratio / 100))), 0)) AS Submanvalue, ";
 
-                // DECODE(COUNT(*), 0, 1) returns NULL for any nonzero count, so this division
-                // yields NULL whenever matching rows exist. The outer zero check covers only the
-                // case where the sum is zero or there are no rows.
-                lcSqlstr += "    (SELECT DECODE(NVL(SUM(DECODE(L.Disttrl,'1',L.Distwon,'2',L.Distwon,0)), 0),0,0,ROUND((SUM(DECODE(L.Disttrl,'1',L.Distwon,'2',L.Distwon,0)) / DECODE(COUNT(*), 0, 1)) * (H.REF / 100)))  " ;
-                lcSqlstr += "     FROM TSBOMDISTABC L  WHERE  L.Distmankind=DECODE(H.SUPPORTTRUCK, 0,'B',1,'B',2,'k',3,'K',4,'K',5,'D',8,'H','') " ;
+                // DECODE(COUNT(*), 0, 1, COUNT(*)) keeps the divisor from being zero. The outer
+                // zero check covers the case where the sum is zero or there are no rows.
+                lcSqlstr += "    (SELECT DECODE(NVL(SUM(DECODE(L.Disttrl,'1',L.Distwon,'2',L.Distwon,0)), 0),0,0,ROUND((SUM(DECODE(L.Disttrl,'1',L.Distwon,'2',L.Distwon,0)) / DECODE(COUNT(*), 0, 1, COUNT(*))) * (H.REF / 100)))  " ;
+                lcSqlstr += "     FROM TSBOMDISTABC L  WHERE  L.Distmankind=DECODE(H.SUPPORTTRUCK, 0,'B',1,'B',2,'K',3,'K',4,'K',5,'D',8,'H','') " ;
                 lcSqlstr += "     AND L.Contractnumber=A.Contractnumber) As Stamp, ";
 
                 lcSqlstr += "    (SELECT Decode(Nvl(Sum(Decode(L.Disttrl,'1',L.Distwon,'2',L.Distwon,0)),0),0,0,Round(Sum(Decode(L.Disttrl,'1',L.Distwon,'2',L.Distwon,0)) * (H.UNIVRATE / 100))) ";
@@ -204,12 +204,11 @@ namespace contract
                 lcSqlstr += " where A.dealercode = i.dealercode(+) and g.productgroupcode = e.Billmethodcode (+)  and a.Contractnumber=K.Contractnumber(+) " + lcBranchstr + lcFamilystr;
                 lcSqlstr += "   and A.firmnumber in(:pFirmnumber" + ")";
                 loParameters.Add(new OracleParameter("pFirmnumber", (object)loLdcommon.gcFirmnumber ?? DBNull.Value));
-                // The dates are written into the SQL text as yyyyMMdd and read back with to_date
-                // without an explicit format mask, so their parsing depends on the session's date
-                // format. Only the date part of tdStartdate is used, so the range begins at
+                // The dates are written into the SQL text as yyyyMMdd and read back with the same
+                // mask. Only the date part of tdStartdate is used, so the range begins at
                 // midnight of that day.
-                lcSqlstr += "   and A.cancellationdate between to_date('" + tdStartdate.ToString("yyyyMMdd") + "')";
-                lcSqlstr += " and to_date('" + tdEnddate.ToString("yyyyMMdd") + "')";
+                lcSqlstr += "   and A.cancellationdate between to_date('" + tdStartdate.ToString("yyyyMMdd") + "','yyyymmdd')";
+                lcSqlstr += " and to_date('" + tdEnddate.ToString("yyyyMMdd") + "','yyyymmdd')";
                 // Adding one day minus one minute (1/1440 of a day) makes the end bound 23:59 on
                 // tdEnddate, so cancellations anywhere on the last day are included. Rows timed in
                 // the final minute after 23:59:00 fall outside the range.

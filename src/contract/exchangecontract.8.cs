@@ -98,10 +98,9 @@ namespace contract
                 // before the second lookup so both calls receive the same argument.
                 int iop_charge = 5;
                 
-                // Passing DateTime.Now rather than tdTransactiondate means the settlement lookup
-                // is keyed to the current clock, not to the transaction date. The regular book
-                // type and settlement are checked first, then the odd-lot pair.
-                loDtsettlement = loLdAddon.getSettlementmaster(tnDatasessionid, iop_charge, tcExchangecode, tcBooktypecode, tnSettlement, DateTime.Now, loLdcommon);
+                // The settlement lookup is keyed to the transaction date. The regular book type and
+                // settlement are checked first, then the odd-lot pair.
+                loDtsettlement = loLdAddon.getSettlementmaster(tnDatasessionid, iop_charge, tcExchangecode, tcBooktypecode, tnSettlement, tdTransactiondate, loLdcommon);
                 if (loLdcommon.gcErrormessage.Substring(0, 2) != StringTable.GetString(488580))
                 {
                     if (loLdcommon.gcConn.State == ConnectionState.Open)
@@ -138,7 +137,7 @@ namespace contract
                 loDtsettlement?.Clear();
                 
                 iop_charge = 5;
-                loDtsettlement = loLdAddon.getSettlementmaster(tnDatasessionid, iop_charge, tcExchangecode, tcOddlotbooktypecode, tnOddlotSettlement, DateTime.Now, loLdcommon);
+                loDtsettlement = loLdAddon.getSettlementmaster(tnDatasessionid, iop_charge, tcExchangecode, tcOddlotbooktypecode, tnOddlotSettlement, tdTransactiondate, loLdcommon);
                 if (loLdcommon.gcErrormessage.Substring(0, 2) != StringTable.GetString(488580))
                 {
                     if (loLdcommon.gcConn.State == ConnectionState.Open)
@@ -217,7 +216,7 @@ namespace contract
                 loSql = loSql + StringTable.GetString(2491566) + tnSettlement.ToString().Trim() + StringTable.GetString(5273);
                 loSql += StringTable.GetString(1690112);
 
-                if (tcExchangeOperation == StringTable.GetString(488556))
+                if (tcExchangeOperation.Trim() == StringTable.GetString(488556))
                 {
                     loSql += StringTable.GetString(2491621);
                     loSql += StringTable.GetString(2491718);
@@ -274,7 +273,7 @@ namespace contract
                 loSql = loSql + StringTable.GetString(2491566) + tnOddlotSettlement.ToString().Trim() + StringTable.GetString(5273);
                 loSql += StringTable.GetString(1690112);
 
-                if (tcExchangeOperation == StringTable.GetString(488556))
+                if (tcExchangeOperation.Trim() == StringTable.GetString(488556))
                 {
                     loSql += StringTable.GetString(2491621);
                     loSql += StringTable.GetString(2491718);
@@ -299,9 +298,8 @@ namespace contract
                 loSql += StringTable.GetString(2494553);
                 loSql += StringTable.GetString(2494676);
 
-                // This branch is chosen on the raw, untrimmed operation value. A value that passed
-                // the trimmed check at 42 but carries spaces falls through to the else branch.
-                if (tcExchangeOperation == StringTable.GetString(488553))
+                // This branch is chosen on the trimmed operation value, as the check at the start.
+                if (tcExchangeOperation.Trim() == StringTable.GetString(488553))
                 {
                     loSql += StringTable.GetString(2494713);
                     loSql += StringTable.GetString(2494816);

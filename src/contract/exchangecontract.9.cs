@@ -330,10 +330,7 @@ namespace contract
                 {
                     if (Regex.Match(loErr.StackTrace, @"(?<=:line )(\d+)$").Index > 0)
                     {
-                        // This parses from the first ":line " in the trace. With more than one
-                        // stack frame, the text after it is not only digits, so Convert.ToInt32
-                        // would throw inside the catch block.
-                        lnlinenumber = Convert.ToInt32(loErr.StackTrace.Substring(loErr.StackTrace.IndexOf(":line ", 0) + 6));
+                        lnlinenumber = Convert.ToInt32(Regex.Match(loErr.StackTrace, @"(?<=:line )(\d+)$").Value);
                     }
                 }
 
