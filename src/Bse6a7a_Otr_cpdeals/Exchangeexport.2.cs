@@ -193,8 +193,7 @@ namespace Bse6a7a_Otr_cpdeals
 							
 							x = 0;
 							// The loop stops at the first empty entry after the current one and
-							// closes the parenthesis there. If the array never holds an empty
-							// entry, no ")" is appended by this loop.
+							// closes the parenthesis there; a full array is closed after the loop.
 							for (x = 0; x <= loLdcommon.gaSubbranchho.Length - 1; x++) 
 							{ 
 								lcBranchcode = lcBranchcode + "Ltrim(rtrim(send_branch_code)) ='" + SqlText(loLdcommon.gaSubbranchho[x]) + "'"; 
@@ -211,6 +210,7 @@ namespace Bse6a7a_Otr_cpdeals
 									}
 								}
 							}
+							if (x == loLdcommon.gaSubbranchho.Length) lcBranchcode = lcBranchcode + (x == 0 ? "1=0" : "") + ")";
 							
 							// Only the first set flag in the else-if chain below chooses the
 							// column, so family outranks sub-family, dealer, current dealer, team
@@ -272,6 +272,7 @@ namespace Bse6a7a_Otr_cpdeals
 										}
 									}
 								}
+								if (x == loLdcommon.gaSubbranchcode.Length) lcSubbranchcode = lcSubbranchcode + (x == 0 ? "1=0" : "") + ")";
 							}
 						}
 						else
@@ -328,7 +329,7 @@ namespace Bse6a7a_Otr_cpdeals
                 loStr.AppendFormat("   B.Send_Branch_Code MANAGED_BY_APPROVED_BY ,  ");
 
 
-                loStr.AppendFormat("null FAMILY_CODE2, null CURRENT_DEALER_CODE1, null TELEPHONE_NO,  null HANDLING_CODE1, null PARTICIPANT_CODE1, null REP_COUNTER1  FROM PCM_DEALS_LOG ");
+                loStr.AppendFormat("null FAMILY_CODE2, null CURRENT_DEALER_CODE1, null TELEPHONE_NO,  null HANDLING_CODE1, null PARTICIPANT_CODE1, null REP_COUNTER1  FROM PCM_DEALS_LOG B ");
                 
                 loStr.AppendFormat("  Left Join mimic1.NSE_RMS_CODE_MASTER  nrms on B.Dataset_Id = nrms.dataset_id and B.uCC_code = nrms.Nse_OTS_Code ");
                 
@@ -343,17 +344,18 @@ namespace Bse6a7a_Otr_cpdeals
                 // inclusive, so tnT1Settlement must not be greater than tnSettlement. For example,
                 // T1 = 101 and current = 103 picks 101, 102 and 103. Rows with zero quantity are
                 // left out.
-                loStr.AppendFormat(" AND (B.DEALT_QTY <>0 and (( B.settno between {0} And {1}) ) and B.booktype = '{2}' ) ", tnT1Settlement, tnSettlement, SqlText(tcT1booktypecode));
+                loStr.AppendFormat(" AND ((B.DEALT_QTY <>0 and (( B.settno between {0} And {1}) ) and B.booktype = '{2}' ) ", tnT1Settlement, tnSettlement, SqlText(tcT1booktypecode));
 
-                // The odd-lot book is joined to the regular book with OR, so one result set holds
-                // trades from both books.
+                // The odd-lot book is joined to the regular book with OR inside one bracket, so one
+                // result set holds trades from both books and the firm, exchange, date and branch
+                // conditions hold for both.
                 loStr.AppendFormat(" OR ");
-                loStr.AppendFormat(" (B.DEALT_QTY <>0 and  ((B.settno between {0} And {1}) ) and B.booktype = '{2}')", tnT1OddlotSettlement, tnOddlotSettlement, SqlText(tcOddlotT1booktypecode));
+                loStr.AppendFormat(" (B.DEALT_QTY <>0 and  ((B.settno between {0} And {1}) ) and B.booktype = '{2}'))", tnT1OddlotSettlement, tnOddlotSettlement, SqlText(tcOddlotT1booktypecode));
 
-                // The branch restriction is appended last, straight after the odd-lot condition
-                // and before the closing parenthesis of B1. It is empty when the user has no
-                // restriction.
+                // The branch and family/dealer restrictions are appended last, before the closing
+                // parenthesis of B1. They are empty when the user has no restriction.
                 loStr.AppendFormat(lcBranchcode);
+                loStr.Append(lcSubbranchcode);
                 loStr.AppendFormat(") B1, ");
                 // B2 to B7 are cross-joined with B1 with no join condition. Each one returns rows
                 // only where Client_Code2 equals Client_Code within the same table.

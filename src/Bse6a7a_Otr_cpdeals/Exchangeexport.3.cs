@@ -215,9 +215,8 @@ namespace Bse6a7a_Otr_cpdeals
                                 {
                                     lcSubhoname = lcSubhoname + ":pSubbranchho" + j.ToString() + " ";
                                     loParams.Add(new OracleParameter("pSubbranchho" + j.ToString(), loLdcommon.gaSubbranchho[j]));
-                                    // The closing ")" is added only when a later entry is blank.
-                                    // If the array has no blank entry after the current one, the
-                                    // loop ends without adding it.
+                                    // The closing ")" is added when a later entry is blank, or after
+                                    // the loop when there is none.
                                     if (j + 1 <= loLdcommon.gaSubbranchho.Length - 1)
                                     {
                                         if (loLdcommon.gaSubbranchho[j + 1].Trim() != string.Empty)
@@ -231,6 +230,7 @@ namespace Bse6a7a_Otr_cpdeals
                                         }
                                     }
                                 }
+                                if (!lcSubhoname.EndsWith(")")) lcSubhoname += (loLdcommon.gaSubbranchho.Length == 0 ? "NULL" : "") + ")";
 
 
                                 // This quoted code list is built for the family, dealer,
@@ -582,15 +582,14 @@ namespace Bse6a7a_Otr_cpdeals
             }
             catch (Exception ex)
             {
-                // The line number is taken from the text after the first ":line " in the stack
-                // trace, and it is 0 when no such marker exists. If more text follows the number,
-                // Convert.ToInt32 throws from inside this catch block.
+                // The line number is the number after the first ":line " in the stack trace, and
+                // it is 0 when no such marker exists.
                 int lnlinenumber = 0;
                 if (Regex.IsMatch(ex.StackTrace, @":line \d+"))
                 {
                     if (Regex.Match(ex.StackTrace, @":line \d+").Index > 0)
                     {
-                        lnlinenumber = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(":line") + 6));
+                        lnlinenumber = Convert.ToInt32(Regex.Match(ex.StackTrace, @":line \d+").Value.Substring(6));
                     }
                 }
 

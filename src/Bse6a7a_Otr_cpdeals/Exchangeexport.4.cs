@@ -134,9 +134,8 @@ namespace Bse6a7a_Otr_cpdeals
                                 lcSubbranchhos = "(";
                                 lnInt = 0;
 
-                                // The list closes with ")" only when the next entry is blank. If
-                                // the array has no blank entry after the last code, no closing
-                                // bracket is added. For example, {"B1","B2",""} gives ('B1','B2').
+                                // The list closes with ")" when the next entry is blank, or after the
+                                // loop when there is none. For example, {"B1","B2",""} gives ('B1','B2').
                                 for (lnInt = 0; lnInt <= loLdcommon.gaSubbranchho.Length - 1; lnInt++)
                                 {
                                     lcSubbranchhos = lcSubbranchhos + "'" + loLdcommon.gaSubbranchho[lnInt] + "'";
@@ -153,6 +152,7 @@ namespace Bse6a7a_Otr_cpdeals
                                         }
                                     }
                                 }
+                                if (!lcSubbranchhos.EndsWith(")")) lcSubbranchhos += (loLdcommon.gaSubbranchho.Length == 0 ? "NULL" : "") + ")";
 
                                 //-----Subbranchcodes restricrion
                                 if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1
@@ -205,6 +205,7 @@ namespace Bse6a7a_Otr_cpdeals
                                             }
                                         }
                                     }
+                                    if (!lcSubbranchcodes.EndsWith(")")) lcSubbranchcodes += (loLdcommon.gaSubbranchcode.Length == 0 ? "NULL" : "") + ")";
                                 }
                             }
                             else

@@ -241,10 +241,12 @@ namespace Bse6a7a_Otr_cpdeals {
                                         }
                                     }
                                 }
+                                // A list with no blank entry is closed here; an empty one matches nothing.
+                                if (!lcSubbrancheslist.EndsWith(")")) lcSubbrancheslist += (loLdcommon.gaSubbranchho.Length == 0 ? "NULL" : "") + ")";
 
                             } else {
-                                lcSubbrancheslist = "(select HOLDINGS.BRANCHCODE||HOLDINGS.SUBBROKERCODE||holdings.dealerCode||HOLDINGS.TEAMLEADERCODE||HOLDINGS.INTRODUCERCODE from holdings, contractmast  holdings";
-                                lcSubbrancheslist = lcSubbrancheslist + " where (trim(holdings.firmid) = :tcsubfirmnumber) AND (trim(holdings.userid) = :tcsubuserid))";
+                                lcSubbrancheslist = "(select HOLDINGS.BRANCHCODE||HOLDINGS.SUBBROKERCODE||holdings.dealerCode||HOLDINGS.TEAMLEADERCODE||HOLDINGS.INTRODUCERCODE from holdings, contractmast";
+                                lcSubbrancheslist = lcSubbrancheslist + " where (trim(holdings.firmid) = :tcsubfirmnumber) AND (trim(holdings.userid) = :tcsubuserid)";
                                 loBranchparameters.Add(new KeyValuePair<string, object>("tcsubfirmnumber", loLdcommon.gcFirmnumber));
                                 loBranchparameters.Add(new KeyValuePair<string, object>("tcsubuserid", loLdcommon.gcUserid));
                                 lcSubbrancheslist = lcSubbrancheslist + ")";
@@ -274,8 +276,8 @@ namespace Bse6a7a_Otr_cpdeals {
                 lcSqlstr.AppendFormat(" and (...)");
                 lcSqlstr.AppendFormat(" and (...) = :tcfirmnumber");
                 // The branch list is spliced into the SQL as text. The branch values themselves
-                // travel only as bind parameters.
-                lcSqlstr.AppendFormat(" and (...) IN " + lcSubbrancheslist);
+                // travel only as bind parameters. A user with no branch restriction has no list.
+                lcSqlstr.AppendFormat(lcSubbrancheslist == "" ? "" : " and (...) IN " + lcSubbrancheslist);
                 lcSqlstr.AppendFormat(" and (...)");
                 lcSqlstr.AppendFormat(" and (((...) = :tcexchangecode");
                 lcSqlstr.AppendFormat(" and (...) = :tct1booktypecode");
@@ -291,7 +293,7 @@ namespace Bse6a7a_Otr_cpdeals {
                 lcSqlstr.AppendFormat(" and (...) = :tcfinancialyear");
                 lcSqlstr.AppendFormat(" and (...)");
                 lcSqlstr.AppendFormat(" and (...) = :tcfirmnumber");
-                lcSqlstr.AppendFormat(" and (...) IN " + lcSubbrancheslist.Replace("(...)", "(...)"));
+                lcSqlstr.AppendFormat(lcSubbrancheslist == "" ? "" : " and (...) IN " + lcSubbrancheslist.Replace("(...)", "(...)"));
                 lcSqlstr.AppendFormat(" and (...) = :tcfoexchangecode");
                 lcSqlstr.AppendFormat(" and (...) = :tcfobooktypecode");
                 lcSqlstr.AppendFormat(" and (...) = :tnfosettlement");

@@ -258,17 +258,17 @@ namespace Bse6a7a_Otr_cpdeals
 						    if (loDataRow.Length != 0)
 						    {
 							    double parsedValue = 0.0;
-							    // Only the first matching dealer row's amount is compared. If that
+							    // A blank amount counts as 0. Only the first matching dealer row's amount is compared. If that
 							    // one row is equal, the other matches are never summed or flagged,
 							    // even when their amounts differ.
-							    if (Convert.ToDouble(loDataTableExpOtr.Rows[loZcount]["amount"]) != Convert.ToDouble(loDataRow[0]["amount"]))
+							    if (Convert.ToDouble(loDataTableExpOtr.Rows[loZcount]["amount"] is DBNull ? 0 : loDataTableExpOtr.Rows[loZcount]["amount"]) != Convert.ToDouble(loDataRow[0]["amount"] is DBNull ? 0 : loDataRow[0]["amount"]))
 							    {
 								    // exp_amount is the sum of all matching dealer amounts. For
 								    // example, matches of 100 and 50 against an exchange amount of
 								    // 120 give exp_amount 150, with every row involved flagged 1.
 								    for (int loLdcount = 0; loLdcount <= loDataRow.Length - 1; loLdcount++)
 								    {
-									    parsedValue += Convert.ToDouble(loDataRow[loLdcount]["amount"]);
+									    parsedValue += Convert.ToDouble(loDataRow[loLdcount]["amount"] is DBNull ? 0 : loDataRow[loLdcount]["amount"]);
 								    }
 								    loDataTableExpOtr.Rows[loZcount]["exp_amount"] = (object)parsedValue;
 								    loDataTableExpOtr.Rows[loZcount]["pli_item_type"] = loDataRow[0]["pli_item_type"];

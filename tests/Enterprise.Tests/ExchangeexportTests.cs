@@ -18,8 +18,9 @@ namespace Enterprise.Tests
                 + "VALUES ('DB', 'Y1', 'M1', 'Y1', 'P1', 'L', 100, 'X', 0)");
             string folder = Db.Folder();
             string exchangeFile = Path.Combine(folder, "exchange.csv"), dealerFile = Path.Combine(folder, "dealer.csv");
-            File.WriteAllLines(exchangeFile, new[] { "header", "Z,Y1,MC,1,M1,P1,PL,0,120,1,0,0,L", "A,skipped" });
-            File.WriteAllLines(dealerFile, new[] { "header", "T,Y1,M1,1,Y1,D1,PLD,0,100,P1,7,L", "T,Y1,M1,1,Y1,D1,PLD,0,50.25,P1,8,L", "T,Y1,M1,1,Y1,D1,PLD,0,80,P1,7,O" });
+            File.WriteAllLines(exchangeFile, new[] { "header", "Z,Y1,MC,1,M1,P1,PL,0,120,1,0,0,L", "A,skipped", "Z,Y2,MC,1,M2,P2,PL,0,,1,0,0,O" });
+            File.WriteAllLines(dealerFile, new[] { "header", "T,Y1,M1,1,Y1,D1,PLD,0,100,P1,7,L", "T,Y1,M1,1,Y1,D1,PLD,0,50.25,P1,8,L", "T,Y1,M1,1,Y1,D1,PLD,0,80,P1,7,O",
+                "T,Y2,M2,1,Y2,D1,PLD,0,30,P2,7,O" });
             var session = Db.Session();
 
             DataSet result = new Exchangeexport().OtrFilecomparision(1, session, exchangeFile, dealerFile);
@@ -27,14 +28,16 @@ namespace Enterprise.Tests
             Assert.StartsWith("File Comparision done successfully", session.gcErrormessage);
             Assert.Null(session.gcConn);
             DataTable exchange = result.Tables["exchangedata"], dealer = result.Tables["ldoutputdata"];
-            Assert.Equal(2, exchange.Rows.Count);
+            Assert.Equal(3, exchange.Rows.Count);
             Assert.Equal(0, Convert.ToInt32(exchange.Rows[0]["match_flag"]));
             DataRow matched = exchange.Rows[1];
             Assert.Equal("Z", matched["trim_desc"]);
             Assert.Equal(150.25m, matched["exp_amount"]);
             Assert.Equal(1, Convert.ToInt32(matched["match_flag"]));
             Assert.Equal("7", matched["pli_item_type"]);
-            Assert.Equal(new[] { 0, 1, 1, 0 }, dealer.Rows.Cast<DataRow>().Select(row => Convert.ToInt32(row["match_flag"])));
+            Assert.Equal(new[] { 0, 1, 1, 0, 1 }, dealer.Rows.Cast<DataRow>().Select(row => Convert.ToInt32(row["match_flag"])));
+            // A blank exchange amount counts as 0 against the dealer's 30.
+            Assert.Equal(30m, exchange.Rows[2]["exp_amount"]);
         }
 
         [Fact]
@@ -109,6 +112,11 @@ namespace Enterprise.Tests
             session.gnSubho = 1;
             session.gaSubbranchho = new[] { "B1", "" };
             Assert.Equal(new[] { "H~CMBP_ID~00A2CLT~Brokernumber~00125123~Trade_Date~141226~Total Records~1", "~CN1~C1~Client One" }, Cpdeals_mismatch(session));
+            session = Db.Session();
+            session.gcBranchid = "5000";
+            session.gnSubho = 1;
+            session.gaSubbranchho = new[] { "B2" };
+            Assert.Equal(new[] { "H~CMBP_ID~00A2CLT~Brokernumber~00125123~Trade_Date~141226~Total Records~1", "~CN2~C1~Client One" }, Cpdeals_mismatch(session));
         }
 
         [Fact]
@@ -136,9 +144,10 @@ namespace Enterprise.Tests
             Assert.StartsWith("Failed in Function Execution  : ", session.gcErrormessage);
         }
 
-        private static string[] FoCpdeals_mismatch(out Ldcommon.ldclasslibrary session)
+        private static string[] FoCpdeals_mismatch(out Ldcommon.ldclasslibrary session, params string[] subbranches)
         {
             session = Db.Session();
+            if (subbranches.Length > 0) { session.gcBranchid = "A1"; session.gnSubho = 1; session.gaSubbranchho = subbranches; }
             DataTable rows = new Exchangeexport().FoCpdeals_mismatch(1, "BSE", "N", 20, session, Day, "Normal", "1", new LdAddon.ldclasslibrary(),
                 new Ldmasters.ldclasslibrary(), Db.Folder(), out string file);
             Assert.Equal(rows == null, file == null);
@@ -157,6 +166,9 @@ namespace Enterprise.Tests
 
             Assert.Equal(new[] { "EXTERNAL CLIENT BROWSING -D-EX1-14/12/2026-1", "C3_DKDK1-Dk Client-4-N-Active" }, FoCpdeals_mismatch(out var session));
             Assert.Equal("Report generated for1", session.gcErrormessage);
+            // A sub-HO user whose full branch list holds the client's branch, and one whose list does not.
+            Assert.Equal(2, FoCpdeals_mismatch(out _, "B1").Length);
+            Assert.Null(FoCpdeals_mismatch(out _, "B9"));
         }
 
         [Fact]
