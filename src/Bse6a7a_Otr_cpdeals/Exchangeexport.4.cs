@@ -205,7 +205,6 @@ namespace Bse6a7a_Otr_cpdeals
                                             }
                                         }
                                     }
-                                    if (!lcSubbranchcodes.EndsWith(")")) lcSubbranchcodes += (loLdcommon.gaSubbranchcode.Length == 0 ? "NULL" : "") + ")";
                                 }
                             }
                             else
