@@ -175,7 +175,7 @@ namespace contract
                                 }
                                 if (loinner == loLdcommon.gaSubbranchcode.Length) lcCurCliclicquery += ")";
                             }
-                            // 75: the family, dealer or introducer restriction goes with the branch restriction.
+                            // The family, dealer or introducer restriction goes with the branch restriction.
                             lcsubbrquery = lcsubbrquery + lcCurCliclicquery;
 
                         }
