@@ -50,7 +50,7 @@ namespace Bse6a7a_Otr_cpdeals
 				    {
 					    loLdcommon.gcConn.Close();
 				    }
-				    return (DataSet)null;
+				    return null;
 			    }
 			    if (!File.Exists(tcExchangeOtrFile))
 			    {
@@ -59,7 +59,7 @@ namespace Bse6a7a_Otr_cpdeals
 				    {
 					    loLdcommon.gcConn.Close();
 				    }
-				    return (DataSet)null;
+				    return null;
 			    }
 			    if (string.IsNullOrEmpty(tcLdOtrFile))
 			    {
@@ -68,7 +68,7 @@ namespace Bse6a7a_Otr_cpdeals
 				    {
 					    loLdcommon.gcConn.Close();
 				    }
-				    return (DataSet)null;
+				    return null;
 			    }
 			    if (!File.Exists(tcLdOtrFile))
 			    {
@@ -77,9 +77,8 @@ namespace Bse6a7a_Otr_cpdeals
 				    {
 					    loLdcommon.gcConn.Close();
 				    }
-				    return (DataSet)null;
+				    return null;
 			    }
-			    loSqlstring = string.Empty;
 			    loSqlstring = "select   ";
 			    loSqlstring += "'' selectrow,   ";
 			    loSqlstring += "vehicle.trim_desc,   ";
@@ -103,25 +102,25 @@ namespace Bse6a7a_Otr_cpdeals
 			    // The query is run only for its column schema and its process_level 0 rows. File
 			    // lines are then appended after those rows, so any rows already in the database
 			    // are compared too.
-			    int loDataRows = loLdcommon.moDataadapter.Fill(loDataTableExpOtr);
+			    int lnExchangerows = loLdcommon.moDataadapter.Fill(loDataTableExpOtr);
 			    loStreamReader = File.OpenText(tcExchangeOtrFile);
 			    // The first line of each file is read and discarded as a header row.
-			    string llLineval = loStreamReader.ReadLine();
+			    string lcExchangeheader = loStreamReader.ReadLine();
 			    // Peek returning -1 ends the loop at end of file. An empty file leaves the header
 			    // read null and adds no rows.
 			    while (loStreamReader.Peek() != -1)
 			    {
-				    string[] strsplitter = loStreamReader.ReadLine().Split(new char[1] { ',' });
-				    string lcFirstChar = Convert.ToString(strsplitter[0]).Trim();
+				    string[] laFields = loStreamReader.ReadLine().Split(',');
+				    string lcRecordtype = laFields[0].Trim();
 				    // Only lines whose first field trims to "Z" are loaded from the exchange file.
 				    // All other lines are skipped before the field count is checked.
-				    if (!(lcFirstChar == "Z"))
+				    if (lcRecordtype != "Z")
 				    {
 					    continue;
 				    }
 				    // One "Z" line without exactly 13 fields aborts the whole comparison with a
 				    // null result. That covers the index 12 read below.
-				    if (strsplitter.Length != 13)
+				    if (laFields.Length != 13)
 				    {
 						loStreamReader.Close();
 					    loLdcommon.gcErrormessage = "File Length is not Matching with Desired Length";
@@ -131,48 +130,47 @@ namespace Bse6a7a_Otr_cpdeals
 					    }
 					    loStreamReader?.Dispose();
 					    loDataTableExpOtr?.Dispose();
-				        return (DataSet)null;
+				        return null;
 				    }
-				    DataRow r46 = loDataTableExpOtr.NewRow();
-				    r46["selectrow"] = (object)"0";
-				    r46["trim_desc"] = (object)strsplitter[0];
-				    r46["year_desc"] = (object)strsplitter[1];
-				    r46["model_code"] = (object)strsplitter[2];
+				    DataRow loExchangerow = loDataTableExpOtr.NewRow();
+				    loExchangerow["selectrow"] = "0";
+				    loExchangerow["trim_desc"] = laFields[0];
+				    loExchangerow["year_desc"] = laFields[1];
+				    loExchangerow["model_code"] = laFields[2];
 				    double parsedValue;
-				    if (double.TryParse(strsplitter[3], out parsedValue))
+				    if (double.TryParse(laFields[3], out parsedValue))
 				    {
-					    r46["model_desc"] = (object)strsplitter[3];
+					    loExchangerow["model_desc"] = laFields[3];
 				    }
-				    r46["oem_model_code"] = (object)strsplitter[4];
-				    r46["price_line_item_desc"] = (object)strsplitter[5];
-				    r46["pli_price_line_item"] = (object)strsplitter[6];
-				    if (double.TryParse(strsplitter[7], out parsedValue))
+				    loExchangerow["oem_model_code"] = laFields[4];
+				    loExchangerow["price_line_item_desc"] = laFields[5];
+				    loExchangerow["pli_price_line_item"] = laFields[6];
+				    if (double.TryParse(laFields[7], out parsedValue))
 				    {
-					    r46["pli_price_amount"] = (object)strsplitter[7];
+					    loExchangerow["pli_price_amount"] = laFields[7];
 				    }
-				    if (double.TryParse(strsplitter[8], out parsedValue))
+				    if (double.TryParse(laFields[8], out parsedValue))
 				    {
-					    r46["amount"] = (object)strsplitter[8];
+					    loExchangerow["amount"] = laFields[8];
 				    }
-				    if (double.TryParse(strsplitter[9], out parsedValue))
+				    if (double.TryParse(laFields[9], out parsedValue))
 				    {
-					    r46["pli_item_type"] = (object)strsplitter[9];
+					    loExchangerow["pli_item_type"] = laFields[9];
 				    }
-				    if (double.TryParse(strsplitter[10], out parsedValue))
+				    if (double.TryParse(laFields[10], out parsedValue))
 				    {
-					    r46["price_request"] = (object)strsplitter[10];
+					    loExchangerow["price_request"] = laFields[10];
 				    }
-				    r46["exp_amount"] = (object)0;
-				    r46["match_flag"] = (object)0;
-				    r46["zerocost"] = (object)"0";
-				    r46["first_char"] = (object)strsplitter[12];
-				    loDataTableExpOtr.Rows.Add(r46);
+				    loExchangerow["exp_amount"] = 0;
+				    loExchangerow["match_flag"] = 0;
+				    loExchangerow["zerocost"] = "0";
+				    loExchangerow["first_char"] = laFields[12];
+				    loDataTableExpOtr.Rows.Add(loExchangerow);
 			    }
 			    if (loStreamReader != null)
 			    {
 				    loStreamReader.Close();
 			    }
-			    loSqlstring = string.Empty;
 			    loSqlstring = "select   ";
 			    loSqlstring += "'' selectrow,   ";
 			    loSqlstring += "vehicle.trim_desc,   ";
@@ -191,100 +189,97 @@ namespace Bse6a7a_Otr_cpdeals
 			    loSqlstring += "vehicle.price_line_desc,";
 			    loSqlstring += "vehicle.first_char";
 			    loLdcommon.moDataadapter = new OracleDataAdapter(loSqlstring, loLdcommon.gcConn);
-			    DataTable loDataTableLdileExpOtr = new DataTable();
-			    int ldlipex = loLdcommon.moDataadapter.Fill(loDataTableLdileExpOtr);
+			    DataTable loDataTableLdExpOtr = new DataTable();
+			    int lnDealerrows = loLdcommon.moDataadapter.Fill(loDataTableLdExpOtr);
 			    loStreamReader = File.OpenText(tcLdOtrFile);
-			    string llLdlieo = loStreamReader.ReadLine();
+			    string lcDealerheader = loStreamReader.ReadLine();
 			    while (loStreamReader.Peek() != -1)
 			    {
 				    // Dealer file lines are neither filtered nor length-checked. A line with fewer
 				    // than 12 fields throws IndexOutOfRange, which lands in the catch and returns
 				    // null.
-				    string[] strsplitterliexx = loStreamReader.ReadLine().Split(new char[1] { ',' });
-				    DataRow r56 = loDataTableLdileExpOtr.NewRow();
-				    r56["selectrow"] = (object)"0";
-				    r56["trim_desc"] = (object)strsplitterliexx[0];
-				    r56["year_desc"] = (object)strsplitterliexx[1];
-				    r56["model_code"] = (object)strsplitterliexx[2];
+				    string[] laDealerfields = loStreamReader.ReadLine().Split(',');
+				    DataRow loDealerrow = loDataTableLdExpOtr.NewRow();
+				    loDealerrow["selectrow"] = "0";
+				    loDealerrow["trim_desc"] = laDealerfields[0];
+				    loDealerrow["year_desc"] = laDealerfields[1];
+				    loDealerrow["model_code"] = laDealerfields[2];
 				    double result;
-				    if (double.TryParse(strsplitterliexx[3], out result))
+				    if (double.TryParse(laDealerfields[3], out result))
 				    {
-					    r56["model_desc"] = (object)strsplitterliexx[3];
+					    loDealerrow["model_desc"] = laDealerfields[3];
 				    }
-				    r56["oem_model_code"] = (object)strsplitterliexx[4];
-				    r56["price_line_item_desc"] = (object)strsplitterliexx[5];
-				    r56["price_line_desc"] = (object)strsplitterliexx[6];
-				    if (double.TryParse(strsplitterliexx[7], out result))
+				    loDealerrow["oem_model_code"] = laDealerfields[4];
+				    loDealerrow["price_line_item_desc"] = laDealerfields[5];
+				    loDealerrow["price_line_desc"] = laDealerfields[6];
+				    if (double.TryParse(laDealerfields[7], out result))
 				    {
-					    r56["pli_price_amount"] = (object)strsplitterliexx[7];
+					    loDealerrow["pli_price_amount"] = laDealerfields[7];
 				    }
-				    if (double.TryParse(strsplitterliexx[8], out result))
+				    if (double.TryParse(laDealerfields[8], out result))
 				    {
-					    r56["amount"] = (object)strsplitterliexx[8];
+					    loDealerrow["amount"] = laDealerfields[8];
 				    }
-				    r56["pli_price_line_item"] = (object)strsplitterliexx[9];
-				    if (double.TryParse(strsplitterliexx[10], out result))
+				    loDealerrow["pli_price_line_item"] = laDealerfields[9];
+				    if (double.TryParse(laDealerfields[10], out result))
 				    {
-					    r56["pli_item_type"] = (object)strsplitterliexx[10];
+					    loDealerrow["pli_item_type"] = laDealerfields[10];
 				    }
-				    r56["match_flag"] = (object)0;
-				    r56["first_char"] = (object)strsplitterliexx[11];
-				    loDataTableLdileExpOtr.Rows.Add(r56);
+				    loDealerrow["match_flag"] = 0;
+				    loDealerrow["first_char"] = laDealerfields[11];
+				    loDataTableLdExpOtr.Rows.Add(loDealerrow);
 			    }
 			    if (loStreamReader != null)
 			    {
 				    loStreamReader.Close();
 			    }
-			    for (int loZcount = 0; loZcount <= loDataTableExpOtr.Rows.Count - 1; loZcount++)
+			    for (int lnExchangerow = 0; lnExchangerow <= loDataTableExpOtr.Rows.Count - 1; lnExchangerow++)
 			    {
-				    string lcmodelcode = Convert.ToString(loDataTableExpOtr.Rows[loZcount]["oem_model_code"]);
-				    string lcoemmodelcode = Convert.ToString(loDataTableExpOtr.Rows[loZcount]["year_desc"]);
-				    string lcpliaitemcode = Convert.ToString(loDataTableExpOtr.Rows[loZcount]["price_line_item_desc"]);
-				    string lcpliitemtype = Convert.ToString(loDataTableExpOtr.Rows[loZcount]["first_char"]);
+				    string lcOemmodelcode = Convert.ToString(loDataTableExpOtr.Rows[lnExchangerow]["oem_model_code"]);
+				    string lcYeardesc = Convert.ToString(loDataTableExpOtr.Rows[lnExchangerow]["year_desc"]);
+				    string lcPricelineitemdesc = Convert.ToString(loDataTableExpOtr.Rows[lnExchangerow]["price_line_item_desc"]);
+				    string lcFirstchar = Convert.ToString(loDataTableExpOtr.Rows[lnExchangerow]["first_char"]);
 				    // Only rows whose first_char trims to "L" or "O" are matched. Every other row
 				    // is left unflagged, with match_flag 0 and exp_amount 0.
-				    if (!(lcpliitemtype.Trim() == "L" | lcpliitemtype.Trim() == "O"))
-				    {
-				    }
-				    else
+				    if (lcFirstchar.Trim() == "L" | lcFirstchar.Trim() == "O")
 				    {
 					    // The match keys cross columns between the two tables. The exchange
 					    // oem_model_code is matched against the dealer model_code, and the
 					    // exchange year_desc against the dealer oem_model_code. Single quotes are
 					    // doubled so a value holding one cannot break the filter expression.
-					    DataRow[] loDataRow = loDataTableLdileExpOtr.Select("model_code = '" + lcmodelcode.Replace("'", "''") + "' and pli_price_line_item = '" + lcpliaitemcode.Replace("'", "''") + "' and oem_model_code = '" + lcoemmodelcode.Replace("'", "''") + "' and first_char = '" + lcpliitemtype.Replace("'", "''") + "'");
-					    if (loDataRow != null)
+					    DataRow[] loMatchedrows = loDataTableLdExpOtr.Select("model_code = '" + lcOemmodelcode.Replace("'", "''") + "' and pli_price_line_item = '" + lcPricelineitemdesc.Replace("'", "''") + "' and oem_model_code = '" + lcYeardesc.Replace("'", "''") + "' and first_char = '" + lcFirstchar.Replace("'", "''") + "'");
+					    if (loMatchedrows != null)
 					    {
-						    if (loDataRow.Length != 0)
+						    if (loMatchedrows.Length != 0)
 						    {
-							    double parsedValue = 0.0;
+							    double lnExpamount = 0.0;
 							    // A blank amount counts as 0. Only the first matching dealer row's amount is compared. If that
 							    // one row is equal, the other matches are never summed or flagged,
 							    // even when their amounts differ.
-							    if (Convert.ToDouble(loDataTableExpOtr.Rows[loZcount]["amount"] is DBNull ? 0 : loDataTableExpOtr.Rows[loZcount]["amount"]) != Convert.ToDouble(loDataRow[0]["amount"] is DBNull ? 0 : loDataRow[0]["amount"]))
+							    if (Convert.ToDouble(loDataTableExpOtr.Rows[lnExchangerow]["amount"] is DBNull ? 0 : loDataTableExpOtr.Rows[lnExchangerow]["amount"]) != Convert.ToDouble(loMatchedrows[0]["amount"] is DBNull ? 0 : loMatchedrows[0]["amount"]))
 							    {
 								    // exp_amount is the sum of all matching dealer amounts. For
 								    // example, matches of 100 and 50 against an exchange amount of
 								    // 120 give exp_amount 150, with every row involved flagged 1.
-								    for (int loLdcount = 0; loLdcount <= loDataRow.Length - 1; loLdcount++)
+								    for (int lnMatch = 0; lnMatch <= loMatchedrows.Length - 1; lnMatch++)
 								    {
-									    parsedValue += Convert.ToDouble(loDataRow[loLdcount]["amount"] is DBNull ? 0 : loDataRow[loLdcount]["amount"]);
+									    lnExpamount += Convert.ToDouble(loMatchedrows[lnMatch]["amount"] is DBNull ? 0 : loMatchedrows[lnMatch]["amount"]);
 								    }
-								    loDataTableExpOtr.Rows[loZcount]["exp_amount"] = (object)parsedValue;
-								    loDataTableExpOtr.Rows[loZcount]["pli_item_type"] = loDataRow[0]["pli_item_type"];
-								    loDataTableExpOtr.Rows[loZcount]["match_flag"] = (object)1;
-								    for (int loLdcount = 0; loLdcount <= loDataRow.Length - 1; loLdcount++)
+								    loDataTableExpOtr.Rows[lnExchangerow]["exp_amount"] = lnExpamount;
+								    loDataTableExpOtr.Rows[lnExchangerow]["pli_item_type"] = loMatchedrows[0]["pli_item_type"];
+								    loDataTableExpOtr.Rows[lnExchangerow]["match_flag"] = 1;
+								    for (int lnMatch = 0; lnMatch <= loMatchedrows.Length - 1; lnMatch++)
 								    {
-									    loDataRow[loLdcount]["match_flag"] = (object)1;
+									    loMatchedrows[lnMatch]["match_flag"] = 1;
 								    }
 							    }
 							    else
 							    {
 								    // When the amounts agree, the dealer amount is copied into
 								    // special_order_cost and the row stays at match_flag 0.
-								    loDataTableExpOtr.Rows[loZcount]["special_order_cost"] = loDataRow[0]["amount"];
-								    loDataTableExpOtr.Rows[loZcount]["pli_item_type"] = loDataRow[0]["pli_item_type"];
-								    loDataTableExpOtr.Rows[loZcount]["match_flag"] = (object)0;
+								    loDataTableExpOtr.Rows[lnExchangerow]["special_order_cost"] = loMatchedrows[0]["amount"];
+								    loDataTableExpOtr.Rows[lnExchangerow]["pli_item_type"] = loMatchedrows[0]["pli_item_type"];
+								    loDataTableExpOtr.Rows[lnExchangerow]["match_flag"] = 0;
 							    }
 						    }
 					    }
@@ -297,20 +292,19 @@ namespace Bse6a7a_Otr_cpdeals
 			    {
 				    loLdcommon.gcConn.Close();
 			    }
-			    loDataTableLdileExpOtr.TableName = "ldoutputdata";
+			    loDataTableLdExpOtr.TableName = "ldoutputdata";
 			    loDataTableExpOtr.TableName = "exchangedata";
-			    DataSet DataSetOtr = new DataSet();
-			    DataSetOtr.Tables.Add(loDataTableLdileExpOtr);
-			    DataSetOtr.Tables.Add(loDataTableExpOtr);
-			    loSqlstring = null;
+			    DataSet loDataSetOtr = new DataSet();
+			    loDataSetOtr.Tables.Add(loDataTableLdExpOtr);
+			    loDataSetOtr.Tables.Add(loDataTableExpOtr);
 			    loStreamReader?.Dispose();
 			    loStreamReader = null;
 			    loSqlstring = null;
-				return DataSetOtr;
+				return loDataSetOtr;
 		    }
     		catch (Exception loErr)
     		{
-    			int linenum = 0;
+    			int lnLinenumber = 0;
     			// This takes the first "line N" found in the stack trace. The text after "line "
     			// is parsed as an integer, so it assumes the number ends the trace string;
     			// anything after it makes Convert throw out of this catch block.
@@ -318,10 +312,10 @@ namespace Bse6a7a_Otr_cpdeals
     			{
     				if (Regex.Match(loErr.StackTrace, "line [0-9]*").Index > 0)
     				{
-    					linenum = Convert.ToInt32(loErr.StackTrace.Substring(loErr.StackTrace.IndexOf("line", 0) + 5));
+    					lnLinenumber = Convert.ToInt32(loErr.StackTrace.Substring(loErr.StackTrace.IndexOf("line", 0) + 5));
     				}
     			}
-    			loLdcommon.gcErrormessage = "Error Encountered in OtrFilecomparision file... " + loErr.Message + Environment.NewLine + "Additional Technical information: Method =>" + MethodBase.GetCurrentMethod().Name + "Line number - " + linenum;
+    			loLdcommon.gcErrormessage = "Error Encountered in OtrFilecomparision file... " + loErr.Message + Environment.NewLine + "Additional Technical information: Method =>" + MethodBase.GetCurrentMethod().Name + "Line number - " + lnLinenumber;
     			// The last SQL text built is logged with the error to help locate which query
     			// stage failed.
     			loLdcommon.WriteToErrorLog(MethodBase.GetCurrentMethod().Name, loErr.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, loLdcommon.gcUserid, loSqlstring);
@@ -333,7 +327,7 @@ namespace Bse6a7a_Otr_cpdeals
     			{
     				loLdcommon.gcConn.Close();
     			}
-    			return (DataSet)null;
+    			return null;
     		}
     		finally
     		{
