@@ -72,7 +72,7 @@ namespace Bse6a7a_Otr_cpdeals
 //*****Exchangemaster  Checks*****************
 
                int lnQueryoption=5;
-                DataTable loExg = loLdAddon.getExchangeparameter(1, 1, "", "", "*", "O", tcExchangecode, "", loLdcommon);
+                DataTable loExchangetable = loLdAddon.getExchangeparameter(1, 1, "", "", "*", "O", tcExchangecode, "", loLdcommon);
                // The called routine reports success through gcErrormessage, which starts with
                // "OK". Any other prefix means failure, and its message is kept for the caller.
                if (loLdcommon.gcErrormessage.Substring(0,2)!="OK")
@@ -82,11 +82,11 @@ namespace Bse6a7a_Otr_cpdeals
 					{
 						loLdcommon.gcConn.Close();
 					}
-                    loExg?.Dispose();
-                    loExg = null;
+                    loExchangetable?.Dispose();
+                    loExchangetable = null;
 					return null;
 				}
-               if (loExg.Rows.Count == 0)
+               if (loExchangetable.Rows.Count == 0)
                {
                    loLdcommon.gcErrormessage = "Exchange Code " + tcExchangecode;
                    
@@ -94,8 +94,8 @@ namespace Bse6a7a_Otr_cpdeals
 					{
 						loLdcommon.gcConn.Close();
 					}
-                   loExg?.Dispose();
-                   loExg = null;
+                   loExchangetable?.Dispose();
+                   loExchangetable = null;
                    return null;
                }
                 
@@ -113,8 +113,8 @@ namespace Bse6a7a_Otr_cpdeals
 					{
 						loLdcommon.gcConn.Close();
 					}
-                    loExg?.Dispose();
-                    loExg = null;
+                    loExchangetable?.Dispose();
+                    loExchangetable = null;
                     loSettlementmaster?.Rows?.Clear();
                     loSettlementmaster?.Dispose();
 					return null;
@@ -127,8 +127,8 @@ namespace Bse6a7a_Otr_cpdeals
                 {
                     loLdcommon.gcConn.Close();
                 }
-                loExg?.Dispose();
-                loExg = null;
+                loExchangetable?.Dispose();
+                loExchangetable = null;
                 loSettlementmaster?.Rows?.Clear();
                 loSettlementmaster?.Dispose();
                 return null;
@@ -148,8 +148,8 @@ namespace Bse6a7a_Otr_cpdeals
 					{
 						loLdcommon.gcConn.Close();
 					}
-                    loExg?.Dispose();
-                    loExg = null;
+                    loExchangetable?.Dispose();
+                    loExchangetable = null;
                     loSettlementmaster?.Rows?.Clear();
                     loSettlementmaster?.Dispose();
 					return null;
@@ -162,8 +162,8 @@ namespace Bse6a7a_Otr_cpdeals
                 {
                     loLdcommon.gcConn.Close();
                 }
-                loExg?.Dispose();
-                loExg = null;
+                loExchangetable?.Dispose();
+                loExchangetable = null;
                 loSettlementmaster?.Rows?.Clear();
                 loSettlementmaster?.Dispose();
                 return null;
@@ -382,11 +382,11 @@ namespace Bse6a7a_Otr_cpdeals
                     }
                     
                     loDt?.Dispose();
-                    loExg?.Dispose();
+                    loExchangetable?.Dispose();
                     loSettlementmaster?.Dispose();
                     
                     loDt=null;
-                    loExg=null;
+                    loExchangetable=null;
                     loSettlementmaster=null;
                     
                     return null;
@@ -418,11 +418,11 @@ namespace Bse6a7a_Otr_cpdeals
                }
 
                string lcFilename = string.Empty;
-               int Posted;
-               // Total and Posted are equal after a full write, because every fetched row is
+               int lnPosted;
+               // lnTotal and lnPosted are equal after a full write, because every fetched row is
                // written once.
-               int Total = loDt.Rows.Count;
-               Posted =0;
+               int lnTotal = loDt.Rows.Count;
+               lnPosted =0;
 
                if (tcExchangeOperation.Trim() == "I")
                {
@@ -436,7 +436,7 @@ namespace Bse6a7a_Otr_cpdeals
                        // The UCC column is present only in this layout.
                        loStreamwriter.WriteLine(tdTransactiondate.ToString("dd/MM/yyyy") + "|" + Convert.ToString(loDt.Rows[x]["client_code"]).Trim() + "|"
                            + Convert.ToString(loDt.Rows[x]["deal_type"]).Trim() + "|" + Convert.ToString(loDt.Rows[x]["DealT_QTY"]).Trim() + "|" + Convert.ToString(loDt.Rows[x]["UCC_CODE"]).Trim() + "|" + Convert.ToString(loDt.Rows[x]["Dealt_Rate"]).Trim() + "|" + Convert.ToString(loDt.Rows[x]["seq_No"]).Trim() + "|" + Convert.ToString(loDt.Rows[x]["ACC_NO"]).Trim());
-                       Posted++;
+                       lnPosted++;
                  }
                    if (loStreamwriter != null)
                    {
@@ -449,7 +449,7 @@ namespace Bse6a7a_Otr_cpdeals
                {
                    // The export name takes its suffix from the exchange's exchange_operation
                    // column.
-                   lcFilename = lcDirectory + @"\CP" + tdTransactiondate.ToString("yyMMdd") + @"_" + Convert.ToString(loExg.Rows[0]["exchange_operation"]).Trim() + ".txt";
+                   lcFilename = lcDirectory + @"\CP" + tdTransactiondate.ToString("yyMMdd") + @"_" + Convert.ToString(loExchangetable.Rows[0]["exchange_operation"]).Trim() + ".txt";
                    loStreamwriter = new StreamWriter(lcFilename);
                    // Export layout: a header line, then the same fields as the import layout but
                    // without UCC.
@@ -458,7 +458,7 @@ namespace Bse6a7a_Otr_cpdeals
                    {
                        loStreamwriter.WriteLine(tdTransactiondate.ToString("dd/MM/yyyy") + "|" + Convert.ToString(loDt.Rows[x]["client_code"]).Trim() + "|"
                            + Convert.ToString(loDt.Rows[x]["deal_type"]).Trim() + "|" + Convert.ToString(loDt.Rows[x]["DealT_QTY"]).Trim() + "|" + Convert.ToString(loDt.Rows[x]["Dealt_Rate"]).Trim() + "|" + Convert.ToString(loDt.Rows[x]["seq_No"]).Trim() + "|" + Convert.ToString(loDt.Rows[x]["ACC_NO"]).Trim());
-                       Posted++;
+                       lnPosted++;
                    }
                    if (loStreamwriter != null)
                    {
@@ -471,8 +471,8 @@ namespace Bse6a7a_Otr_cpdeals
 
                // The statistics are stored twice with the same counts and file: once under the
                // regular book and settlement, once under the odd-lot ones.
-               string lcRetval = loLdcommon.setUserImportFilesstat(tdTransactiondate, "CLN", lcFilename, tcExchangecode, tcBooktypecode, tnSettlement, Total, Posted, new FileInfo(lcFilename).Length, System.IO.File.GetLastWriteTime(lcFilename), 0, 0);
-               loLdcommon.setUserImportFilesstat(tdTransactiondate, "CLN", lcFilename, tcExchangecode, tcOddlotbooktypecode, tnOddlotSettlement, Total, Posted, new FileInfo(lcFilename).Length, System.IO.File.GetLastWriteTime(lcFilename), 0, 0);
+               loLdcommon.setUserImportFilesstat(tdTransactiondate, "CLN", lcFilename, tcExchangecode, tcBooktypecode, tnSettlement, lnTotal, lnPosted, new FileInfo(lcFilename).Length, System.IO.File.GetLastWriteTime(lcFilename), 0, 0);
+               loLdcommon.setUserImportFilesstat(tdTransactiondate, "CLN", lcFilename, tcExchangecode, tcOddlotbooktypecode, tnOddlotSettlement, lnTotal, lnPosted, new FileInfo(lcFilename).Length, System.IO.File.GetLastWriteTime(lcFilename), 0, 0);
                tcClientcodeFiletoimport = lcFilename;
 
                // On success gcErrormessage carries the record count rather than an error.
@@ -492,8 +492,8 @@ namespace Bse6a7a_Otr_cpdeals
 				loStr?.Clear();
 				loStr = null;
 
-                loExg?.Dispose();
-                loExg=null;
+                loExchangetable?.Dispose();
+                loExchangetable=null;
 				
 				
                 loSettlementmaster?.Dispose();
@@ -504,24 +504,24 @@ namespace Bse6a7a_Otr_cpdeals
 
 			}
 				
-			catch(Exception lo_Exg)
+			catch(Exception loException)
 			{
 				int lnLineno=0;
                 
 
                 // The line number is taken from the first ":line N" in the stack trace. It stays 0
                 // when the trace has no line information.
-                if (Regex.IsMatch(lo_Exg.StackTrace, @":line \d+"))
+                if (Regex.IsMatch(loException.StackTrace, @":line \d+"))
                 {
-                    if (Regex.Match(lo_Exg.StackTrace, @":line \d+").Index > 0)
+                    if (Regex.Match(loException.StackTrace, @":line \d+").Index > 0)
                     {
-                        lnLineno = Convert.ToInt32(Regex.Match(lo_Exg.StackTrace, @":line \d+").Value.Substring(6));
+                        lnLineno = Convert.ToInt32(Regex.Match(loException.StackTrace, @":line \d+").Value.Substring(6));
                     }
                 }
             
 
-				loLdcommon.gcErrormessage = "Failed in Function Execution  : " + lo_Exg.Message + System.Environment.NewLine + "Function " + MethodInfo.GetCurrentMethod().Name + " Error at Line No :" + lnLineno.ToString();	
-                loLdcommon.WriteToErrorLog(MethodInfo.GetCurrentMethod().Name, lo_Exg.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, loLdcommon.gcUserid, lcCommandText);    
+				loLdcommon.gcErrormessage = "Failed in Function Execution  : " + loException.Message + System.Environment.NewLine + "Function " + MethodInfo.GetCurrentMethod().Name + " Error at Line No :" + lnLineno.ToString();	
+                loLdcommon.WriteToErrorLog(MethodInfo.GetCurrentMethod().Name, loException.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, loLdcommon.gcUserid, lcCommandText);    
 				
 				
 				

@@ -34,11 +34,11 @@ namespace Bse6a7a_Otr_cpdeals
             // closing or disposing anything, because the finally block is not reached from here.
             if (loLdcommon.gcConn.State != ConnectionState.Open)
             {
-                loLdcommon.gcErrormessage = "001 - Connect to Server before performing any operation!";
+                loLdcommon.gcErrormessage = Ldcommon.CommonLibrary.connectionOpenError;
                 return null;
             }
 
-            StreamWriter loSw = null;
+            StreamWriter loStreamwriter = null;
             string lcStack = string.Empty;
 
             try
@@ -55,7 +55,7 @@ namespace Bse6a7a_Otr_cpdeals
                 }
 
 
-                int lnParamid = 5;
+                int lnQueryoption = 5;
                 DataTable loExchangetable = loLdAddon.getExchangeparameter(1, 1, "", "", "Active", "ALL", tcExchangecode, "", loLdcommon);
                 // The lookup signals success by leaving a message that starts with "OK". Any other
                 // prefix means the lookup already set the error text, so the method only cleans up
@@ -93,11 +93,10 @@ namespace Bse6a7a_Otr_cpdeals
                 }
 
 
-                DataTable loBook = new DataTable();
-                loBook?.Clear();
+                DataTable loSettlementmaster = new DataTable();
                 // The T+1 settlement of the normal book must be active and inside its period. An
                 // empty result stops the export with error 2307.
-                loBook = loLdAddon.getSettlementmaster(tnDatasessionid, lnParamid, tcExchangecode, tcT1booktypecode, tnT1Settlement, DateTime.Now, loLdcommon);
+                loSettlementmaster = loLdAddon.getSettlementmaster(tnDatasessionid, lnQueryoption, tcExchangecode, tcT1booktypecode, tnT1Settlement, DateTime.Now, loLdcommon);
                 if (loLdcommon.gcErrormessage.Substring(0, 2) != "OK")
                 {
                     if (loLdcommon.gcConn.State == ConnectionState.Open)
@@ -110,15 +109,15 @@ namespace Bse6a7a_Otr_cpdeals
                         loExchangetable.Dispose();
                     }
 
-                    if (loBook != null)
+                    if (loSettlementmaster != null)
                     {
-                        loBook.Dispose();
+                        loSettlementmaster.Dispose();
                     }
 
                     return null;
                 }
 
-                if (loBook.Rows.Count == 0)
+                if (loSettlementmaster.Rows.Count == 0)
                 {
                     loLdcommon.gcErrormessage = "2307 - Exchange No. " + tcExchangecode.Trim() + " Booktype code " + tcT1booktypecode.Trim() + " for T+1 and T+1 settlement no " + tnT1Settlement.ToString() + "  reset period or inactive.";
 
@@ -132,9 +131,9 @@ namespace Bse6a7a_Otr_cpdeals
                         loExchangetable.Dispose();
                     }
 
-                    if (loBook != null)
+                    if (loSettlementmaster != null)
                     {
-                        loBook.Dispose();
+                        loSettlementmaster.Dispose();
                     }
 
                     return null;
@@ -144,9 +143,9 @@ namespace Bse6a7a_Otr_cpdeals
                 // The same table variable is reused for the odd-lot T+1 check. The earlier result
                 // is cleared here and then replaced by the new lookup, so only the latest table is
                 // disposed later.
-                loBook?.Clear();
-                lnParamid = 5;
-                loBook = loLdAddon.getSettlementmaster(tnDatasessionid, lnParamid, tcExchangecode, tcOddlotT1booktypecode, tnT1OddlotSettlement, DateTime.Now, loLdcommon);
+                loSettlementmaster?.Clear();
+                lnQueryoption = 5;
+                loSettlementmaster = loLdAddon.getSettlementmaster(tnDatasessionid, lnQueryoption, tcExchangecode, tcOddlotT1booktypecode, tnT1OddlotSettlement, DateTime.Now, loLdcommon);
                 if (loLdcommon.gcErrormessage.Substring(0, 2) != "OK")
                 {
                     if (loLdcommon.gcConn.State == ConnectionState.Open)
@@ -159,15 +158,15 @@ namespace Bse6a7a_Otr_cpdeals
                         loExchangetable.Dispose();
                     }
 
-                    if (loBook != null)
+                    if (loSettlementmaster != null)
                     {
-                        loBook.Dispose();
+                        loSettlementmaster.Dispose();
                     }
 
                     return null;
                 }
 
-                if (loBook.Rows.Count == 0)
+                if (loSettlementmaster.Rows.Count == 0)
                 {
                     loLdcommon.gcErrormessage = "2307 - Exchange No. " + tcExchangecode.Trim() + " Booktype code " + tcOddlotT1booktypecode.Trim() + " for T+1 and T+1 settlement no " + tnT1OddlotSettlement.ToString() + "  reset period or inactive.";
 
@@ -181,9 +180,9 @@ namespace Bse6a7a_Otr_cpdeals
                         loExchangetable.Dispose();
                     }
 
-                    if (loBook != null)
+                    if (loSettlementmaster != null)
                     {
-                        loBook.Dispose();
+                        loSettlementmaster.Dispose();
                     }
 
                     return null;
@@ -320,138 +319,138 @@ namespace Bse6a7a_Otr_cpdeals
                 // The first part lists normal-book trades from both the regular settlement and the
                 // T+1 settlement. Only rows with a positive net amount and shares done, for
                 // clients enabled for the current operation, are included.
-                loStrb.AppendFormat("SELECT \'00A2CLT\' Recordtype, \'00125\' || G.Brokernumber Brokernumber, '' Exchange_code, '' Exchange_Member_code,", new object[0]);
-                loStrb.AppendFormat(" 'B' Deal_Type, B.Contractnumber Trade_Reference,TO_CHAR(B.Contractdate, 'DDMMYYYY') Trade_Date,TO_CHAR(B.Settlementdate, 'DDMMYYYY') Settlement_Date, G.Groupcode Scrip_code, E.Permitteddelivery Series, D.Isin Isin,", new object[0]);
-                loStrb.AppendFormat(" '0' Debt_Date,'0' Debt_Time,'00A2CLT' CMBP_Id,", new object[0]);
-                loStrb.AppendFormat(" '1' Book_Type,F.Branchcode Branch_Id,A.Clientcode Saud_Client_id, A.Clientname Party_BP_Name, '' Contra_Client_id, D.Companyname Security_Name, '' Trxn_Confirmation_No, TO_CHAR(SYSDATE, 'HH24:MI:SS') Trade_Time, '' Confirm_Time,'C' Cover_Unit_Ind,", new object[0]);
-                loStrb.AppendFormat(" '2' Participant_Type,B.Netamount Total_Amount,'' Status, '' clientcode ", new object[0]);
+                loStrb.AppendFormat("SELECT \'00A2CLT\' Recordtype, \'00125\' || G.Brokernumber Brokernumber, '' Exchange_code, '' Exchange_Member_code,");
+                loStrb.AppendFormat(" 'B' Deal_Type, B.Contractnumber Trade_Reference,TO_CHAR(B.Contractdate, 'DDMMYYYY') Trade_Date,TO_CHAR(B.Settlementdate, 'DDMMYYYY') Settlement_Date, G.Groupcode Scrip_code, E.Permitteddelivery Series, D.Isin Isin,");
+                loStrb.AppendFormat(" '0' Debt_Date,'0' Debt_Time,'00A2CLT' CMBP_Id,");
+                loStrb.AppendFormat(" '1' Book_Type,F.Branchcode Branch_Id,A.Clientcode Saud_Client_id, A.Clientname Party_BP_Name, '' Contra_Client_id, D.Companyname Security_Name, '' Trxn_Confirmation_No, TO_CHAR(SYSDATE, 'HH24:MI:SS') Trade_Time, '' Confirm_Time,'C' Cover_Unit_Ind,");
+                loStrb.AppendFormat(" '2' Participant_Type,B.Netamount Total_Amount,'' Status, '' clientcode ");
                 // The buysell, Instrumenttran and securityloan table names carry the data-session
                 // id as a suffix, so each session reads its own working tables.
-                loStrb.AppendFormat("FROM Client01 A,buysell" + tnDatasessionid + " B,Companymaster D,Client05 E,branches F,groupcompany G ", new object[0]);
-                loStrb.AppendFormat("WHERE A.Firmnumber =:pFirmnumber AND A.Firmnumber=B.Firmnumber ", new object[0]);
-                loStrb.AppendFormat("AND A.Clientcode=B.Clientcode AND B.Firmnumber=D.Firmnumber AND B.Isin=D.Isin ", new object[0]);
-                loStrb.AppendFormat("AND D.Isin=E.Isin AND A.Firmnumber=E.Firmnumber ", new object[0]);
-                loStrb.AppendFormat("AND A.Clientcode=E.Clientcode AND B.Boaccountid=E.Boaccountid ", new object[0]);
-                loStrb.AppendFormat("AND E.Firmnumber=F.Firmnumber AND E.Branchcode=F.Branchcode ", new object[0]);
-                loStrb.AppendFormat("AND F.Firmnumber=G.Firmnumber AND F.Groupcode=G.Groupcode ", new object[0]);
-                loStrb.AppendFormat(" AND ((B.Exchangecode =  :pExchangecode ", new object[0]);
-                loStrb.AppendFormat(" AND B.Booktypecode =  :pBooktypecode ", new object[0]);
+                loStrb.AppendFormat("FROM Client01 A,buysell" + tnDatasessionid + " B,Companymaster D,Client05 E,branches F,groupcompany G ");
+                loStrb.AppendFormat("WHERE A.Firmnumber =:pFirmnumber AND A.Firmnumber=B.Firmnumber ");
+                loStrb.AppendFormat("AND A.Clientcode=B.Clientcode AND B.Firmnumber=D.Firmnumber AND B.Isin=D.Isin ");
+                loStrb.AppendFormat("AND D.Isin=E.Isin AND A.Firmnumber=E.Firmnumber ");
+                loStrb.AppendFormat("AND A.Clientcode=E.Clientcode AND B.Boaccountid=E.Boaccountid ");
+                loStrb.AppendFormat("AND E.Firmnumber=F.Firmnumber AND E.Branchcode=F.Branchcode ");
+                loStrb.AppendFormat("AND F.Firmnumber=G.Firmnumber AND F.Groupcode=G.Groupcode ");
+                loStrb.AppendFormat(" AND ((B.Exchangecode =  :pExchangecode ");
+                loStrb.AppendFormat(" AND B.Booktypecode =  :pBooktypecode ");
                 // Settlement numbers are inlined as quoted text rather than bound. They come from
                 // int parameters, so they can only hold digits and a sign.
-                loStrb.AppendFormat(" AND B.Settlementnumber =  '" + tnSettlement.ToString().Trim() + "') ", new object[0]);
-                loStrb.AppendFormat(" OR (B.Exchangecode =  :pExchangecode ", new object[0]);
-                loStrb.AppendFormat(" AND B.Booktypecode =  :pT1booktypecode ", new object[0]);
-                loStrb.AppendFormat(" AND B.Settlementnumber =  '" + tnT1Settlement.ToString().Trim() + "')) ", new object[0]);
-                loStrb.AppendFormat(" AND B.Netamount >0 ", new object[0]);
+                loStrb.AppendFormat(" AND B.Settlementnumber =  '" + tnSettlement.ToString().Trim() + "') ");
+                loStrb.AppendFormat(" OR (B.Exchangecode =  :pExchangecode ");
+                loStrb.AppendFormat(" AND B.Booktypecode =  :pT1booktypecode ");
+                loStrb.AppendFormat(" AND B.Settlementnumber =  '" + tnT1Settlement.ToString().Trim() + "')) ");
+                loStrb.AppendFormat(" AND B.Netamount >0 ");
                 // The operation was already checked to be "CP & DEALS", so this branch always adds
                 // the Cpdeals conditions and the Otr branch is never taken.
                 if (tcExchangeOperation.Trim() == "CP & DEALS")
                 {
-                    loStrb.AppendFormat(" AND A.Cpdeals =1 ", new object[0]);
-                    loStrb.AppendFormat(" AND E.Cpdeals =1 ", new object[0]);
+                    loStrb.AppendFormat(" AND A.Cpdeals =1 ");
+                    loStrb.AppendFormat(" AND E.Cpdeals =1 ");
                 }
                 else
                 {
-                    loStrb.AppendFormat(" AND A.Otr =1 ", new object[0]);
-                    loStrb.AppendFormat(" AND E.Otr =1 ", new object[0]);
+                    loStrb.AppendFormat(" AND A.Otr =1 ");
+                    loStrb.AppendFormat(" AND E.Otr =1 ");
                 }
-                loStrb.AppendFormat(" AND A.Enabled =1 ", new object[0]);
-                loStrb.AppendFormat(" AND B.Sharesdone > 0 ", new object[0]);
+                loStrb.AppendFormat(" AND A.Enabled =1 ");
+                loStrb.AppendFormat(" AND B.Sharesdone > 0 ");
                 // The same branch filter text is appended to each UNION part. That text refers to
                 // B, so every part must keep the alias B for its main table.
-                loStrb.AppendFormat(lcSubhoname, new object[0]);
+                loStrb.AppendFormat(lcSubhoname);
 
 
-                loStrb.AppendFormat("  UNION ALL ", new object[0]);
+                loStrb.AppendFormat("  UNION ALL ");
 
 
                 // The second part repeats the trade select for the odd-lot book and its T+1
                 // settlement. Its column list must match the first part position by position for
                 // UNION ALL to work.
-                loStrb.AppendFormat("SELECT \'00A2CLT\' Recordtype, \'00125\' || G.Brokernumber Brokernumber, '' Exchange_code, '' Exchange_Member_code,", new object[0]);
-                loStrb.AppendFormat(" 'B' Deal_Type, B.Contractnumber Trade_Reference,TO_CHAR(B.Contractdate, 'DDMMYYYY') Trade_Date,TO_CHAR(B.Settlementdate, 'DDMMYYYY') Settlement_Date, G.Groupcode Scrip_code, E.Permitteddelivery Series, D.Isin Isin,", new object[0]);
-                loStrb.AppendFormat(" '0' Debt_Date,'0' Debt_Time,'00A2CLT' CMBP_Id,", new object[0]);
-                loStrb.AppendFormat(" '1' Book_Type,F.Branchcode Branch_Id,A.Clientcode Saud_Client_id, A.Clientname Party_BP_Name, '' Contra_Client_id, D.Companyname Security_Name, '' Trxn_Confirmation_No, TO_CHAR(SYSDATE, 'HH24:MI:SS') Trade_Time, '' Confirm_Time,'C' Cover_Unit_Ind,", new object[0]);
-                loStrb.AppendFormat(" '2' Participant_Type,B.Netamount Total_Amount,'' Status, '' clientcode ", new object[0]);
-                loStrb.AppendFormat("FROM Client01 A,buysell" + tnDatasessionid + " B,Companymaster D,Client05 E,branches F,groupcompany G ", new object[0]);
-                loStrb.AppendFormat("WHERE A.Firmnumber =:pFirmnumber AND A.Firmnumber=B.Firmnumber ", new object[0]);
-                loStrb.AppendFormat("AND A.Clientcode=B.Clientcode AND B.Firmnumber=D.Firmnumber AND B.Isin=D.Isin ", new object[0]);
-                loStrb.AppendFormat("AND D.Isin=E.Isin AND A.Firmnumber=E.Firmnumber ", new object[0]);
-                loStrb.AppendFormat("AND A.Clientcode=E.Clientcode AND B.Boaccountid=E.Boaccountid ", new object[0]);
-                loStrb.AppendFormat("AND E.Firmnumber=F.Firmnumber AND E.Branchcode=F.Branchcode ", new object[0]);
-                loStrb.AppendFormat("AND F.Firmnumber=G.Firmnumber AND F.Groupcode=G.Groupcode ", new object[0]);
-                loStrb.AppendFormat(" AND ((B.Exchangecode =  :pExchangecode ", new object[0]);
-                loStrb.AppendFormat(" AND B.Booktypecode =  :pOddlotbooktypecode ", new object[0]);
-                loStrb.AppendFormat(" AND B.Settlementnumber =  '" + tnOddlotSettlement.ToString().Trim() + "') ", new object[0]);
-                loStrb.AppendFormat(" OR (B.Exchangecode =  :pExchangecode ", new object[0]);
-                loStrb.AppendFormat(" AND B.Booktypecode =  :pOddlotT1booktypecode ", new object[0]);
-                loStrb.AppendFormat(" AND B.Settlementnumber =  '" + tnT1OddlotSettlement.ToString().Trim() + "')) ", new object[0]);
-                loStrb.AppendFormat(" AND B.Netamount >0 ", new object[0]);
+                loStrb.AppendFormat("SELECT \'00A2CLT\' Recordtype, \'00125\' || G.Brokernumber Brokernumber, '' Exchange_code, '' Exchange_Member_code,");
+                loStrb.AppendFormat(" 'B' Deal_Type, B.Contractnumber Trade_Reference,TO_CHAR(B.Contractdate, 'DDMMYYYY') Trade_Date,TO_CHAR(B.Settlementdate, 'DDMMYYYY') Settlement_Date, G.Groupcode Scrip_code, E.Permitteddelivery Series, D.Isin Isin,");
+                loStrb.AppendFormat(" '0' Debt_Date,'0' Debt_Time,'00A2CLT' CMBP_Id,");
+                loStrb.AppendFormat(" '1' Book_Type,F.Branchcode Branch_Id,A.Clientcode Saud_Client_id, A.Clientname Party_BP_Name, '' Contra_Client_id, D.Companyname Security_Name, '' Trxn_Confirmation_No, TO_CHAR(SYSDATE, 'HH24:MI:SS') Trade_Time, '' Confirm_Time,'C' Cover_Unit_Ind,");
+                loStrb.AppendFormat(" '2' Participant_Type,B.Netamount Total_Amount,'' Status, '' clientcode ");
+                loStrb.AppendFormat("FROM Client01 A,buysell" + tnDatasessionid + " B,Companymaster D,Client05 E,branches F,groupcompany G ");
+                loStrb.AppendFormat("WHERE A.Firmnumber =:pFirmnumber AND A.Firmnumber=B.Firmnumber ");
+                loStrb.AppendFormat("AND A.Clientcode=B.Clientcode AND B.Firmnumber=D.Firmnumber AND B.Isin=D.Isin ");
+                loStrb.AppendFormat("AND D.Isin=E.Isin AND A.Firmnumber=E.Firmnumber ");
+                loStrb.AppendFormat("AND A.Clientcode=E.Clientcode AND B.Boaccountid=E.Boaccountid ");
+                loStrb.AppendFormat("AND E.Firmnumber=F.Firmnumber AND E.Branchcode=F.Branchcode ");
+                loStrb.AppendFormat("AND F.Firmnumber=G.Firmnumber AND F.Groupcode=G.Groupcode ");
+                loStrb.AppendFormat(" AND ((B.Exchangecode =  :pExchangecode ");
+                loStrb.AppendFormat(" AND B.Booktypecode =  :pOddlotbooktypecode ");
+                loStrb.AppendFormat(" AND B.Settlementnumber =  '" + tnOddlotSettlement.ToString().Trim() + "') ");
+                loStrb.AppendFormat(" OR (B.Exchangecode =  :pExchangecode ");
+                loStrb.AppendFormat(" AND B.Booktypecode =  :pOddlotT1booktypecode ");
+                loStrb.AppendFormat(" AND B.Settlementnumber =  '" + tnT1OddlotSettlement.ToString().Trim() + "')) ");
+                loStrb.AppendFormat(" AND B.Netamount >0 ");
 
                 if (tcExchangeOperation.Trim() == "CP & DEALS")
                 {
-                    loStrb.AppendFormat(" AND A.Cpdeals =1 ", new object[0]);
-                    loStrb.AppendFormat(" AND E.Cpdeals =1 ", new object[0]);
+                    loStrb.AppendFormat(" AND A.Cpdeals =1 ");
+                    loStrb.AppendFormat(" AND E.Cpdeals =1 ");
                 }
                 else
                 {
-                    loStrb.AppendFormat(" AND A.Otr =1 ", new object[0]);
-                    loStrb.AppendFormat(" AND E.Otr =1 ", new object[0]);
+                    loStrb.AppendFormat(" AND A.Otr =1 ");
+                    loStrb.AppendFormat(" AND E.Otr =1 ");
                 }
-                loStrb.AppendFormat(" AND A.Enabled =1 ", new object[0]);
-                loStrb.AppendFormat(" AND B.Sharesdone > 0 ", new object[0]);
-                loStrb.AppendFormat(lcSubhoname, new object[0]);
+                loStrb.AppendFormat(" AND A.Enabled =1 ");
+                loStrb.AppendFormat(" AND B.Sharesdone > 0 ");
+                loStrb.AppendFormat(lcSubhoname);
 
 
-                loStrb.AppendFormat("  UNION ALL ", new object[0]);
+                loStrb.AppendFormat("  UNION ALL ");
 
 
                 // The third part lists corporate-action inwards that are not cancelled, with deal
                 // type 'I'. The transaction date is used for both the trade date and the
                 // settlement date.
-                loStrb.AppendFormat("SELECT \'00A2CLT\' Recordtype, \'00125\' || G.Brokernumber Brokernumber, '' Exchange_code, '' Exchange_Member_code,", new object[0]);
-                loStrb.AppendFormat(" 'I' Deal_Type, '' Trade_Reference,TO_CHAR(B.Transactiondate, 'DDMMYYYY') Trade_Date,TO_CHAR(B.Transactiondate, 'DDMMYYYY') Settlement_Date, G.Groupcode Scrip_code,'EQ' Series, D.Isin Isin,", new object[0]);
-                loStrb.AppendFormat(" '0' Debt_Date,'0' Debt_Time,'00A2CLT' CMBP_Id,", new object[0]);
-                loStrb.AppendFormat(" '1' Book_Type,F.Branchcode Branch_Id,A.Clientcode Saud_Client_id, A.Clientname Party_BP_Name, '' Contra_Client_id, D.Companyname Security_Name, '' Trxn_Confirmation_No, TO_CHAR(SYSDATE, 'HH24:MI:SS') Trade_Time, '' Confirm_Time,'C' Cover_Unit_Ind,", new object[0]);
-                loStrb.AppendFormat(" '2' Participant_Type,B.Totalamount Total_Amount,'' Status, '' clientcode ", new object[0]);
-                loStrb.AppendFormat("FROM Client01 A,Instrumenttran" + tnDatasessionid + " B,Companymaster D,branches F,groupcompany G ", new object[0]);
-                loStrb.AppendFormat("WHERE A.Firmnumber =:pFirmnumber AND B.Firmnumber=:pFirmnumber ", new object[0]);
-                loStrb.AppendFormat("AND B.Financialyear =:pFinancialyear AND A.Firmnumber=B.Firmnumber ", new object[0]);
-                loStrb.AppendFormat("AND A.Clientcode=B.Clientcode AND B.Isin=D.Isin ", new object[0]);
-                loStrb.AppendFormat("AND A.Firmnumber=F.Firmnumber AND A.Branchcode=F.Branchcode ", new object[0]);
-                loStrb.AppendFormat("AND F.Firmnumber=G.Firmnumber AND F.Groupcode=G.Groupcode ", new object[0]);
-                loStrb.AppendFormat("AND B.Firmnumber=D.Firmnumber AND B.Isin=D.Isin ", new object[0]);
-                loStrb.AppendFormat("AND B.Fieldname ='CORPORATEACTIONINWARD' AND B.Cancel =0 ", new object[0]);
-                loStrb.AppendFormat(" AND A.Enabled =1 ", new object[0]);
-                loStrb.AppendFormat(" AND B.Totalquantity > 0 ", new object[0]);
-                loStrb.AppendFormat(lcSubhoname, new object[0]);
+                loStrb.AppendFormat("SELECT \'00A2CLT\' Recordtype, \'00125\' || G.Brokernumber Brokernumber, '' Exchange_code, '' Exchange_Member_code,");
+                loStrb.AppendFormat(" 'I' Deal_Type, '' Trade_Reference,TO_CHAR(B.Transactiondate, 'DDMMYYYY') Trade_Date,TO_CHAR(B.Transactiondate, 'DDMMYYYY') Settlement_Date, G.Groupcode Scrip_code,'EQ' Series, D.Isin Isin,");
+                loStrb.AppendFormat(" '0' Debt_Date,'0' Debt_Time,'00A2CLT' CMBP_Id,");
+                loStrb.AppendFormat(" '1' Book_Type,F.Branchcode Branch_Id,A.Clientcode Saud_Client_id, A.Clientname Party_BP_Name, '' Contra_Client_id, D.Companyname Security_Name, '' Trxn_Confirmation_No, TO_CHAR(SYSDATE, 'HH24:MI:SS') Trade_Time, '' Confirm_Time,'C' Cover_Unit_Ind,");
+                loStrb.AppendFormat(" '2' Participant_Type,B.Totalamount Total_Amount,'' Status, '' clientcode ");
+                loStrb.AppendFormat("FROM Client01 A,Instrumenttran" + tnDatasessionid + " B,Companymaster D,branches F,groupcompany G ");
+                loStrb.AppendFormat("WHERE A.Firmnumber =:pFirmnumber AND B.Firmnumber=:pFirmnumber ");
+                loStrb.AppendFormat("AND B.Financialyear =:pFinancialyear AND A.Firmnumber=B.Firmnumber ");
+                loStrb.AppendFormat("AND A.Clientcode=B.Clientcode AND B.Isin=D.Isin ");
+                loStrb.AppendFormat("AND A.Firmnumber=F.Firmnumber AND A.Branchcode=F.Branchcode ");
+                loStrb.AppendFormat("AND F.Firmnumber=G.Firmnumber AND F.Groupcode=G.Groupcode ");
+                loStrb.AppendFormat("AND B.Firmnumber=D.Firmnumber AND B.Isin=D.Isin ");
+                loStrb.AppendFormat("AND B.Fieldname ='CORPORATEACTIONINWARD' AND B.Cancel =0 ");
+                loStrb.AppendFormat(" AND A.Enabled =1 ");
+                loStrb.AppendFormat(" AND B.Totalquantity > 0 ");
+                loStrb.AppendFormat(lcSubhoname);
 
 
-                loStrb.AppendFormat("  UNION ALL ", new object[0]);
+                loStrb.AppendFormat("  UNION ALL ");
 
 
                 // The fourth part lists security loans, with deal type 'D'. The loan end date is
                 // used for both dates and the total value is used as the amount.
-                loStrb.AppendFormat("SELECT \'00A2CLT\' Recordtype, \'00125\' || G.Brokernumber Brokernumber, '' Exchange_code, '' Exchange_Member_code,", new object[0]);
-                loStrb.AppendFormat(" 'D' Deal_Type, '' Trade_Reference,TO_CHAR(B.Loantodate, 'DDMMYYYY') Trade_Date,TO_CHAR(B.Loantodate, 'DDMMYYYY') Settlement_Date, G.Groupcode Scrip_code,'EQ' Series, D.Isin Isin,", new object[0]);
-                loStrb.AppendFormat(" '0' Debt_Date,'0' Debt_Time,'00A2CLT' CMBP_Id,", new object[0]);
-                loStrb.AppendFormat(" '1' Book_Type,F.Branchcode Branch_Id,A.Clientcode Saud_Client_id, A.Clientname Party_BP_Name, '' Contra_Client_id, D.Companyname Security_Name, '' Trxn_Confirmation_No, TO_CHAR(SYSDATE, 'HH24:MI:SS') Trade_Time, '' Confirm_Time,'C' Cover_Unit_Ind,", new object[0]);
-                loStrb.AppendFormat(" '2' Participant_Type,B.Totalvalue Total_Amount,'' Status, '' clientcode ", new object[0]);
-                loStrb.AppendFormat("FROM Client01 A,securityloan" + tnDatasessionid + " B,Companymaster D,branches F,groupcompany G ", new object[0]);
-                loStrb.AppendFormat("WHERE A.Firmnumber =:pFirmnumber AND B.Firmnumber=:pFirmnumber ", new object[0]);
-                loStrb.AppendFormat("AND B.Financialyear =:pFinancialyear AND A.Firmnumber=B.Firmnumber ", new object[0]);
-                loStrb.AppendFormat("AND A.Clientcode=B.Clientcode AND B.Isin=D.Isin ", new object[0]);
-                loStrb.AppendFormat("AND A.Firmnumber=F.Firmnumber AND A.Branchcode=F.Branchcode ", new object[0]);
-                loStrb.AppendFormat("AND F.Firmnumber=G.Firmnumber AND F.Groupcode=G.Groupcode ", new object[0]);
-                loStrb.AppendFormat("AND B.Firmnumber=D.Firmnumber AND B.Isin=D.Isin ", new object[0]);
-                loStrb.AppendFormat(" AND A.Enabled =1 ", new object[0]);
-                loStrb.AppendFormat(" AND B.Quantity > 0 ", new object[0]);
-                loStrb.AppendFormat(lcSubhoname, new object[0]);
+                loStrb.AppendFormat("SELECT \'00A2CLT\' Recordtype, \'00125\' || G.Brokernumber Brokernumber, '' Exchange_code, '' Exchange_Member_code,");
+                loStrb.AppendFormat(" 'D' Deal_Type, '' Trade_Reference,TO_CHAR(B.Loantodate, 'DDMMYYYY') Trade_Date,TO_CHAR(B.Loantodate, 'DDMMYYYY') Settlement_Date, G.Groupcode Scrip_code,'EQ' Series, D.Isin Isin,");
+                loStrb.AppendFormat(" '0' Debt_Date,'0' Debt_Time,'00A2CLT' CMBP_Id,");
+                loStrb.AppendFormat(" '1' Book_Type,F.Branchcode Branch_Id,A.Clientcode Saud_Client_id, A.Clientname Party_BP_Name, '' Contra_Client_id, D.Companyname Security_Name, '' Trxn_Confirmation_No, TO_CHAR(SYSDATE, 'HH24:MI:SS') Trade_Time, '' Confirm_Time,'C' Cover_Unit_Ind,");
+                loStrb.AppendFormat(" '2' Participant_Type,B.Totalvalue Total_Amount,'' Status, '' clientcode ");
+                loStrb.AppendFormat("FROM Client01 A,securityloan" + tnDatasessionid + " B,Companymaster D,branches F,groupcompany G ");
+                loStrb.AppendFormat("WHERE A.Firmnumber =:pFirmnumber AND B.Firmnumber=:pFirmnumber ");
+                loStrb.AppendFormat("AND B.Financialyear =:pFinancialyear AND A.Firmnumber=B.Firmnumber ");
+                loStrb.AppendFormat("AND A.Clientcode=B.Clientcode AND B.Isin=D.Isin ");
+                loStrb.AppendFormat("AND A.Firmnumber=F.Firmnumber AND A.Branchcode=F.Branchcode ");
+                loStrb.AppendFormat("AND F.Firmnumber=G.Firmnumber AND F.Groupcode=G.Groupcode ");
+                loStrb.AppendFormat("AND B.Firmnumber=D.Firmnumber AND B.Isin=D.Isin ");
+                loStrb.AppendFormat(" AND A.Enabled =1 ");
+                loStrb.AppendFormat(" AND B.Quantity > 0 ");
+                loStrb.AppendFormat(lcSubhoname);
 
 
                 // The ORDER BY applies to the whole UNION, so it must use the column aliases Isin
                 // and Saud_Client_id.
-                loStrb.AppendFormat(" ORDER BY Isin,Saud_Client_id ", new object[0]);
+                loStrb.AppendFormat(" ORDER BY Isin,Saud_Client_id ");
 
                 OracleDataAdapter loAdapter = new OracleDataAdapter(loStrb.ToString(), loLdcommon.gcConn);
                 loAdapter.SelectCommand.BindByName = true;
@@ -459,7 +458,7 @@ namespace Bse6a7a_Otr_cpdeals
                 // The adapter is kept on the shared object so that the finally block can dispose
                 // it.
                 loLdcommon.moDataadapter = loAdapter;
-                int lnRowsAffected = loLdcommon.moDataadapter.Fill(loExpcpdealmismatch);
+                loLdcommon.moDataadapter.Fill(loExpcpdealmismatch);
 
                 // An empty result across all four parts is treated as an error, and no file is
                 // written.
@@ -471,9 +470,9 @@ namespace Bse6a7a_Otr_cpdeals
                         loLdcommon.gcConn.Close();
                     }
 
-                    if (loBook != null)
+                    if (loSettlementmaster != null)
                     {
-                        loBook.Dispose();
+                        loSettlementmaster.Dispose();
                     }
 
                     if (loExchangetable != null)
@@ -486,7 +485,7 @@ namespace Bse6a7a_Otr_cpdeals
                         loExpcpdealmismatch.Dispose();
                     }
 
-                    loBook = null;
+                    loSettlementmaster = null;
                     loExchangetable = null;
                     loExpcpdealmismatch = null;
 
@@ -529,21 +528,21 @@ namespace Bse6a7a_Otr_cpdeals
                     // "CC__00125123_050324.txt".
                     lcTextFileName = lcFilepath + "CC_" + "_" + Convert.ToString(loExpcpdealmismatch.Rows[0]["Brokernumber"]).Trim() + "_" + tdTransactiondate.ToString("ddMMyy") + ".txt";
 
-                    loSw = new StreamWriter(lcTextFileName);
+                    loStreamwriter = new StreamWriter(lcTextFileName);
                     // The header carries the total record count, which is taken before the rows
                     // are written. For example, 12 rows give "...~Total Records~12", followed by
                     // 12 detail lines.
-                    loSw.WriteLine("H~CMBP_ID~00A2CLT~Brokernumber~" + Convert.ToString(loExpcpdealmismatch.Rows[0]["Brokernumber"]).Trim() + "~Trade_Date~" + tdTransactiondate.ToString("ddMMyy") + "~Total Records~" + Convert.ToString(loExpcpdealmismatch.Rows.Count));
+                    loStreamwriter.WriteLine("H~CMBP_ID~00A2CLT~Brokernumber~" + Convert.ToString(loExpcpdealmismatch.Rows[0]["Brokernumber"]).Trim() + "~Trade_Date~" + tdTransactiondate.ToString("ddMMyy") + "~Total Records~" + Convert.ToString(loExpcpdealmismatch.Rows.Count));
 
                     for (int j = 0; j <= loExpcpdealmismatch.Rows.Count - 1; j++)
                     {
-                        loSw.WriteLine("~" + Convert.ToString(loExpcpdealmismatch.Rows[j]["Trade_Reference"]).Trim() + "~" + Convert.ToString(loExpcpdealmismatch.Rows[j]["Saud_Client_id"]).Trim() + "~" + Convert.ToString(loExpcpdealmismatch.Rows[j]["Party_BP_Name"]).Trim());
+                        loStreamwriter.WriteLine("~" + Convert.ToString(loExpcpdealmismatch.Rows[j]["Trade_Reference"]).Trim() + "~" + Convert.ToString(loExpcpdealmismatch.Rows[j]["Saud_Client_id"]).Trim() + "~" + Convert.ToString(loExpcpdealmismatch.Rows[j]["Party_BP_Name"]).Trim());
                         lnTotaloutputrecords++;
                     }
 
-                    if (loSw != null)
+                    if (loStreamwriter != null)
                     {
-                        loSw.Close();
+                        loStreamwriter.Close();
                     }
                 }
 
@@ -551,8 +550,8 @@ namespace Bse6a7a_Otr_cpdeals
 
                 // The same file statistics are recorded twice, once for the normal book and once
                 // for the odd-lot book, so that each settlement shows the import.
-                string lcRetval = loLdcommon.setUserImportFilesstat(tdTransactiondate, "CLIENT_CODE_IMPORT", lcTextFileName, tcExchangecode, tcBooktypecode, tnSettlement, lnTotalinputrecords, lnTotaloutputrecords, new FileInfo(lcTextFileName).Length, File.GetLastWriteTime(lcTextFileName), 0, 0);
-                string lcRetvalodd = loLdcommon.setUserImportFilesstat(tdTransactiondate, "CLIENT_CODE_IMPORT", lcTextFileName, tcExchangecode, tcOddlotbooktypecode, tnOddlotSettlement, lnTotalinputrecords, lnTotaloutputrecords, new FileInfo(lcTextFileName).Length, File.GetLastWriteTime(lcTextFileName), 0, 0);
+                loLdcommon.setUserImportFilesstat(tdTransactiondate, "CLIENT_CODE_IMPORT", lcTextFileName, tcExchangecode, tcBooktypecode, tnSettlement, lnTotalinputrecords, lnTotaloutputrecords, new FileInfo(lcTextFileName).Length, File.GetLastWriteTime(lcTextFileName), 0, 0);
+                loLdcommon.setUserImportFilesstat(tdTransactiondate, "CLIENT_CODE_IMPORT", lcTextFileName, tcExchangecode, tcOddlotbooktypecode, tnOddlotSettlement, lnTotalinputrecords, lnTotaloutputrecords, new FileInfo(lcTextFileName).Length, File.GetLastWriteTime(lcTextFileName), 0, 0);
 
                 tcClientcodeFiletoimport = lcTextFileName;
 
@@ -569,14 +568,14 @@ namespace Bse6a7a_Otr_cpdeals
                 loStrb?.Clear();
                 loStrb = null;
 
-                loSw?.Dispose();
-                loSw = null;
+                loStreamwriter?.Dispose();
+                loStreamwriter = null;
 
                 loExchangetable?.Dispose();
                 loExchangetable = null;
 
-                loBook?.Dispose();
-                loBook = null;
+                loSettlementmaster?.Dispose();
+                loSettlementmaster = null;
 
                 return loExpcpdealmismatch;
             }
@@ -601,9 +600,9 @@ namespace Bse6a7a_Otr_cpdeals
                     loLdcommon.gcConn.Close();
                 }
 
-                if (loSw != null)
+                if (loStreamwriter != null)
                 {
-                    loSw.Close();
+                    loStreamwriter.Close();
                 }
 
                 // The output path is cleared on failure, so the caller never receives a file name

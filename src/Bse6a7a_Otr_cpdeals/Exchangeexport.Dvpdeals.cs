@@ -37,7 +37,7 @@ namespace Bse6a7a_Otr_cpdeals {
                 return null;
             }
 
-            StreamWriter sw = null;
+            StreamWriter loStreamwriter = null;
             string lcQuery = string.Empty;
 
             try {
@@ -61,7 +61,7 @@ namespace Bse6a7a_Otr_cpdeals {
 
                 // get the file format
 
-                int lnOperation = 5;
+                int lnQueryoption = 5;
 
                 // The exchange parameters only confirm that a file format exists for the exchange
                 // code. No value from them is used later.
@@ -102,8 +102,8 @@ namespace Bse6a7a_Otr_cpdeals {
 
                 DataTable tblsettlementmasterT1 = new DataTable();
 
-                // lnOperation 5 is passed unchanged to both settlement lookups.
-                tblsettlementmasterT1 = loLdAddon.getSettlementmaster(tnDatasessionid, lnOperation, tcExchangecode, tcT1booktypecode, tnT1Settlement, System.DateTime.Now, loLdcommon);
+                // lnQueryoption 5 is passed unchanged to both settlement lookups.
+                tblsettlementmasterT1 = loLdAddon.getSettlementmaster(tnDatasessionid, lnQueryoption, tcExchangecode, tcT1booktypecode, tnT1Settlement, System.DateTime.Now, loLdcommon);
 
 
                 if (loLdcommon.gcErrormessage.Substring(0, 2) != "OK") {
@@ -149,11 +149,11 @@ namespace Bse6a7a_Otr_cpdeals {
 
 
                 // odd lot settlement
-                lnOperation = 5;
+                lnQueryoption = 5;
 
                 // The odd-lot settlement must also exist in the settlement master. Otherwise
                 // nothing is exported.
-                tblsettlementmasterT1 = loLdAddon.getSettlementmaster(tnDatasessionid, lnOperation, tcExchangecode, tcOddlotT1booktypecode, tnT1OddlotSettlement, System.DateTime.Now, loLdcommon);
+                tblsettlementmasterT1 = loLdAddon.getSettlementmaster(tnDatasessionid, lnQueryoption, tcExchangecode, tcOddlotT1booktypecode, tnT1OddlotSettlement, System.DateTime.Now, loLdcommon);
 
 
                 if (loLdcommon.gcErrormessage.Substring(0, 2) != "OK") {
@@ -266,42 +266,42 @@ namespace Bse6a7a_Otr_cpdeals {
 
                 //________________________________________________________________
 
-                DataTable tblsettlementmaster = new DataTable();
-                StringBuilder lcSqlstr;
-                lcSqlstr = new StringBuilder();
+                DataTable tblDeals = new DataTable();
+                StringBuilder loSql;
+                loSql = new StringBuilder();
 
                 // T+1 and odd lot deals
-                lcSqlstr.AppendFormat("select distinct (...) from (...) where (...)");
-                lcSqlstr.AppendFormat(" and (...) = :tcfinancialyear");
-                lcSqlstr.AppendFormat(" and (...)");
-                lcSqlstr.AppendFormat(" and (...) = :tcfirmnumber");
+                loSql.AppendFormat("select distinct (...) from (...) where (...)");
+                loSql.AppendFormat(" and (...) = :tcfinancialyear");
+                loSql.AppendFormat(" and (...)");
+                loSql.AppendFormat(" and (...) = :tcfirmnumber");
                 // The branch list is spliced into the SQL as text. The branch values themselves
                 // travel only as bind parameters. A user with no branch restriction has no list.
-                lcSqlstr.AppendFormat(lcSubbrancheslist == "" ? "" : " and (...) IN " + lcSubbrancheslist);
-                lcSqlstr.AppendFormat(" and (...)");
-                lcSqlstr.AppendFormat(" and (((...) = :tcexchangecode");
-                lcSqlstr.AppendFormat(" and (...) = :tct1booktypecode");
-                lcSqlstr.AppendFormat(" and (...) = :tnt1settlement)");
-                lcSqlstr.AppendFormat(" or ((...) = :tcexchangecode");
-                lcSqlstr.AppendFormat(" and (...) = :tcoddlotbooktypecode");
-                lcSqlstr.AppendFormat(" and (...) = :tnoddlotsettlement))");
-                lcSqlstr.AppendFormat(" and (...)");
-                lcSqlstr.AppendFormat(" and (...) = :tdtransactiondate");
+                loSql.AppendFormat(lcSubbrancheslist == "" ? "" : " and (...) IN " + lcSubbrancheslist);
+                loSql.AppendFormat(" and (...)");
+                loSql.AppendFormat(" and (((...) = :tcexchangecode");
+                loSql.AppendFormat(" and (...) = :tct1booktypecode");
+                loSql.AppendFormat(" and (...) = :tnt1settlement)");
+                loSql.AppendFormat(" or ((...) = :tcexchangecode");
+                loSql.AppendFormat(" and (...) = :tcoddlotbooktypecode");
+                loSql.AppendFormat(" and (...) = :tnoddlotsettlement))");
+                loSql.AppendFormat(" and (...)");
+                loSql.AppendFormat(" and (...) = :tdtransactiondate");
 
                 // F&O deals
-                lcSqlstr.AppendFormat(" union all select distinct (...) from (...) where (...)");
-                lcSqlstr.AppendFormat(" and (...) = :tcfinancialyear");
-                lcSqlstr.AppendFormat(" and (...)");
-                lcSqlstr.AppendFormat(" and (...) = :tcfirmnumber");
-                lcSqlstr.AppendFormat(lcSubbrancheslist == "" ? "" : " and (...) IN " + lcSubbrancheslist.Replace("(...)", "(...)"));
-                lcSqlstr.AppendFormat(" and (...) = :tcfoexchangecode");
-                lcSqlstr.AppendFormat(" and (...) = :tcfobooktypecode");
-                lcSqlstr.AppendFormat(" and (...) = :tnfosettlement");
-                lcSqlstr.AppendFormat(" and (...) = :tdtransactiondate");
-                lcSqlstr.AppendFormat(" and (...) order by (...)");
+                loSql.AppendFormat(" union all select distinct (...) from (...) where (...)");
+                loSql.AppendFormat(" and (...) = :tcfinancialyear");
+                loSql.AppendFormat(" and (...)");
+                loSql.AppendFormat(" and (...) = :tcfirmnumber");
+                loSql.AppendFormat(lcSubbrancheslist == "" ? "" : " and (...) IN " + lcSubbrancheslist.Replace("(...)", "(...)"));
+                loSql.AppendFormat(" and (...) = :tcfoexchangecode");
+                loSql.AppendFormat(" and (...) = :tcfobooktypecode");
+                loSql.AppendFormat(" and (...) = :tnfosettlement");
+                loSql.AppendFormat(" and (...) = :tdtransactiondate");
+                loSql.AppendFormat(" and (...) order by (...)");
 
 
-                loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlstr.ToString(), loLdcommon.gcConn);
+                loLdcommon.moDataadapter = new OracleDataAdapter(loSql.ToString(), loLdcommon.gcConn);
                 // Bind by name is required because :tcexchangecode, :tcfinancialyear,
                 // :tcfirmnumber and :tdtransactiondate each appear in both halves of the union.
                 // The parameters are also added in a different order from the SQL text. ODP.NET
@@ -328,10 +328,10 @@ namespace Bse6a7a_Otr_cpdeals {
                     loLdcommon.moDataadapter.SelectCommand.Parameters.Add(loBranchparameter.Key, loBranchparameter.Value);
                 }
 
-                loLdcommon.moDataadapter.Fill(tblsettlementmaster);
+                loLdcommon.moDataadapter.Fill(tblDeals);
 
                 // An empty result is treated as an error, and no files are created for that date.
-                if (tblsettlementmaster.Rows.Count == 0) {
+                if (tblDeals.Rows.Count == 0) {
                     loLdcommon.gcErrormessage = "No Any Data Available For the given Date " + tdTransactiondate.ToString("dd/MM/yyyy");
                     if (loLdcommon.gcConn.State == ConnectionState.Open) {
                         loLdcommon.gcConn.Close();
@@ -340,32 +340,32 @@ namespace Bse6a7a_Otr_cpdeals {
                     tblexchparameter?.Dispose();
                     tblFileexport?.Dispose();
                     tblsettlementmasterT1?.Dispose();
-                    tblsettlementmaster?.Dispose();
+                    tblDeals?.Dispose();
 
 
                     tblexchparameter = null;
                     tblFileexport = null;
                     tblsettlementmasterT1 = null;
-                    tblsettlementmaster = null;
+                    tblDeals = null;
 
                     return null;
                 }
 
 
                 //get file path
-                string lcFilepaths = string.Empty;
+                string lcFilepath = string.Empty;
 
                 // A blank path writes the files into the user's temp folder.
                 if (tcFilepath.Trim() == "") {
-                    lcFilepaths = Path.GetTempPath();
+                    lcFilepath = Path.GetTempPath();
                 } else {
-                    lcFilepaths = tcFilepath.Trim();
+                    lcFilepath = tcFilepath.Trim();
                 }
 
                 // If the folder cannot be created, the method returns null. Any message is
                 // whatever Createdirectory left in gcErrormessage.
-                if (!Directory.Exists(lcFilepaths)) {
-                    if (loLdcommon.Createdirectory(lcFilepaths) == false) {
+                if (!Directory.Exists(lcFilepath)) {
+                    if (loLdcommon.Createdirectory(lcFilepath) == false) {
                         return null;
                     }
                 }
@@ -384,7 +384,7 @@ namespace Bse6a7a_Otr_cpdeals {
 
                 // lnRecords and lnCount both end up equal to the row count, since every row is
                 // written exactly once.
-                int lnRecords = tblsettlementmaster.Rows.Count;
+                int lnRecords = tblDeals.Rows.Count;
 
                 int lnCount = 0;
 
@@ -393,94 +393,94 @@ namespace Bse6a7a_Otr_cpdeals {
 
                     // The name is <folder>\<POSTING_FILENAME>_<RECORD_TYPE>_<ddMMyyyy of the trade
                     // date>_c1.txt, each part trimmed.
-                    lcFilename = lcFilepaths + @"\" + Convert.ToString(tblsettlementmaster.Rows[0]["POSTING_FILENAME"]).Trim() + "_" + Convert.ToString(tblsettlementmaster.Rows[0]["RECORD_TYPE"]).Trim() + "_" + tdTransactiondate.ToString("ddMMyyyy") + "_c1" + ".txt";
+                    lcFilename = lcFilepath + @"\" + Convert.ToString(tblDeals.Rows[0]["POSTING_FILENAME"]).Trim() + "_" + Convert.ToString(tblDeals.Rows[0]["RECORD_TYPE"]).Trim() + "_" + tdTransactiondate.ToString("ddMMyyyy") + "_c1" + ".txt";
 
                     DataRow lrFilename = tblfilename.NewRow();
                     lrFilename["filename"] = lcFilename;
                     tblfilename.Rows.Add(lrFilename);
 
-                    string lcFilenames = Convert.ToString(tblsettlementmaster.Rows[0]["RECORD_TYPE"]);
+                    string lcRecordtype = Convert.ToString(tblDeals.Rows[0]["RECORD_TYPE"]);
 
-                    sw = new StreamWriter(lcFilename);
+                    loStreamwriter = new StreamWriter(lcFilename);
 
                     // A new file starts whenever RECORD_TYPE differs from the previous row. This
                     // relies on the query's ordering keeping each record type together. If a type
                     // came back later, the same name would be built again and the new StreamWriter
                     // would overwrite that file.
-                    for (int lnLoop = 0; lnLoop <= tblsettlementmaster.Rows.Count - 1; lnLoop++) {
+                    for (int lnLoop = 0; lnLoop <= tblDeals.Rows.Count - 1; lnLoop++) {
                         //if file name changed, create new file
-                        if (Convert.ToString(tblsettlementmaster.Rows[lnLoop]["RECORD_TYPE"]) != lcFilenames) {
-                            if (sw != null) {
-                                sw.Close();
+                        if (Convert.ToString(tblDeals.Rows[lnLoop]["RECORD_TYPE"]) != lcRecordtype) {
+                            if (loStreamwriter != null) {
+                                loStreamwriter.Close();
                             }
 
 
                             // The base name always comes from POSTING_FILENAME of the first row.
                             // Only the record type part changes between files.
-                            lcFilename = lcFilepaths + @"\" + Convert.ToString(tblsettlementmaster.Rows[0]["POSTING_FILENAME"]).Trim() + "_" + Convert.ToString(tblsettlementmaster.Rows[lnLoop]["RECORD_TYPE"]).Trim() + "_" + tdTransactiondate.ToString("ddMMyyyy") + "_c1" + ".txt";
+                            lcFilename = lcFilepath + @"\" + Convert.ToString(tblDeals.Rows[0]["POSTING_FILENAME"]).Trim() + "_" + Convert.ToString(tblDeals.Rows[lnLoop]["RECORD_TYPE"]).Trim() + "_" + tdTransactiondate.ToString("ddMMyyyy") + "_c1" + ".txt";
                             lrFilename = tblfilename.NewRow();
                             lrFilename["filename"] = lcFilename;
                             tblfilename.Rows.Add(lrFilename);
 
-                            lcFilenames = Convert.ToString(tblsettlementmaster.Rows[lnLoop]["RECORD_TYPE"]);
+                            lcRecordtype = Convert.ToString(tblDeals.Rows[lnLoop]["RECORD_TYPE"]);
 
-                            sw = new StreamWriter(lcFilename);
+                            loStreamwriter = new StreamWriter(lcFilename);
                         }
 
 
                         // Import layout: MARKET first, then fifteen trimmed fields, tab separated.
-                        sw.WriteLine(Convert.ToString(tblsettlementmaster.Rows[lnLoop]["MARKET"]) + "\t" + Convert.ToString(tblsettlementmaster.Rows[lnLoop]["TRANSFERTYPE"]).Trim() + "\t" + Convert.ToString(tblsettlementmaster.Rows[lnLoop]["TRANSFEROPTION"]).Trim() + "\t" + Convert.ToString(tblsettlementmaster.Rows[lnLoop]["TRADE_DATE"]).Trim() + "\t" + Convert.ToString(tblsettlementmaster.Rows[lnLoop]["POSTING_FILENAME"]).Trim() + "\t" + Convert.ToString(tblsettlementmaster.Rows[lnLoop]["NOTIFICATION_SERIAL"]).Trim() + "\t" + Convert.ToString(tblsettlementmaster.Rows[lnLoop]["DP_ID"]).Trim() + "\t" + Convert.ToString(tblsettlementmaster.Rows[lnLoop]["DP_NAME"]).Trim() + "\t" + Convert.ToString(tblsettlementmaster.Rows[lnLoop]["PARTICIPANT_CODE"]).Trim() + "\t" + Convert.ToString(tblsettlementmaster.Rows[lnLoop]["UCC_CODE"]).Trim() + "\t" + Convert.ToString(tblsettlementmaster.Rows[lnLoop]["CLIENT_BO_ID"]).Trim() + "\t" + Convert.ToString(tblsettlementmaster.Rows[lnLoop]["CLIENT_NAME"]).Trim() + "\t" + Convert.ToString(tblsettlementmaster.Rows[lnLoop]["ISIN"]).Trim() + "\t" + Convert.ToString(tblsettlementmaster.Rows[lnLoop]["TRANSACTION_CODE"]).Trim() + "\t" + Convert.ToString(tblsettlementmaster.Rows[lnLoop]["BILLABLE_QUANTITY"]).Trim() + "\t" + Convert.ToString(tblsettlementmaster.Rows[lnLoop]["SETTLEMENT_NUMBER"]).Trim());
+                        loStreamwriter.WriteLine(Convert.ToString(tblDeals.Rows[lnLoop]["MARKET"]) + "\t" + Convert.ToString(tblDeals.Rows[lnLoop]["TRANSFERTYPE"]).Trim() + "\t" + Convert.ToString(tblDeals.Rows[lnLoop]["TRANSFEROPTION"]).Trim() + "\t" + Convert.ToString(tblDeals.Rows[lnLoop]["TRADE_DATE"]).Trim() + "\t" + Convert.ToString(tblDeals.Rows[lnLoop]["POSTING_FILENAME"]).Trim() + "\t" + Convert.ToString(tblDeals.Rows[lnLoop]["NOTIFICATION_SERIAL"]).Trim() + "\t" + Convert.ToString(tblDeals.Rows[lnLoop]["DP_ID"]).Trim() + "\t" + Convert.ToString(tblDeals.Rows[lnLoop]["DP_NAME"]).Trim() + "\t" + Convert.ToString(tblDeals.Rows[lnLoop]["PARTICIPANT_CODE"]).Trim() + "\t" + Convert.ToString(tblDeals.Rows[lnLoop]["UCC_CODE"]).Trim() + "\t" + Convert.ToString(tblDeals.Rows[lnLoop]["CLIENT_BO_ID"]).Trim() + "\t" + Convert.ToString(tblDeals.Rows[lnLoop]["CLIENT_NAME"]).Trim() + "\t" + Convert.ToString(tblDeals.Rows[lnLoop]["ISIN"]).Trim() + "\t" + Convert.ToString(tblDeals.Rows[lnLoop]["TRANSACTION_CODE"]).Trim() + "\t" + Convert.ToString(tblDeals.Rows[lnLoop]["BILLABLE_QUANTITY"]).Trim() + "\t" + Convert.ToString(tblDeals.Rows[lnLoop]["SETTLEMENT_NUMBER"]).Trim());
                         lnCount += 1;
 
                     }
 
 
-                    if (sw != null) {
-                        sw.Close();
+                    if (loStreamwriter != null) {
+                        loStreamwriter.Close();
                     }
 
 
                 } else {
 
-                    lcFilename = lcFilepaths + @"\" + Convert.ToString(tblsettlementmaster.Rows[0]["POSTING_FILENAME"]).Trim() + "_" + Convert.ToString(tblsettlementmaster.Rows[0]["RECORD_TYPE"]).Trim() + "_" + tdTransactiondate.ToString("ddMMyyyy") + "_c1" + ".txt";
+                    lcFilename = lcFilepath + @"\" + Convert.ToString(tblDeals.Rows[0]["POSTING_FILENAME"]).Trim() + "_" + Convert.ToString(tblDeals.Rows[0]["RECORD_TYPE"]).Trim() + "_" + tdTransactiondate.ToString("ddMMyyyy") + "_c1" + ".txt";
 
                     DataRow lrFilename = tblfilename.NewRow();
                     lrFilename["filename"] = lcFilename;
                     tblfilename.Rows.Add(lrFilename);
 
-                    string lcFilenames = Convert.ToString(tblsettlementmaster.Rows[0]["RECORD_TYPE"]);
+                    string lcRecordtype = Convert.ToString(tblDeals.Rows[0]["RECORD_TYPE"]);
 
-                    sw = new StreamWriter(lcFilename);
+                    loStreamwriter = new StreamWriter(lcFilename);
 
-                    for (int lnLoop = 0; lnLoop <= tblsettlementmaster.Rows.Count - 1; lnLoop++) {
+                    for (int lnLoop = 0; lnLoop <= tblDeals.Rows.Count - 1; lnLoop++) {
                         //if file name changed, create new file
-                        if (Convert.ToString(tblsettlementmaster.Rows[lnLoop]["RECORD_TYPE"]) != lcFilenames) {
-                            if (sw != null) {
-                                sw.Close();
+                        if (Convert.ToString(tblDeals.Rows[lnLoop]["RECORD_TYPE"]) != lcRecordtype) {
+                            if (loStreamwriter != null) {
+                                loStreamwriter.Close();
                             }
 
 
-                            lcFilename = lcFilepaths + @"\" + Convert.ToString(tblsettlementmaster.Rows[0]["POSTING_FILENAME"]).Trim() + "_" + Convert.ToString(tblsettlementmaster.Rows[lnLoop]["RECORD_TYPE"]).Trim() + "_" + tdTransactiondate.ToString("ddMMyyyy") + "_c1" + ".txt";
+                            lcFilename = lcFilepath + @"\" + Convert.ToString(tblDeals.Rows[0]["POSTING_FILENAME"]).Trim() + "_" + Convert.ToString(tblDeals.Rows[lnLoop]["RECORD_TYPE"]).Trim() + "_" + tdTransactiondate.ToString("ddMMyyyy") + "_c1" + ".txt";
                             lrFilename = tblfilename.NewRow();
                             lrFilename["filename"] = lcFilename;
                             tblfilename.Rows.Add(lrFilename);
 
 
-                            lcFilenames = Convert.ToString(tblsettlementmaster.Rows[lnLoop]["RECORD_TYPE"]);
+                            lcRecordtype = Convert.ToString(tblDeals.Rows[lnLoop]["RECORD_TYPE"]);
 
-                            sw = new StreamWriter(lcFilename);
+                            loStreamwriter = new StreamWriter(lcFilename);
                         }
 
 
                         // Export layout: the same fields as the import layout but without MARKET.
-                        sw.WriteLine(Convert.ToString(tblsettlementmaster.Rows[lnLoop]["TRANSFERTYPE"]).Trim() + "\t" + Convert.ToString(tblsettlementmaster.Rows[lnLoop]["TRANSFEROPTION"]).Trim() + "\t" + Convert.ToString(tblsettlementmaster.Rows[lnLoop]["TRADE_DATE"]).Trim() + "\t" + Convert.ToString(tblsettlementmaster.Rows[lnLoop]["POSTING_FILENAME"]).Trim() + "\t" + Convert.ToString(tblsettlementmaster.Rows[lnLoop]["NOTIFICATION_SERIAL"]).Trim() + "\t" + Convert.ToString(tblsettlementmaster.Rows[lnLoop]["DP_ID"]).Trim() + "\t" + Convert.ToString(tblsettlementmaster.Rows[lnLoop]["DP_NAME"]).Trim() + "\t" + Convert.ToString(tblsettlementmaster.Rows[lnLoop]["PARTICIPANT_CODE"]).Trim() + "\t" + Convert.ToString(tblsettlementmaster.Rows[lnLoop]["UCC_CODE"]).Trim() + "\t" + Convert.ToString(tblsettlementmaster.Rows[lnLoop]["CLIENT_BO_ID"]).Trim() + "\t" + Convert.ToString(tblsettlementmaster.Rows[lnLoop]["CLIENT_NAME"]).Trim() + "\t" + Convert.ToString(tblsettlementmaster.Rows[lnLoop]["ISIN"]).Trim() + "\t" + Convert.ToString(tblsettlementmaster.Rows[lnLoop]["TRANSACTION_CODE"]).Trim() + "\t" + Convert.ToString(tblsettlementmaster.Rows[lnLoop]["BILLABLE_QUANTITY"]).Trim() + "\t" + Convert.ToString(tblsettlementmaster.Rows[lnLoop]["SETTLEMENT_NUMBER"]).Trim());
+                        loStreamwriter.WriteLine(Convert.ToString(tblDeals.Rows[lnLoop]["TRANSFERTYPE"]).Trim() + "\t" + Convert.ToString(tblDeals.Rows[lnLoop]["TRANSFEROPTION"]).Trim() + "\t" + Convert.ToString(tblDeals.Rows[lnLoop]["TRADE_DATE"]).Trim() + "\t" + Convert.ToString(tblDeals.Rows[lnLoop]["POSTING_FILENAME"]).Trim() + "\t" + Convert.ToString(tblDeals.Rows[lnLoop]["NOTIFICATION_SERIAL"]).Trim() + "\t" + Convert.ToString(tblDeals.Rows[lnLoop]["DP_ID"]).Trim() + "\t" + Convert.ToString(tblDeals.Rows[lnLoop]["DP_NAME"]).Trim() + "\t" + Convert.ToString(tblDeals.Rows[lnLoop]["PARTICIPANT_CODE"]).Trim() + "\t" + Convert.ToString(tblDeals.Rows[lnLoop]["UCC_CODE"]).Trim() + "\t" + Convert.ToString(tblDeals.Rows[lnLoop]["CLIENT_BO_ID"]).Trim() + "\t" + Convert.ToString(tblDeals.Rows[lnLoop]["CLIENT_NAME"]).Trim() + "\t" + Convert.ToString(tblDeals.Rows[lnLoop]["ISIN"]).Trim() + "\t" + Convert.ToString(tblDeals.Rows[lnLoop]["TRANSACTION_CODE"]).Trim() + "\t" + Convert.ToString(tblDeals.Rows[lnLoop]["BILLABLE_QUANTITY"]).Trim() + "\t" + Convert.ToString(tblDeals.Rows[lnLoop]["SETTLEMENT_NUMBER"]).Trim());
                         lnCount += 1;
 
                     }
 
 
-                    if (sw != null) {
-                        sw.Close();
+                    if (loStreamwriter != null) {
+                        loStreamwriter.Close();
                     }
 
 
@@ -489,11 +489,11 @@ namespace Bse6a7a_Otr_cpdeals {
                 //for T1 details, to update the exchange files stats
 
 
-                string lcAckFileRegister = loLdcommon.setUserImportFilesstat(tdTransactiondate, "DEALS", lcFilename, tcExchangecode, tcT1booktypecode, tnT1Settlement, lnRecords, lnCount, new FileInfo(lcFilename).Length, File.GetLastWriteTime(lcFilename), 0, 0.0);
+                loLdcommon.setUserImportFilesstat(tdTransactiondate, "DEALS", lcFilename, tcExchangecode, tcT1booktypecode, tnT1Settlement, lnRecords, lnCount, new FileInfo(lcFilename).Length, File.GetLastWriteTime(lcFilename), 0, 0.0);
 
 
                 //odd lot normal file stat
-                string lcodd = loLdcommon.setUserImportFilesstat(tdTransactiondate, "DEALS", lcFilename, tcExchangecode, tcOddlotT1booktypecode, tnT1OddlotSettlement, lnRecords, lnCount, new FileInfo(lcFilename).Length, File.GetLastWriteTime(lcFilename), 0, 0.0);
+                loLdcommon.setUserImportFilesstat(tdTransactiondate, "DEALS", lcFilename, tcExchangecode, tcOddlotT1booktypecode, tnT1OddlotSettlement, lnRecords, lnCount, new FileInfo(lcFilename).Length, File.GetLastWriteTime(lcFilename), 0, 0.0);
 
 
                 // A copy is handed out because tblfilename is disposed just below. The statistics
@@ -503,7 +503,7 @@ namespace Bse6a7a_Otr_cpdeals {
                 tblFileexport = tblfilename.Copy();
 
                 // On success gcErrormessage carries the row count rather than "OK".
-                loLdcommon.gcErrormessage = "Records Found : " + tblsettlementmaster.Rows.Count.ToString();
+                loLdcommon.gcErrormessage = "Records Found : " + tblDeals.Rows.Count.ToString();
 
                 if (loLdcommon.gcConn.State == ConnectionState.Open) {
                     loLdcommon.gcConn.Close();
@@ -511,14 +511,12 @@ namespace Bse6a7a_Otr_cpdeals {
 
                 // The writer was already closed after the loop. Disposing it again has no further
                 // effect.
-                sw?.Dispose();
-                sw = null;
+                loStreamwriter?.Dispose();
+                loStreamwriter = null;
 
-                if (lcSqlstr != null) {
-                    StringBuilder lcquerystringlocal = lcSqlstr.Clear();
-                }
+                loSql?.Clear();
 
-                lcSqlstr = null;
+                loSql = null;
 
                 tblexchparameter?.Dispose();
                 tblexchparameter = null;
@@ -530,27 +528,27 @@ namespace Bse6a7a_Otr_cpdeals {
 
                 tblfilename = null;
                 // The deal table is returned undisposed, so the caller owns it.
-                return tblsettlementmaster;
+                return tblDeals;
 
             } catch (Exception ex) {
-                int ErrCode = 0;
+                int lnLinenumber = 0;
 
                 //this section to get the error line number
                 if (Regex.IsMatch(ex.StackTrace, "line \\d+")) {
                     if (Regex.Match(ex.StackTrace, "line \\d+").Index > 0) {
-                        ErrCode = Convert.ToInt32(Regex.Match(ex.StackTrace, "line \\d+").Value.Substring(5));
+                        lnLinenumber = Convert.ToInt32(Regex.Match(ex.StackTrace, "line \\d+").Value.Substring(5));
                     }
                 }
 
-                loLdcommon.gcErrormessage = "Exception Error is " + ex.Message + Environment.NewLine + " Method Name: " + System.Reflection.MethodBase.GetCurrentMethod().Name + " Line No. : " + ErrCode.ToString();
+                loLdcommon.gcErrormessage = "Exception Error is " + ex.Message + Environment.NewLine + " Method Name: " + System.Reflection.MethodBase.GetCurrentMethod().Name + " Line No. : " + lnLinenumber.ToString();
                 loLdcommon.WriteToErrorLog(System.Reflection.MethodBase.GetCurrentMethod().Name, ex.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, loLdcommon.gcUserid, lcQuery);
 
                 if (loLdcommon.gcConn.State == ConnectionState.Open) {
                     loLdcommon.gcConn.Close();
                 }
                 // Closes a file left half written when an exception stops the loop.
-                if (sw != null) {
-                    sw.Close();
+                if (loStreamwriter != null) {
+                    loStreamwriter.Close();
                 }
 
                 return null;

@@ -36,7 +36,7 @@ namespace Bse6a7a_Otr_cpdeals
                 return null;
             }
 
-            StreamWriter oStreamwriter = null;
+            StreamWriter loStreamwriter = null;
             string lcTempMsg = string.Empty;
 
             try
@@ -54,12 +54,12 @@ namespace Bse6a7a_Otr_cpdeals
                 }
 
                 // This value is passed to getSettlementmaster as its second argument.
-                int lnResettlement = 5;
+                int lnQueryoption = 5;
 
                 // This reads the exchange's close status. A non-OK message from the call stops the
                 // export, and so does an empty table, which means no closed status was found for
                 // the exchange.
-                DataTable loDtprocess = loLdAddon.getExchangeparameter(1, 1, "", "", "eod_before_trans", "close", tcExchangecode, "", loLdcommon);
+                DataTable loExchangetable = loLdAddon.getExchangeparameter(1, 1, "", "", "eod_before_trans", "close", tcExchangecode, "", loLdcommon);
 
                 // The status check reads the first two characters of gcErrormessage. The called
                 // helper must leave a message at least two characters long, or Substring throws
@@ -70,50 +70,50 @@ namespace Bse6a7a_Otr_cpdeals
                     {
                         loLdcommon.gcConn.Close();
                     }
-                    loDtprocess?.Dispose(); loDtprocess = null;
+                    loExchangetable?.Dispose(); loExchangetable = null;
                     return null;
                 }
-                if (loDtprocess.Rows.Count == 0)
+                if (loExchangetable.Rows.Count == 0)
                 {
                     loLdcommon.gcErrormessage = "Could not find closed status of the exchange - " + tcExchangecode;
                     if (loLdcommon.gcConn.State == System.Data.ConnectionState.Open)
                     {
                         loLdcommon.gcConn.Close();
                     }
-                    loDtprocess?.Dispose(); loDtprocess = null;
+                    loExchangetable?.Dispose(); loExchangetable = null;
                     return null;
                 }
 
-                DataTable loSettledt = new DataTable();
+                DataTable loSettlementmaster = new DataTable();
 
                 // This only confirms that settlement master rows exist for the exchange, book type
                 // and settlement. The table is released right after the check and is not used in
                 // the query.
-                loSettledt = loLdAddon.getSettlementmaster(tnDatasessionid, lnResettlement, tcExchangecode, tcBooktypecode, tnSettlement, DateTime.Now, loLdcommon);
+                loSettlementmaster = loLdAddon.getSettlementmaster(tnDatasessionid, lnQueryoption, tcExchangecode, tcBooktypecode, tnSettlement, DateTime.Now, loLdcommon);
                 if (loLdcommon.gcErrormessage.Substring(0, 2) != "OK")
                 {
                     if (loLdcommon.gcConn.State == System.Data.ConnectionState.Open)
                     {
                         loLdcommon.gcConn.Close();
                     }
-                    loDtprocess?.Dispose(); loDtprocess = null;
-                    loSettledt?.Dispose(); loSettledt = null;
+                    loExchangetable?.Dispose(); loExchangetable = null;
+                    loSettlementmaster?.Dispose(); loSettlementmaster = null;
                     return null;
                 }
 
-                if (loSettledt.Rows.Count == 0)
+                if (loSettlementmaster.Rows.Count == 0)
                 {
                     loLdcommon.gcErrormessage = "Settlement details not found.Kindly setup settlements for Exchange - " + tcExchangecode.Trim() + " Booktype -" + tcBooktype.Trim() + "" + tnSettlement.ToString() + " via exchange settings form.";
                     if (loLdcommon.gcConn.State == System.Data.ConnectionState.Open)
                     {
                         loLdcommon.gcConn.Close();
                     }
-                    loDtprocess?.Dispose(); loDtprocess = null;
-                    loSettledt?.Dispose(); loSettledt = null;
+                    loExchangetable?.Dispose(); loExchangetable = null;
+                    loSettlementmaster?.Dispose(); loSettlementmaster = null;
                     return null;
                 }
 
-                loSettledt?.Dispose(); loSettledt = null;
+                loSettlementmaster?.Dispose(); loSettlementmaster = null;
 
                 string lcSubbranchhos = string.Empty;
                 string lcSubbranchcodes = string.Empty;
@@ -227,161 +227,161 @@ namespace Bse6a7a_Otr_cpdeals
 
                 DataTable loDt = new DataTable();
 
-                StringBuilder lcSql = new StringBuilder();
+                StringBuilder loSql = new StringBuilder();
 
                 // Each AppendFormat("{0}", ...) adds its fragment verbatim, so the fragments must
                 // carry their own leading spaces to keep the SQL tokens apart.
-                lcSql.AppendFormat("{0}", "Select Distinct cl.cCpCode, Cl.CClCode,Cl.CClied,Cl.cApType,Cl.CDele,Cl.CIntro,Cl.CClLevel ,Spm.CStproc ,Spm.NSFlag ,");
-                lcSql.AppendFormat("{0}", "Dpm.CDetCat||' - '||Dt1.CDescript CSih,");
-                lcSql.AppendFormat("{0}", "Tridk1.CCoCode,To_Char(Tridk1.DTrdate,'Dd/Mm/yyyy') as dTrdate,TriDk1.NtRate,TriDk1.NtAmount,TriDk1.CRemarks as dkremarks,");
-                lcSql.AppendFormat("{0}", "tr1.CCoCode Tri1Cocode,(Case When tr1.Ctrantype Is Null Then 'D' Else tr1.Ctrantype End) Ctrantype,tr1.Crefno,Tr1.Ntrate Tri1nTran, tr1.Ntrdstt NtrdStt,Tr1.NtAmount,");
-                lcSql.AppendFormat("{0}", " ");
-                lcSql.AppendFormat("{0}", "tr1.DTrdate tr1dTrdate,To_Char(tr1.DSeldate,'DD/MM/YYYY') DSeldate,To_Char(tr1.DPaydate,'DD/MM/YYYY') DPaydate ,");
-                lcSql.AppendFormat("{0}", "(Case When tr1.Mother > 0 Then 1 Else 0 End) Nreveresed,");
-                lcSql.AppendFormat("{0}", "da.CCoCode Danumber ,");
-                lcSql.AppendFormat("{0}", "(Case When da.nTrfromda=1 And da.ntrtoda=0 Then 'Debit adjustment'");
-                lcSql.AppendFormat("{0}", " When da.nTrfromda=0 And da.ntrtoda=1 Then 'Credit adjustment'");
-                lcSql.AppendFormat("{0}", " Else da.Cdescript End) Dadescript,try.CCoCode ontrcocode,Case When try.Ctrantype='B' Then 'Buy' Else 'Sell'  END  trantype,");
-                lcSql.AppendFormat("{0}", "Sp.Cproduct,Spm.Cirstatus,");
-                lcSql.AppendFormat("{0}", "Dat.CDatype P2contcode,SPM.NMFLAG Spmnmflag,Cl.cArea, Ct.cCtcode, Ctm.cTrmcode, Cl.cRepby, Cl.CBank1, Cl.CBank2, Cl.CBank3, Cl.CBank4, Cl.cBroker, ");
-                lcSql.AppendFormat("{0}", "Cl.cAgentcd,Sr.Cscheme, Cl.Cacctype, Cl.Ssicai, Cl.cExchid, Cl.cClname, Cl.nLvl4code, Cl.cClstatus, Cl.CActStatus");
-                lcSql.AppendFormat("{0}", " From Climaster Cl");
-                lcSql.AppendFormat("{0}", " Left Outer Join ( Select Tr.CCpCode,Tr.CCoCode,Tr.DtRDate,Tr.CTranMode,Tr.CTranType,Tr.NtRate,Tr.Ntamount,Tr.CRemarks From Trantable Tr");
-                lcSql.AppendFormat("{0}", " Where Tr.Adt_Srno > 0 And TR.NTRDSTT IN (1,13) And Tr.CCoCode Like 'DK%' And Tr.CTranMode In('DVP1','DVP2','RVP1','RVP2','RIO','DLVR','RECD')");
-                lcSql.AppendFormat("{0}", ") TriDk1 On TriDk1.Ccpcode = Cl.CCpCode");
-                lcSql.AppendFormat("{0}", " Left Outer JOIN  Trantable tr1 On tr1.CCpCode = Cl.CclCode And tr1.Ccoba= TriDk1.ccocode ");
-                lcSql.AppendFormat("{0}", " Left Outer Join ( Select Tr.*,Ss1.Ctrantypedes,Spr.Cprounit From V_Stplatandsplplatp  Tr");
-                lcSql.AppendFormat("{0}", " Left Outer Join Subproducttype Spr On Spr.Cproduct = Tr.Cproduct");
-                lcSql.AppendFormat("{0}", " Left Outer Join (Select Cdelorec||(Case When Ctrantype='D' THEN 'Delivery' END ||Case When  Ctrantype='R' THEN 'Receipt' END ) Ctrantypedes from slipmaster) SS1 On Ss1.Ctrantypedes =tr.Ctrantype");
-                lcSql.AppendFormat("{0}", ") Da On DA.Cproduct = tr1.CProduct");
-                lcSql.AppendFormat("{0}", " Left Outer Join producttype pt on pt.cproduct =tr1.cproduct");
-                lcSql.AppendFormat("{0}", " ");
-                lcSql.AppendFormat("{0}", " Left Outer Join Sectormaster Sec On Cl.Csector = Sec.Csector");
-                lcSql.AppendFormat("{0}", " Left Outer Join (Select Tr.* From v_trinstable Tr ) TTry On TTry.CCpCode = Cl.CCpCode And TTry.Ctrantype = Tr1.Ctrantype And TTry.Cireflet = Tr1.Crefno");
-                lcSql.AppendFormat("{0}", " Left Outer Join ( Select Tr.*  from V_Stplatandsplplatp Tr) Try On Try.CCoCode = Tr1.CCoCode And Try.Cproduct = da.CProduct");
-                lcSql.AppendFormat("{0}", " Left Outer Join Subproducttype Sp On Sp.Cproduct = Tr1.Cproduct");
-                lcSql.AppendFormat("{0}", " Left Outer Join (Select Cclcode,Cdeacode,Ccocode,Crg");
-                lcSql.AppendFormat("{0}", ",Case when Nvl(Nmtfmflf,0) > 0 Then Nmtfmflf Else 1 END AS Nmtfmflf");
-                lcSql.AppendFormat("{0}", ",Case when Nvl(Ststax,0) > 0 Then Ststax Else 1 END AS Ststax");
-                lcSql.AppendFormat("{0}", ",Case when Nvl(Ssscgst,0) > 0 Then Ssscgst Else 1 END AS Ssscgst");
-                lcSql.AppendFormat("{0}", ",Case when Nvl(Ssssgst,0) > 0 Then Ssssgst Else 1 END AS Ssssgst");
-                lcSql.AppendFormat("{0}", " From  Climaster");
-                lcSql.AppendFormat("{0}", ")  Clb On Clb.Cclcode = tr1.Cpro");
-                lcSql.AppendFormat("{0}", " Left Outer Join (Select Cproduct,Cscheme,Cclcode,Cdeacode");
-                lcSql.AppendFormat("{0}", " From Climaster");
-                lcSql.AppendFormat("{0}", " Where nFirmnumber = :pFirmnumber");
-                lcSql.AppendFormat("{0}", ")  Clp On Clp.Cclcode = Cl.Ccpcode");
-                lcSql.AppendFormat("{0}", " Left Outer Join (Select CCpCode,CDatype,Cfather From Prm010t Where cFinancialyear = :pFinancialyear");
-                lcSql.AppendFormat("{0}", ") Prm On Prm.CCpCode = Cl.CCpCode");
-                lcSql.AppendFormat("{0}", " Left Outer Join Data010t Spm On Spm.Cinstype = '01' And Spm.Cinsid = Cl.Ssicai");
-                lcSql.AppendFormat("{0}", " Left Outer Join Defmast Dpm On Dpm.Ncdsl_Code = CL.SCDSLSTAT");
-                lcSql.AppendFormat("{0}", " Left Outer Join Internalcodemaster Dt1 On Dt1.Cintcode = Dpm.CDetCat And Dt1.CMaster = '59'");
-                lcSql.AppendFormat("{0}", " Left Outer Join Ctmaster Ct On Ct.Cctcode = Cl.Cctcode");
-                lcSql.AppendFormat("{0}", " Left Outer Join Trmaster Ctm On Ctm.Ctrm = Cl.Ctrmlev");
-                lcSql.AppendFormat("{0}", " Left Outer Join (Select Tr.CCpCode,Tr.CCoCode,Tr.CTranType From Trantable Tr");
-                lcSql.AppendFormat("{0}", " Where Tr.Adt_Srno > 0");
-                lcSql.AppendFormat("{0}", " And TR.NTRDSTT IN (1,13)");
-                lcSql.AppendFormat("{0}", " And Tr.nFirmnumber = :pFirmnumber");
-                lcSql.AppendFormat("{0}", " And Tr.cExchangecode = :pExchangecode");
-                lcSql.AppendFormat("{0}", " And Tr.cBooktypecode = :pBooktypecode");
+                loSql.AppendFormat("{0}", "Select Distinct cl.cCpCode, Cl.CClCode,Cl.CClied,Cl.cApType,Cl.CDele,Cl.CIntro,Cl.CClLevel ,Spm.CStproc ,Spm.NSFlag ,");
+                loSql.AppendFormat("{0}", "Dpm.CDetCat||' - '||Dt1.CDescript CSih,");
+                loSql.AppendFormat("{0}", "Tridk1.CCoCode,To_Char(Tridk1.DTrdate,'Dd/Mm/yyyy') as dTrdate,TriDk1.NtRate,TriDk1.NtAmount,TriDk1.CRemarks as dkremarks,");
+                loSql.AppendFormat("{0}", "tr1.CCoCode Tri1Cocode,(Case When tr1.Ctrantype Is Null Then 'D' Else tr1.Ctrantype End) Ctrantype,tr1.Crefno,Tr1.Ntrate Tri1nTran, tr1.Ntrdstt NtrdStt,Tr1.NtAmount,");
+                loSql.AppendFormat("{0}", " ");
+                loSql.AppendFormat("{0}", "tr1.DTrdate tr1dTrdate,To_Char(tr1.DSeldate,'DD/MM/YYYY') DSeldate,To_Char(tr1.DPaydate,'DD/MM/YYYY') DPaydate ,");
+                loSql.AppendFormat("{0}", "(Case When tr1.Mother > 0 Then 1 Else 0 End) Nreveresed,");
+                loSql.AppendFormat("{0}", "da.CCoCode Danumber ,");
+                loSql.AppendFormat("{0}", "(Case When da.nTrfromda=1 And da.ntrtoda=0 Then 'Debit adjustment'");
+                loSql.AppendFormat("{0}", " When da.nTrfromda=0 And da.ntrtoda=1 Then 'Credit adjustment'");
+                loSql.AppendFormat("{0}", " Else da.Cdescript End) Dadescript,try.CCoCode ontrcocode,Case When try.Ctrantype='B' Then 'Buy' Else 'Sell'  END  trantype,");
+                loSql.AppendFormat("{0}", "Sp.Cproduct,Spm.Cirstatus,");
+                loSql.AppendFormat("{0}", "Dat.CDatype P2contcode,SPM.NMFLAG Spmnmflag,Cl.cArea, Ct.cCtcode, Ctm.cTrmcode, Cl.cRepby, Cl.CBank1, Cl.CBank2, Cl.CBank3, Cl.CBank4, Cl.cBroker, ");
+                loSql.AppendFormat("{0}", "Cl.cAgentcd,Sr.Cscheme, Cl.Cacctype, Cl.Ssicai, Cl.cExchid, Cl.cClname, Cl.nLvl4code, Cl.cClstatus, Cl.CActStatus");
+                loSql.AppendFormat("{0}", " From Climaster Cl");
+                loSql.AppendFormat("{0}", " Left Outer Join ( Select Tr.CCpCode,Tr.CCoCode,Tr.DtRDate,Tr.CTranMode,Tr.CTranType,Tr.NtRate,Tr.Ntamount,Tr.CRemarks From Trantable Tr");
+                loSql.AppendFormat("{0}", " Where Tr.Adt_Srno > 0 And TR.NTRDSTT IN (1,13) And Tr.CCoCode Like 'DK%' And Tr.CTranMode In('DVP1','DVP2','RVP1','RVP2','RIO','DLVR','RECD')");
+                loSql.AppendFormat("{0}", ") TriDk1 On TriDk1.Ccpcode = Cl.CCpCode");
+                loSql.AppendFormat("{0}", " Left Outer JOIN  Trantable tr1 On tr1.CCpCode = Cl.CclCode And tr1.Ccoba= TriDk1.ccocode ");
+                loSql.AppendFormat("{0}", " Left Outer Join ( Select Tr.*,Ss1.Ctrantypedes,Spr.Cprounit From V_Stplatandsplplatp  Tr");
+                loSql.AppendFormat("{0}", " Left Outer Join Subproducttype Spr On Spr.Cproduct = Tr.Cproduct");
+                loSql.AppendFormat("{0}", " Left Outer Join (Select Cdelorec||(Case When Ctrantype='D' THEN 'Delivery' END ||Case When  Ctrantype='R' THEN 'Receipt' END ) Ctrantypedes from slipmaster) SS1 On Ss1.Ctrantypedes =tr.Ctrantype");
+                loSql.AppendFormat("{0}", ") Da On DA.Cproduct = tr1.CProduct");
+                loSql.AppendFormat("{0}", " Left Outer Join producttype pt on pt.cproduct =tr1.cproduct");
+                loSql.AppendFormat("{0}", " ");
+                loSql.AppendFormat("{0}", " Left Outer Join Sectormaster Sec On Cl.Csector = Sec.Csector");
+                loSql.AppendFormat("{0}", " Left Outer Join (Select Tr.* From v_trinstable Tr ) TTry On TTry.CCpCode = Cl.CCpCode And TTry.Ctrantype = Tr1.Ctrantype And TTry.Cireflet = Tr1.Crefno");
+                loSql.AppendFormat("{0}", " Left Outer Join ( Select Tr.*  from V_Stplatandsplplatp Tr) Try On Try.CCoCode = Tr1.CCoCode And Try.Cproduct = da.CProduct");
+                loSql.AppendFormat("{0}", " Left Outer Join Subproducttype Sp On Sp.Cproduct = Tr1.Cproduct");
+                loSql.AppendFormat("{0}", " Left Outer Join (Select Cclcode,Cdeacode,Ccocode,Crg");
+                loSql.AppendFormat("{0}", ",Case when Nvl(Nmtfmflf,0) > 0 Then Nmtfmflf Else 1 END AS Nmtfmflf");
+                loSql.AppendFormat("{0}", ",Case when Nvl(Ststax,0) > 0 Then Ststax Else 1 END AS Ststax");
+                loSql.AppendFormat("{0}", ",Case when Nvl(Ssscgst,0) > 0 Then Ssscgst Else 1 END AS Ssscgst");
+                loSql.AppendFormat("{0}", ",Case when Nvl(Ssssgst,0) > 0 Then Ssssgst Else 1 END AS Ssssgst");
+                loSql.AppendFormat("{0}", " From  Climaster");
+                loSql.AppendFormat("{0}", ")  Clb On Clb.Cclcode = tr1.Cpro");
+                loSql.AppendFormat("{0}", " Left Outer Join (Select Cproduct,Cscheme,Cclcode,Cdeacode");
+                loSql.AppendFormat("{0}", " From Climaster");
+                loSql.AppendFormat("{0}", " Where nFirmnumber = :pFirmnumber");
+                loSql.AppendFormat("{0}", ")  Clp On Clp.Cclcode = Cl.Ccpcode");
+                loSql.AppendFormat("{0}", " Left Outer Join (Select CCpCode,CDatype,Cfather From Prm010t Where cFinancialyear = :pFinancialyear");
+                loSql.AppendFormat("{0}", ") Prm On Prm.CCpCode = Cl.CCpCode");
+                loSql.AppendFormat("{0}", " Left Outer Join Data010t Spm On Spm.Cinstype = '01' And Spm.Cinsid = Cl.Ssicai");
+                loSql.AppendFormat("{0}", " Left Outer Join Defmast Dpm On Dpm.Ncdsl_Code = CL.SCDSLSTAT");
+                loSql.AppendFormat("{0}", " Left Outer Join Internalcodemaster Dt1 On Dt1.Cintcode = Dpm.CDetCat And Dt1.CMaster = '59'");
+                loSql.AppendFormat("{0}", " Left Outer Join Ctmaster Ct On Ct.Cctcode = Cl.Cctcode");
+                loSql.AppendFormat("{0}", " Left Outer Join Trmaster Ctm On Ctm.Ctrm = Cl.Ctrmlev");
+                loSql.AppendFormat("{0}", " Left Outer Join (Select Tr.CCpCode,Tr.CCoCode,Tr.CTranType From Trantable Tr");
+                loSql.AppendFormat("{0}", " Where Tr.Adt_Srno > 0");
+                loSql.AppendFormat("{0}", " And TR.NTRDSTT IN (1,13)");
+                loSql.AppendFormat("{0}", " And Tr.nFirmnumber = :pFirmnumber");
+                loSql.AppendFormat("{0}", " And Tr.cExchangecode = :pExchangecode");
+                loSql.AppendFormat("{0}", " And Tr.cBooktypecode = :pBooktypecode");
                 // The settlement number is written into the SQL as text. The firm, exchange and
                 // book type are bound as parameters.
-                lcSql.AppendFormat("{0}", " And Tr.nSettlement = " + tnSettlement.ToString().Trim() + " ");
-                lcSql.AppendFormat("{0}", " And Tr.CTranMode In('DVP1','DVP2','RVP1','RVP2','RIO','DLVR','RECD')");
-                lcSql.AppendFormat("{0}", " And Tr.Cpro Not Like 'PT%'");
-                lcSql.AppendFormat("{0}", " And Tr.CCoCode Like 'CL%'");
+                loSql.AppendFormat("{0}", " And Tr.nSettlement = " + tnSettlement.ToString().Trim() + " ");
+                loSql.AppendFormat("{0}", " And Tr.CTranMode In('DVP1','DVP2','RVP1','RVP2','RIO','DLVR','RECD')");
+                loSql.AppendFormat("{0}", " And Tr.Cpro Not Like 'PT%'");
+                loSql.AppendFormat("{0}", " And Tr.CCoCode Like 'CL%'");
                 // Because of the guard above, the operation here is always "1", so the B branch is
                 // the one used. The S branch is only reached if that guard changes.
                 if (tcExchangeOperation.Trim() == "2")
                 {
-                    lcSql.AppendFormat("{0}", " And Tr.CTranType='S'");
+                    loSql.AppendFormat("{0}", " And Tr.CTranType='S'");
                 }
                 else
                 {
-                    lcSql.AppendFormat("{0}", " And Tr.CTranType='B'");
+                    loSql.AppendFormat("{0}", " And Tr.CTranType='B'");
                 }
-                lcSql.AppendFormat("{0}", ") V On V.CCpCode = Cl.CCpCode");
-                lcSql.AppendFormat("{0}", " Left Outer Join Subproducttype Spv On Spv.Cproduct = Clp.Cproduct");
-                lcSql.AppendFormat("{0}", " Left Outer Join (Select Cclcode From Climaster");
+                loSql.AppendFormat("{0}", ") V On V.CCpCode = Cl.CCpCode");
+                loSql.AppendFormat("{0}", " Left Outer Join Subproducttype Spv On Spv.Cproduct = Clp.Cproduct");
+                loSql.AppendFormat("{0}", " Left Outer Join (Select Cclcode From Climaster");
                 // This join limits the rows to clients in the allowed branches; a user with no
                 // branch restriction gets every client. The Where clause below requires
                 // Clr.Cclcode to be not null, so clients outside the list are dropped.
-                lcSql.AppendFormat("{0}", (lcSubbranchhos == "" ? "" : " Where Cclbranid In " + lcSubbranchhos) + " ");
-                lcSql.AppendFormat("{0}", ") Clr On Clr.Cclcode = Cl.Cclcode");
-                lcSql.AppendFormat("{0}", " Left Outer Join (");
-                lcSql.AppendFormat("{0}", "Select Scheme1.CScheme,");
-                lcSql.AppendFormat("{0}", "Nvl(Bse_Purdp_Enable,0) Bse_Purdp_Enable,");
-                lcSql.AppendFormat("{0}", "Nvl(Bse_Purdp_Disable,0) Bse_Purdp_Disable,");
-                lcSql.AppendFormat("{0}", "Nvl(Bse_Pur_Enable,0) Bse_Pur_Enable,");
-                lcSql.AppendFormat("{0}", "Nvl(Bse_Pur_Disable,0) Bse_Pur_Disable,");
-                lcSql.AppendFormat("{0}", "Nvl(Bse_Add_Enable,0) Bse_Add_Enable,");
-                lcSql.AppendFormat("{0}", "Nvl(Bse_Add_Disable,0) Bse_Add_Disable,");
-                lcSql.AppendFormat("{0}", "Nvl(Bse_Rdmp_Enable,0) Bse_Rdmp_Enable,");
-                lcSql.AppendFormat("{0}", "Nvl(Bse_Rdmp_Disable,0) Bse_Rdmp_Disable,");
-                lcSql.AppendFormat("{0}", "Nvl(Bse_Redpr_Enable,0) Bse_Redpr_Enable,");
-                lcSql.AppendFormat("{0}", "Nvl(Bse_Redpr_Disable,0) Bse_Redpr_Disable,");
-                lcSql.AppendFormat("{0}", "Nvl(Bse_Reddp_Enable,0) Bse_Reddp_Enable,");
-                lcSql.AppendFormat("{0}", "Nvl(Bse_Reddp_Disable,0) Bse_Reddp_Disable,");
-                lcSql.AppendFormat("{0}", "Nvl(Bse_Sdp_Enable,0) Bse_Sdp_Enable,");
-                lcSql.AppendFormat("{0}", "Nvl(Bse_Sdp_Disable,0) Bse_Sdp_Disable,");
-                lcSql.AppendFormat("{0}", "Nvl(Bse_Sip_Enable,0) Bse_Sip_Enable,");
-                lcSql.AppendFormat("{0}", "Nvl(Bse_Sip_Disable,0) Bse_Sip_Disable,");
-                lcSql.AppendFormat("{0}", "Nvl(Bse_Swp_Enable,0) Bse_Swp_Enable,");
-                lcSql.AppendFormat("{0}", "Nvl(Bse_Swp_Disable,0) Bse_Swp_Disable,");
-                lcSql.AppendFormat("{0}", "Nvl(Bse_Stp_Enable,0) Bse_Stp_Enable,");
-                lcSql.AppendFormat("{0}", "Nvl(Bse_Stp_Disable,0) Bse_Stp_Disable");
-                lcSql.AppendFormat("{0}", " From Scheme Scheme1");
-                lcSql.AppendFormat("{0}", " Where nFirmnumber = :pFirmnumber");
-                lcSql.AppendFormat("{0}", ") Sr On Sr.Cscheme = Clp.Cproduct");
-                lcSql.AppendFormat("{0}", " Left Outer Join (SELECT ps.Cproduct,p2.Cdatype");
-                lcSql.AppendFormat("{0}", " ,Last_Day(Max(ps.Dpsetdate)) Dpsetdate ");
-                lcSql.AppendFormat("{0}", "  from Data010t ps ");
-                lcSql.AppendFormat("{0}", " Left Outer Join");
-                lcSql.AppendFormat("{0}", "(Select Cproduct,Cdatype from Data010t Where Cinstype = 7");
-                lcSql.AppendFormat("{0}", " Group BY Cproduct,Cdatype");
-                lcSql.AppendFormat("{0}", "  ) p2 On p2.Cproduct=ps.Cproduct");
-                lcSql.AppendFormat("{0}", " Group BY ps.Cproduct,p2.Cdatype)  Dat On Dat.Cproduct = Sp.Cproduct");
-                lcSql.AppendFormat("{0}", " Left Outer Join Data010t p1 On p1.Cproduct=dat.Cproduct And Dat.DPsetdate=p1.DPsetdate");
-                lcSql.AppendFormat("{0}", " Left Outer Join (Select Cci_Cdeacode,To_Char(Ctrid) C");
-                lcSql.AppendFormat("{0}", " From Accountstatus");
-                lcSql.AppendFormat("{0}", " Where Ctrid <= 5 ) Tridk On Tridk.Cci_Cdeacode = Tr1.Ccocode");
-                lcSql.AppendFormat("{0}", " Left Outer Join (Select Cclcode");
-                lcSql.AppendFormat("{0}", ",Case when Nvl(Tmtfmflf,0) > 0 Then Tmtfmflf Else 1 END AS tTmtfmflf ");
-                lcSql.AppendFormat("{0}", ",Case when Nvl(Tmtfgpf,0) > 0 Then Tmtfgpf Else 1 END AS tTmtfgpf ");
-                lcSql.AppendFormat("{0}", ",Case when Nvl(Tmtfgswt,0) > 0 Then Tmtfgswt Else 1 END AS tTmtfgswt ");
-                lcSql.AppendFormat("{0}", ",Case when Nvl(Tmtfgtcm,0) > 0 Then Tmtfgtcm Else 1 END AS tTmtfgtcm ");
-                lcSql.AppendFormat("{0}", ",Case when Nvl(Tmtfgfm,0) > 0 Then Tmtfgfm Else 1 END AS tTmtfgfm ");
-                lcSql.AppendFormat("{0}", ",Case when Nvl(Tmtfcml,0) > 0 Then Tmtfcml Else 1 END AS tTmtfcml ");
-                lcSql.AppendFormat("{0}", ",Case when Nvl(Tmtfc22,0) > 0 Then Tmtfc22 Else 1 END AS tTmtfc22 ");
-                lcSql.AppendFormat("{0}", ",Case when Nvl(Tmtfgcmop,0) > 0 Then Tmtfgcmop Else 1 END AS tTmtfgcmop ");
-                lcSql.AppendFormat("{0}", ",Case when Nvl(Tmtftmp3,0) > 0 Then Tmtftmp3 Else 1 END AS tTmtftmp3 ");
-                lcSql.AppendFormat("{0}", ",Case when Nvl(Tmtfglc4,0) > 0 Then Tmtfglc4 Else 1 END AS tTmtfglc4 ");
-                lcSql.AppendFormat("{0}", ",Case when Nvl(Tmtfglc5,0) > 0 Then Tmtfglc5 Else 1 END AS tTmtfglc5 ");
-                lcSql.AppendFormat("{0}", ",Case when Nvl(Tmtfglc6,0) > 0 Then Tmtfglc6 Else 1 END AS tTmtfglc6 ");
-                lcSql.AppendFormat("{0}", ",Case when Nvl(Tmtfswtrf,0) > 0 Then Tmtfswtrf Else 1 END AS tTmtfswtrf ");
-                lcSql.AppendFormat("{0}", " From  Climaster) Clm On Clm.Cclcode = To_Char(Prm.Cfather)");
-                lcSql.AppendFormat("{0}", " Where SPM.SUBSTATUS='A'");
-                lcSql.AppendFormat("{0}", " And Cl.Cirstatus ='I'");
+                loSql.AppendFormat("{0}", (lcSubbranchhos == "" ? "" : " Where Cclbranid In " + lcSubbranchhos) + " ");
+                loSql.AppendFormat("{0}", ") Clr On Clr.Cclcode = Cl.Cclcode");
+                loSql.AppendFormat("{0}", " Left Outer Join (");
+                loSql.AppendFormat("{0}", "Select Scheme1.CScheme,");
+                loSql.AppendFormat("{0}", "Nvl(Bse_Purdp_Enable,0) Bse_Purdp_Enable,");
+                loSql.AppendFormat("{0}", "Nvl(Bse_Purdp_Disable,0) Bse_Purdp_Disable,");
+                loSql.AppendFormat("{0}", "Nvl(Bse_Pur_Enable,0) Bse_Pur_Enable,");
+                loSql.AppendFormat("{0}", "Nvl(Bse_Pur_Disable,0) Bse_Pur_Disable,");
+                loSql.AppendFormat("{0}", "Nvl(Bse_Add_Enable,0) Bse_Add_Enable,");
+                loSql.AppendFormat("{0}", "Nvl(Bse_Add_Disable,0) Bse_Add_Disable,");
+                loSql.AppendFormat("{0}", "Nvl(Bse_Rdmp_Enable,0) Bse_Rdmp_Enable,");
+                loSql.AppendFormat("{0}", "Nvl(Bse_Rdmp_Disable,0) Bse_Rdmp_Disable,");
+                loSql.AppendFormat("{0}", "Nvl(Bse_Redpr_Enable,0) Bse_Redpr_Enable,");
+                loSql.AppendFormat("{0}", "Nvl(Bse_Redpr_Disable,0) Bse_Redpr_Disable,");
+                loSql.AppendFormat("{0}", "Nvl(Bse_Reddp_Enable,0) Bse_Reddp_Enable,");
+                loSql.AppendFormat("{0}", "Nvl(Bse_Reddp_Disable,0) Bse_Reddp_Disable,");
+                loSql.AppendFormat("{0}", "Nvl(Bse_Sdp_Enable,0) Bse_Sdp_Enable,");
+                loSql.AppendFormat("{0}", "Nvl(Bse_Sdp_Disable,0) Bse_Sdp_Disable,");
+                loSql.AppendFormat("{0}", "Nvl(Bse_Sip_Enable,0) Bse_Sip_Enable,");
+                loSql.AppendFormat("{0}", "Nvl(Bse_Sip_Disable,0) Bse_Sip_Disable,");
+                loSql.AppendFormat("{0}", "Nvl(Bse_Swp_Enable,0) Bse_Swp_Enable,");
+                loSql.AppendFormat("{0}", "Nvl(Bse_Swp_Disable,0) Bse_Swp_Disable,");
+                loSql.AppendFormat("{0}", "Nvl(Bse_Stp_Enable,0) Bse_Stp_Enable,");
+                loSql.AppendFormat("{0}", "Nvl(Bse_Stp_Disable,0) Bse_Stp_Disable");
+                loSql.AppendFormat("{0}", " From Scheme Scheme1");
+                loSql.AppendFormat("{0}", " Where nFirmnumber = :pFirmnumber");
+                loSql.AppendFormat("{0}", ") Sr On Sr.Cscheme = Clp.Cproduct");
+                loSql.AppendFormat("{0}", " Left Outer Join (SELECT ps.Cproduct,p2.Cdatype");
+                loSql.AppendFormat("{0}", " ,Last_Day(Max(ps.Dpsetdate)) Dpsetdate ");
+                loSql.AppendFormat("{0}", "  from Data010t ps ");
+                loSql.AppendFormat("{0}", " Left Outer Join");
+                loSql.AppendFormat("{0}", "(Select Cproduct,Cdatype from Data010t Where Cinstype = 7");
+                loSql.AppendFormat("{0}", " Group BY Cproduct,Cdatype");
+                loSql.AppendFormat("{0}", "  ) p2 On p2.Cproduct=ps.Cproduct");
+                loSql.AppendFormat("{0}", " Group BY ps.Cproduct,p2.Cdatype)  Dat On Dat.Cproduct = Sp.Cproduct");
+                loSql.AppendFormat("{0}", " Left Outer Join Data010t p1 On p1.Cproduct=dat.Cproduct And Dat.DPsetdate=p1.DPsetdate");
+                loSql.AppendFormat("{0}", " Left Outer Join (Select Cci_Cdeacode,To_Char(Ctrid) C");
+                loSql.AppendFormat("{0}", " From Accountstatus");
+                loSql.AppendFormat("{0}", " Where Ctrid <= 5 ) Tridk On Tridk.Cci_Cdeacode = Tr1.Ccocode");
+                loSql.AppendFormat("{0}", " Left Outer Join (Select Cclcode");
+                loSql.AppendFormat("{0}", ",Case when Nvl(Tmtfmflf,0) > 0 Then Tmtfmflf Else 1 END AS tTmtfmflf ");
+                loSql.AppendFormat("{0}", ",Case when Nvl(Tmtfgpf,0) > 0 Then Tmtfgpf Else 1 END AS tTmtfgpf ");
+                loSql.AppendFormat("{0}", ",Case when Nvl(Tmtfgswt,0) > 0 Then Tmtfgswt Else 1 END AS tTmtfgswt ");
+                loSql.AppendFormat("{0}", ",Case when Nvl(Tmtfgtcm,0) > 0 Then Tmtfgtcm Else 1 END AS tTmtfgtcm ");
+                loSql.AppendFormat("{0}", ",Case when Nvl(Tmtfgfm,0) > 0 Then Tmtfgfm Else 1 END AS tTmtfgfm ");
+                loSql.AppendFormat("{0}", ",Case when Nvl(Tmtfcml,0) > 0 Then Tmtfcml Else 1 END AS tTmtfcml ");
+                loSql.AppendFormat("{0}", ",Case when Nvl(Tmtfc22,0) > 0 Then Tmtfc22 Else 1 END AS tTmtfc22 ");
+                loSql.AppendFormat("{0}", ",Case when Nvl(Tmtfgcmop,0) > 0 Then Tmtfgcmop Else 1 END AS tTmtfgcmop ");
+                loSql.AppendFormat("{0}", ",Case when Nvl(Tmtftmp3,0) > 0 Then Tmtftmp3 Else 1 END AS tTmtftmp3 ");
+                loSql.AppendFormat("{0}", ",Case when Nvl(Tmtfglc4,0) > 0 Then Tmtfglc4 Else 1 END AS tTmtfglc4 ");
+                loSql.AppendFormat("{0}", ",Case when Nvl(Tmtfglc5,0) > 0 Then Tmtfglc5 Else 1 END AS tTmtfglc5 ");
+                loSql.AppendFormat("{0}", ",Case when Nvl(Tmtfglc6,0) > 0 Then Tmtfglc6 Else 1 END AS tTmtfglc6 ");
+                loSql.AppendFormat("{0}", ",Case when Nvl(Tmtfswtrf,0) > 0 Then Tmtfswtrf Else 1 END AS tTmtfswtrf ");
+                loSql.AppendFormat("{0}", " From  Climaster) Clm On Clm.Cclcode = To_Char(Prm.Cfather)");
+                loSql.AppendFormat("{0}", " Where SPM.SUBSTATUS='A'");
+                loSql.AppendFormat("{0}", " And Cl.Cirstatus ='I'");
                 // V holds the client's settlement deals of the chosen trade type. Requiring
                 // V.CCpCode makes the export include only clients that have such deals.
-                lcSql.AppendFormat("{0}", " And V.CCpCode Is Not Null");
-                lcSql.AppendFormat("{0}", " And Clr.Cclcode Is Not Null");
+                loSql.AppendFormat("{0}", " And V.CCpCode Is Not Null");
+                loSql.AppendFormat("{0}", " And Clr.Cclcode Is Not Null");
                 // A missing TriDk1 row counts as DEBIT, so clients without a matching DK
                 // transaction still qualify.
-                lcSql.AppendFormat("{0}", " And (Case When TriDk1.cTrantype Is Null THEN 'DEBIT' Else TriDk1.cTrantype End) = 'DEBIT'");
-                lcSql.AppendFormat("{0}", " And Nvl(da.ntrate,1) > 0");
-                lcSql.AppendFormat("{0}", " Order By  Cl.cClCode,Tri1Cocode Desc,DaNumber,Ontrcocode Desc");
+                loSql.AppendFormat("{0}", " And (Case When TriDk1.cTrantype Is Null THEN 'DEBIT' Else TriDk1.cTrantype End) = 'DEBIT'");
+                loSql.AppendFormat("{0}", " And Nvl(da.ntrate,1) > 0");
+                loSql.AppendFormat("{0}", " Order By  Cl.cClCode,Tri1Cocode Desc,DaNumber,Ontrcocode Desc");
 
                 // BindByName is needed because :pFirmnumber appears several times in the text.
                 // Binding by position would attach the values in the wrong order.
-                loLdcommon.moDataadapter = new OracleDataAdapter(lcSql.ToString(), loLdcommon.gcConn);
+                loLdcommon.moDataadapter = new OracleDataAdapter(loSql.ToString(), loLdcommon.gcConn);
                 loLdcommon.moDataadapter.SelectCommand.BindByName = true;
                 loLdcommon.moDataadapter.SelectCommand.Parameters.Add("pFirmnumber", loLdcommon.gcFirmnumber);
                 loLdcommon.moDataadapter.SelectCommand.Parameters.Add("pFinancialyear", loLdcommon.gcFinancialyear);
                 loLdcommon.moDataadapter.SelectCommand.Parameters.Add("pExchangecode", tcExchangecode);
                 loLdcommon.moDataadapter.SelectCommand.Parameters.Add("pBooktypecode", tcBooktypecode);
 
-                int lnReccount = loLdcommon.moDataadapter.Fill(loDt);
+                loLdcommon.moDataadapter.Fill(loDt);
                 // An empty result is treated as an error, and no export file is created.
                 if ((loDt.Rows.Count == 0))
                 {
@@ -390,30 +390,30 @@ namespace Bse6a7a_Otr_cpdeals
                     {
                         loLdcommon.gcConn.Close();
                     }
-                    loSettledt?.Dispose(); loSettledt = null;
-                    loDtprocess?.Dispose(); loDtprocess = null;
+                    loSettlementmaster?.Dispose(); loSettlementmaster = null;
+                    loExchangetable?.Dispose(); loExchangetable = null;
                     loDt?.Dispose(); loDt = null;
                     return null;
                 }
 
-                string lcFiletocreate = string.Empty;
+                string lcDirectory = string.Empty;
 
                 // A blank path falls back to the user's temp folder.
                 if (tcFilepath.Trim() == "")
                 {
-                    lcFiletocreate = Path.GetTempPath();
+                    lcDirectory = Path.GetTempPath();
                 }
                 else
                 {
-                    lcFiletocreate = tcFilepath.Trim();
+                    lcDirectory = tcFilepath.Trim();
                 }
 
-                if (!Directory.Exists(lcFiletocreate))
+                if (!Directory.Exists(lcDirectory))
                 {
                     // If the directory cannot be created, the method returns null with whatever
                     // message Createdirectory set. The finally block still disposes the
                     // connection.
-                    if (!loLdcommon.Createdirectory(lcFiletocreate))
+                    if (!loLdcommon.Createdirectory(lcDirectory))
                     {
                         return null;
                     }
@@ -430,25 +430,25 @@ namespace Bse6a7a_Otr_cpdeals
                     // The export file is named after the first row's cExchid and the transaction
                     // date, for example dkclient_<cExchid>_20240315.cex. Every row is assumed to
                     // share that exchange id, because only row 0 is read.
-                    fileFullPath = lcFiletocreate + @"\dkclient_" + Convert.ToString(loDt.Rows[0]["cExchid"]).Trim() + "_" + tdTransactiondate.ToString("yyyyMMdd") + ".cex";
-                    oStreamwriter = new StreamWriter(fileFullPath);
+                    fileFullPath = lcDirectory + @"\dkclient_" + Convert.ToString(loDt.Rows[0]["cExchid"]).Trim() + "_" + tdTransactiondate.ToString("yyyyMMdd") + ".cex";
+                    loStreamwriter = new StreamWriter(fileFullPath);
                     // The header line carries the exchange id, the date as dd/MM/yyyy and the row
                     // count, so a reader can check the count against the number of C3_DK lines
                     // that follow.
-                    oStreamwriter.WriteLine("EXTERNAL CLIENT BROWSING -D-" + Convert.ToString(loDt.Rows[0]["cExchid"]).Trim() + "-" + tdTransactiondate.ToString("dd/MM/yyyy") + "-" + Convert.ToString(loDt.Rows.Count));
+                    loStreamwriter.WriteLine("EXTERNAL CLIENT BROWSING -D-" + Convert.ToString(loDt.Rows[0]["cExchid"]).Trim() + "-" + tdTransactiondate.ToString("dd/MM/yyyy") + "-" + Convert.ToString(loDt.Rows.Count));
 
                     for (int lnCtr = 0; lnCtr <= loDt.Rows.Count - 1; lnCtr++)
                     {
                         // CActStatus "1" maps to Active and "2" to InActive. Any other value,
                         // including null, leaves the last field empty, but the line is still
                         // written.
-                        oStreamwriter.WriteLine("C3_DK" + Convert.ToString(loDt.Rows[lnCtr]["cClcode"]).Trim() + "-" + Convert.ToString(loDt.Rows[lnCtr]["cClname"]).Trim() + "-" + Convert.ToString(loDt.Rows[lnCtr]["nLvl4code"]).Trim() + "-" + Convert.ToString(loDt.Rows[lnCtr]["cClstatus"]).Trim() + "-" + (Convert.ToString(loDt.Rows[lnCtr]["CActStatus"]).Trim() == "1" ? "Active" : Convert.ToString(loDt.Rows[lnCtr]["CActStatus"]).Trim() == "2" ? "InActive" : ""));
+                        loStreamwriter.WriteLine("C3_DK" + Convert.ToString(loDt.Rows[lnCtr]["cClcode"]).Trim() + "-" + Convert.ToString(loDt.Rows[lnCtr]["cClname"]).Trim() + "-" + Convert.ToString(loDt.Rows[lnCtr]["nLvl4code"]).Trim() + "-" + Convert.ToString(loDt.Rows[lnCtr]["cClstatus"]).Trim() + "-" + (Convert.ToString(loDt.Rows[lnCtr]["CActStatus"]).Trim() == "1" ? "Active" : Convert.ToString(loDt.Rows[lnCtr]["CActStatus"]).Trim() == "2" ? "InActive" : ""));
                         nClientGened = nClientGened + 1;
                     }
 
-                    if (oStreamwriter != null)
+                    if (loStreamwriter != null)
                     {
-                        oStreamwriter.Close();
+                        loStreamwriter.Close();
                     }
                 }
 
@@ -456,7 +456,7 @@ namespace Bse6a7a_Otr_cpdeals
                 // counts, its size and its last write time. FileInfo and GetLastWriteTime need the
                 // file to exist, so this must stay after the writer is closed. If the file was
                 // never written, this step throws and the catch block returns null.
-                string lcclientfile = loLdcommon.setUserImportFilesstat(tdTransactiondate, "dkclients", fileFullPath, tcExchangecode, tcBooktypecode, tnSettlement, nTotClient, nClientGened, (new FileInfo(fileFullPath)).Length, File.GetLastWriteTime(fileFullPath), 0, 0);
+                loLdcommon.setUserImportFilesstat(tdTransactiondate, "dkclients", fileFullPath, tcExchangecode, tcBooktypecode, tnSettlement, nTotClient, nClientGened, (new FileInfo(fileFullPath)).Length, File.GetLastWriteTime(fileFullPath), 0, 0);
 
                 tcClientcodeFiletoimport = fileFullPath;
 
@@ -467,9 +467,9 @@ namespace Bse6a7a_Otr_cpdeals
                 {
                     loLdcommon.gcConn.Close();
                 }
-                oStreamwriter?.Dispose(); oStreamwriter = null;
-                lcSql?.Clear(); lcSql = null;
-                loDtprocess?.Dispose(); loDtprocess = null;
+                loStreamwriter?.Dispose(); loStreamwriter = null;
+                loSql?.Clear(); loSql = null;
+                loExchangetable?.Dispose(); loExchangetable = null;
                 return loDt;
             }
             catch (Exception lo_Err)
@@ -494,9 +494,9 @@ namespace Bse6a7a_Otr_cpdeals
                 {
                     loLdcommon.gcConn.Close();
                 }
-                if (oStreamwriter != null)
+                if (loStreamwriter != null)
                 {
-                    oStreamwriter.Close();
+                    loStreamwriter.Close();
                 }
                 // Clears the out value so that a failed run never reports a file to import.
                 tcClientcodeFiletoimport = null;
