@@ -23,7 +23,7 @@ namespace Custmarkunmark
             string tcMainoperation
             )
         {
-            string lcSql1 = string.Empty;
+            string lcSql = string.Empty;
 
             StreamWriter loStreamwriter = null;
             OracleTransaction loTransaction = null;
@@ -62,11 +62,11 @@ namespace Custmarkunmark
 
                 DataTable loDatatable = new DataTable();
 
-                lcSql1 = "SELECT Customfieldslist from client_master where firmnumber = :firmnumber";
-                lcSql1 += " union ";
-                lcSql1 += "SELECT Customfieldslist from branch_master where firmnumber = :firmnumber ";
-                lcSql1 = lcSql1 + " and branchcode= :branchcode";
-                OracleCommand loSelectcommand = new OracleCommand(lcSql1, loLdcommon.gcConn);
+                lcSql = "SELECT Customfieldslist from client_master where firmnumber = :firmnumber";
+                lcSql += " union ";
+                lcSql += "SELECT Customfieldslist from branch_master where firmnumber = :firmnumber ";
+                lcSql = lcSql + " and branchcode= :branchcode";
+                OracleCommand loSelectcommand = new OracleCommand(lcSql, loLdcommon.gcConn);
                 loSelectcommand.BindByName = true;
                 loSelectcommand.Parameters.Add("firmnumber", loLdcommon.gcFirmnumber);
                 loSelectcommand.Parameters.Add("branchcode", loLdcommon.gcBranchcode);
@@ -80,7 +80,7 @@ namespace Custmarkunmark
                 string[] tcOperationmat = tcTransactionfilter.Split(',');
 
 
-                DataTable loDatatable1 =new  DataTable();
+                DataTable loObligations =new  DataTable();
                 if (tcStockexchangecode.Length > 0)
                 {
                     // The loop stops one short of the array length, so the last comma-separated
@@ -112,103 +112,103 @@ namespace Custmarkunmark
 
                             // The same table is refilled for each exchange. Clearing it keeps rows
                             // from the previous exchange out of this file and out of the updates.
-                            loDatatable1?.Clear();
+                            loObligations?.Clear();
 
 
                             // Execute a SQL query using the OracleDataAdapter.
 
-                            lcSql1 = " SELECT d.custom1flag as payertypecode1,";
-                            lcSql1 += " d.custom2flag  as payertypecode2,";
-                            lcSql1 += " d.custom3flag as payertypecode3,";
-                            lcSql1 += " e.custom1flag as payeetypecode1,";
-                            lcSql1 += " e.custom2flag as payeetypecode2,";
-                            lcSql1 += " e.custom3flag as payeetypecode3,";
-                            lcSql1 += " f.custom1flag as taxtypecode1,";
-                            lcSql1 += " f.custom2flag as  taxtypecode2,";
-                            lcSql1 += " f.custom3flag as   taxtypecode3,";
-                            lcSql1 += " g.custom1flag as income_categorycode1,";
-                            lcSql1 += " g.custom2flag as income_categorycode2,";
-                            lcSql1 += " g.custom3flag as income_categorycode3,";
-                            lcSql1 += " l.Custom1flag  as incomecode1,";
-                            lcSql1 += " l.Custom2flag as incomecode2,";
-                            lcSql1 += " l.Custom3flag  as incomecode3,";
-                            lcSql1 += " m.Custom1flag as sacindustrycode1,";
-                            lcSql1 += " m.Custom2flag as  sacindustrycode2,";
-                            lcSql1 += " m.Custom3flag as  sacindustrycode3,";
-                            lcSql1 += " k.Custom1flag as payment_categorycode1,";
-                            lcSql1 += " k.Custom2flag as  payment_categorycode2,";
-                            lcSql1 += " k.Custom3flag as payment_categorycode3";
+                            lcSql = " SELECT d.custom1flag as payertypecode1,";
+                            lcSql += " d.custom2flag  as payertypecode2,";
+                            lcSql += " d.custom3flag as payertypecode3,";
+                            lcSql += " e.custom1flag as payeetypecode1,";
+                            lcSql += " e.custom2flag as payeetypecode2,";
+                            lcSql += " e.custom3flag as payeetypecode3,";
+                            lcSql += " f.custom1flag as taxtypecode1,";
+                            lcSql += " f.custom2flag as  taxtypecode2,";
+                            lcSql += " f.custom3flag as   taxtypecode3,";
+                            lcSql += " g.custom1flag as income_categorycode1,";
+                            lcSql += " g.custom2flag as income_categorycode2,";
+                            lcSql += " g.custom3flag as income_categorycode3,";
+                            lcSql += " l.Custom1flag  as incomecode1,";
+                            lcSql += " l.Custom2flag as incomecode2,";
+                            lcSql += " l.Custom3flag  as incomecode3,";
+                            lcSql += " m.Custom1flag as sacindustrycode1,";
+                            lcSql += " m.Custom2flag as  sacindustrycode2,";
+                            lcSql += " m.Custom3flag as  sacindustrycode3,";
+                            lcSql += " k.Custom1flag as payment_categorycode1,";
+                            lcSql += " k.Custom2flag as  payment_categorycode2,";
+                            lcSql += " k.Custom3flag as payment_categorycode3";
 
-                            lcSql1 += ",  b.tds_percentage as ratepct";
-                            lcSql1 += ", a.tdsable_amount as base_amount";
-                            lcSql1 += ", a.accrued_tdsable_amount as pendingbase";
-                            lcSql1 += ", a.other_docrefno as referenceno";
-                            lcSql1 += ", 'B' as payindicator";
+                            lcSql += ",  b.tds_percentage as ratepct";
+                            lcSql += ", a.tdsable_amount as base_amount";
+                            lcSql += ", a.accrued_tdsable_amount as pendingbase";
+                            lcSql += ", a.other_docrefno as referenceno";
+                            lcSql += ", 'B' as payindicator";
 
-                            lcSql1 += ", to_char(a.Custom1date,'dd/mm/yyyy') as custom1date";
-                            lcSql1 += ", to_char(a.Custom2date,'dd/mm/yyyy') as custom2date";
-                            lcSql1 += ", to_char(a.Custom3date,'dd/mm/yyyy') as custom3date";
+                            lcSql += ", to_char(a.Custom1date,'dd/mm/yyyy') as custom1date";
+                            lcSql += ", to_char(a.Custom2date,'dd/mm/yyyy') as custom2date";
+                            lcSql += ", to_char(a.Custom3date,'dd/mm/yyyy') as custom3date";
 
-                            lcSql1 += ", a.Custom1Numeric ";
-                            lcSql1 += ", a.Custom2Numeric ";
-                            lcSql1 += ", a.Custom3Numeric ";
+                            lcSql += ", a.Custom1Numeric ";
+                            lcSql += ", a.Custom2Numeric ";
+                            lcSql += ", a.Custom3Numeric ";
 
-                            lcSql1 += ", b.cpd_ref_no ";
-                            lcSql1 += ", b.outturnline_amount, b.expense_ratepct, b.outturnline_quantity, b.qty, b.outturnline_price_beforeexpense, a.payertypecode ";
-                            lcSql1 += " FROM Obligation_parameter a inner join Obligation_details  b  on (a.Firmnumber=b.Firmnumber and a.Stockexchangecode=b.Stockexchangecode and a.Sysdocid=b.Sysdocid and a.Exchsegmentcode=b.Exchsegmentcode and a.Termnumber=b.Termnumber and a.Obl_Settno=b.Obl_Settno and a.Slipno =b.Slipno) ";
-                            lcSql1 += " left outer join";
-                            lcSql1 += " (Select distinct firmnumber,custcode,taxcode,Custom1flag,Custom2flag,Custom3flag from tds_custtax_map ";
-                            lcSql1 += " where firmnumber = :firmnumber";
-                            lcSql1 += " ) d";
-                            lcSql1 += " on (d.custcode=a.cpd_custcode  and d.firmnumber=a.Firmnumber and d.taxcode=a.Tds_taxcode)";
-                            lcSql1 += " left outer join tds_payindtype e on (e.firmnumber=a.Firmnumber and e.paytypecode=a.Tds_paytypecode) ";
-                            lcSql1 += " left outer join tds_taxtype f  on (f.Firmnumber=a.Firmnumber and f.taxtypecode=a.Tds_taxcode) ";
-                            lcSql1 += " left outer join  tds_incomecategory g  on (g.Firmnumber=a.Firmnumber and g.incomecategorycode=a.tcs_incomecatg) ";
-                            lcSql1 += " left outer join tds_paymentcategory k on (k.Firmnumber=a.Firmnumber and k.paymentcatgcode=a.tds_paymentcatg)";
-                            lcSql1 += " left outer join tds_incomecode l on (l.Firmnumber=a.Firmnumber and l.incomecatgcode=a.Tcs_incomecatg and l.incomecode=a.tds_incomecode) ";
-                            lcSql1 += " left outer join tds_sacindustry m on (m.firmnumber=a.firmnumber and m.sacindustrycode=a.tds_categorycode)";
+                            lcSql += ", b.cpd_ref_no ";
+                            lcSql += ", b.outturnline_amount, b.expense_ratepct, b.outturnline_quantity, b.qty, b.outturnline_price_beforeexpense, a.payertypecode ";
+                            lcSql += " FROM Obligation_parameter a inner join Obligation_details  b  on (a.Firmnumber=b.Firmnumber and a.Stockexchangecode=b.Stockexchangecode and a.Sysdocid=b.Sysdocid and a.Exchsegmentcode=b.Exchsegmentcode and a.Termnumber=b.Termnumber and a.Obl_Settno=b.Obl_Settno and a.Slipno =b.Slipno) ";
+                            lcSql += " left outer join";
+                            lcSql += " (Select distinct firmnumber,custcode,taxcode,Custom1flag,Custom2flag,Custom3flag from tds_custtax_map ";
+                            lcSql += " where firmnumber = :firmnumber";
+                            lcSql += " ) d";
+                            lcSql += " on (d.custcode=a.cpd_custcode  and d.firmnumber=a.Firmnumber and d.taxcode=a.Tds_taxcode)";
+                            lcSql += " left outer join tds_payindtype e on (e.firmnumber=a.Firmnumber and e.paytypecode=a.Tds_paytypecode) ";
+                            lcSql += " left outer join tds_taxtype f  on (f.Firmnumber=a.Firmnumber and f.taxtypecode=a.Tds_taxcode) ";
+                            lcSql += " left outer join  tds_incomecategory g  on (g.Firmnumber=a.Firmnumber and g.incomecategorycode=a.tcs_incomecatg) ";
+                            lcSql += " left outer join tds_paymentcategory k on (k.Firmnumber=a.Firmnumber and k.paymentcatgcode=a.tds_paymentcatg)";
+                            lcSql += " left outer join tds_incomecode l on (l.Firmnumber=a.Firmnumber and l.incomecatgcode=a.Tcs_incomecatg and l.incomecode=a.tds_incomecode) ";
+                            lcSql += " left outer join tds_sacindustry m on (m.firmnumber=a.firmnumber and m.sacindustrycode=a.tds_categorycode)";
 
-                            lcSql1 += " WHERE a.firmnumber = :firmnumber";
-                            lcSql1 += " AND a.stockexchangecode = :stockexchangecode";
-                            lcSql1 += " and a.clientsettypecode = :clientsettypecode";
+                            lcSql += " WHERE a.firmnumber = :firmnumber";
+                            lcSql += " AND a.stockexchangecode = :stockexchangecode";
+                            lcSql += " and a.clientsettypecode = :clientsettypecode";
                             // The record date falls back from the guardian date to the obligation
                             // date, then the transaction time, then the system time. From and to
                             // are the same day, so the window covers exactly one date.
-                            lcSql1 += " AND Nvl(trunc(a.tds_guardian_date),nvl(trunc(a.Obldate),trunc(nvl(a.Transactiondate_time,a.Sysdate_time))))  between to_date(:fromdate,'yyyy-mm-dd') and to_date(:todate,'yyyy-mm-dd') ";
-                            lcSql1 += " and a.Cpd_mainbusinessocode = :mainoperation ";
+                            lcSql += " AND Nvl(trunc(a.tds_guardian_date),nvl(trunc(a.Obldate),trunc(nvl(a.Transactiondate_time,a.Sysdate_time))))  between to_date(:fromdate,'yyyy-mm-dd') and to_date(:todate,'yyyy-mm-dd') ";
+                            lcSql += " and a.Cpd_mainbusinessocode = :mainoperation ";
                             // Only records not yet mailed that match this entry's reference number
                             // are picked.
-                            lcSql1 += " and a.mailsentflag='N' and b.cpd_ref_no = :cpd_ref_no";
+                            lcSql += " and a.mailsentflag='N' and b.cpd_ref_no = :cpd_ref_no";
                             // Only records with base left are picked. For example, tdsable 1000
                             // with accrued 1000 gives 0 and is excluded, while 1000 with accrued
                             // 400 gives 600 and is included.
-                            lcSql1 += " and (nvl(a.tdsable_amount,0) - nvl(a.accrued_tdsable_amount,0) > 0)";
+                            lcSql += " and (nvl(a.tdsable_amount,0) - nvl(a.accrued_tdsable_amount,0) > 0)";
 
-                            OracleCommand loSelectcommand1 = new OracleCommand(lcSql1, loLdcommon.gcConn);
-                            loSelectcommand1.BindByName = true;
-                            loSelectcommand1.Parameters.Add("firmnumber", loLdcommon.gcFirmnumber);
-                            loSelectcommand1.Parameters.Add("stockexchangecode", tcStockexchangecode[i]);
+                            OracleCommand loObligationcommand = new OracleCommand(lcSql, loLdcommon.gcConn);
+                            loObligationcommand.BindByName = true;
+                            loObligationcommand.Parameters.Add("firmnumber", loLdcommon.gcFirmnumber);
+                            loObligationcommand.Parameters.Add("stockexchangecode", tcStockexchangecode[i]);
                             // The settlement type, book type, vallan and transaction-filter lists
                             // are read at the same index as the exchange list. Each list must have
                             // at least as many entries as the exchange list, or the indexer throws
                             // and the catch block returns false.
-                            loSelectcommand1.Parameters.Add("clientsettypecode", tcClientsettlementtypecode[i]);
-                            loSelectcommand1.Parameters.Add("fromdate", tdFromdate.ToString("yyyy-MM-dd"));
-                            loSelectcommand1.Parameters.Add("todate", tdTodate.ToString("yyyy-MM-dd"));
-                            loSelectcommand1.Parameters.Add("mainoperation", tcMainoperation);
-                            loSelectcommand1.Parameters.Add("cpd_ref_no", tcOperationmat[i]);
+                            loObligationcommand.Parameters.Add("clientsettypecode", tcClientsettlementtypecode[i]);
+                            loObligationcommand.Parameters.Add("fromdate", tdFromdate.ToString("yyyy-MM-dd"));
+                            loObligationcommand.Parameters.Add("todate", tdTodate.ToString("yyyy-MM-dd"));
+                            loObligationcommand.Parameters.Add("mainoperation", tcMainoperation);
+                            loObligationcommand.Parameters.Add("cpd_ref_no", tcOperationmat[i]);
 
-                            loLdcommon.moDataadapter = new OracleDataAdapter(loSelectcommand1);
-                            loLdcommon.moDataadapter.Fill(loDatatable1);
+                            loLdcommon.moDataadapter = new OracleDataAdapter(loObligationcommand);
+                            loLdcommon.moDataadapter.Fill(loObligations);
 
-                            if (loDatatable1.Rows.Count > 0)
+                            if (loObligations.Rows.Count > 0)
                             {
                                 // Setting the directory for file path and creating the directory if not exist.
                                 string lcFilepath = string.Empty;
                                 // The directory is created from the raw argument before the blank
                                 // check, so a blank path still falls back to the temp folder
                                 // below.
-                                bool lcCreatefile = loLdcommon.Createdirectory(tcFilepath);
+                                loLdcommon.Createdirectory(tcFilepath);
                                 if (tcFilepath.Trim() == "")
                                 {
                                     lcFilepath = System.IO.Path.GetTempPath();
@@ -253,17 +253,17 @@ namespace Custmarkunmark
                                 loOraclecommand.Transaction = loTransaction;
 
                                 // Writing records to the stream writer and updating the database.
-                                for (int lnCount = 0; lnCount <= loDatatable1.Rows.Count - 1; lnCount++)
+                                for (int lnCount = 0; lnCount <= loObligations.Rows.Count - 1; lnCount++)
                                 {
                                     string lcOprecn = tcClientsettlementtypecode[i] == "C" ? "M" : "U";
                                     string lcCommasepratedcode = string.Empty;
-                                    string tcUniqueId = "C";
+                                    string lcUniqueid = "C";
                                     string lcOtheroprn_mvin = "F";
-                                    double Excesstdsableamt = 0;
-                                    string tcBenisin1 = string.Empty;
+                                    double lnExcesstdsableamt = 0;
+                                    string lcBenisin = string.Empty;
                                     // The rate is written negated, so a rate of 10 goes to the
                                     // file as -10.
-                                    double tcAmtsign = Convert.ToDouble(loDatatable1.Rows[lnCount]["ratepct"]) * -1;
+                                    double lnAmtsign = Convert.ToDouble(loObligations.Rows[lnCount]["ratepct"]) * -1;
                                     string lcWhowillpaydividend = string.Empty;
                                     short lcIsnewissue = 0;
                                     short lcDividendAmt = 0;
@@ -277,30 +277,30 @@ namespace Custmarkunmark
                                tcStockexchangecode[i].Trim() + "|" +
                                tcBooktypecodemat[i].Trim() + "|" +
                               tnVallanmat[i].ToString().Trim() + "|" +
-                              Convert.ToString(loDatatable1.Rows[lnCount]["referenceno"]).Trim() + "|" +
+                              Convert.ToString(loObligations.Rows[lnCount]["referenceno"]).Trim() + "|" +
                               lcSettlementperiod.Trim() + "|" +
-                                                        (Convert.ToDouble(loDatatable1.Rows[lnCount]["outturnline_amount"]) > 0 ? "M" : "U") + "|" +
-                               Convert.ToString(loDatatable1.Rows[lnCount]["referenceno"]) + "|" +
-                               Convert.ToString(loDatatable1.Rows[lnCount]["custom1date"]) + "|" +
-                               Convert.ToString(loDatatable1.Rows[lnCount]["custom2date"]) + "|" +
-                               Convert.ToString(loDatatable1.Rows[lnCount]["custom3date"]) + "|" +
-                                                        (Convert.ToDouble(loDatatable1.Rows[lnCount]["expense_ratepct"]) > 0 ? "M" : "F") + "|" +
-                               Convert.ToString(loDatatable1.Rows[lnCount]["outturnline_quantity"]).Trim() + "|" +
-                               tcUniqueId + "|" +
+                                                        (Convert.ToDouble(loObligations.Rows[lnCount]["outturnline_amount"]) > 0 ? "M" : "U") + "|" +
+                               Convert.ToString(loObligations.Rows[lnCount]["referenceno"]) + "|" +
+                               Convert.ToString(loObligations.Rows[lnCount]["custom1date"]) + "|" +
+                               Convert.ToString(loObligations.Rows[lnCount]["custom2date"]) + "|" +
+                               Convert.ToString(loObligations.Rows[lnCount]["custom3date"]) + "|" +
+                                                        (Convert.ToDouble(loObligations.Rows[lnCount]["expense_ratepct"]) > 0 ? "M" : "F") + "|" +
+                               Convert.ToString(loObligations.Rows[lnCount]["outturnline_quantity"]).Trim() + "|" +
+                               lcUniqueid + "|" +
                               tcIsin.Trim() + "|" +
                               lcOtheroprn_mvin + "|" +
-                              Convert.ToString(Convert.ToDouble(loDatatable1.Rows[lnCount]["qty"])) + "|" +
+                              Convert.ToString(Convert.ToDouble(loObligations.Rows[lnCount]["qty"])) + "|" +
 
-                              Convert.ToString(Convert.ToDouble(Convert.ToString(loDatatable1.Rows[lnCount]["outturnline_price_beforeexpense"]))) + "|" +
-                              Convert.ToString(Convert.ToDouble(Convert.ToString(loDatatable1.Rows[lnCount]["outturnline_price_beforeexpense"]))) + "|" +
+                              Convert.ToString(Convert.ToDouble(Convert.ToString(loObligations.Rows[lnCount]["outturnline_price_beforeexpense"]))) + "|" +
+                              Convert.ToString(Convert.ToDouble(Convert.ToString(loObligations.Rows[lnCount]["outturnline_price_beforeexpense"]))) + "|" +
                               tcOperationmat[i] + "|" +
-                              Convert.ToString(loDatatable1.Rows[lnCount]["payertypecode"]) + "|" +
+                              Convert.ToString(loObligations.Rows[lnCount]["payertypecode"]) + "|" +
                               tdTransactiondate.ToString("yyyy-MM-dd") + "|" +
-                              Excesstdsableamt.ToString() + "|" +
-                              tcBenisin1.Trim() + "|" +
-                              tcAmtsign.ToString() + "|" +
-                              tcBenisin1.Trim() + "|" +
-                              Convert.ToString(Convert.ToDouble(loDatatable1.Rows[lnCount]["Custom1numeric"])) + "|" +
+                              lnExcesstdsableamt.ToString() + "|" +
+                              lcBenisin.Trim() + "|" +
+                              lnAmtsign.ToString() + "|" +
+                              lcBenisin.Trim() + "|" +
+                              Convert.ToString(Convert.ToDouble(loObligations.Rows[lnCount]["Custom1numeric"])) + "|" +
                               tcClientsettlementtypecode[i].Trim() + "|" +
                               lcIsnewissue + "|" +
                               lcSchemecode + "|" +
@@ -309,8 +309,8 @@ namespace Custmarkunmark
                               lcDividendAmt + "|" +
                               lcWhowillpaydividend + "|" +
                               tdTransactiondate.ToString("yyyy-MM-dd") + "|" +
-                              Convert.ToString(Convert.ToDouble(loDatatable1.Rows[lnCount]["base_amount"])) + "|" +
-                              Convert.ToString(Convert.ToDouble(loDatatable1.Rows[lnCount]["pendingbase"]))
+                              Convert.ToString(Convert.ToDouble(loObligations.Rows[lnCount]["base_amount"])) + "|" +
+                              Convert.ToString(Convert.ToDouble(loObligations.Rows[lnCount]["pendingbase"]))
 
                               );
 
@@ -330,13 +330,13 @@ namespace Custmarkunmark
                                     loOraclecommand.Parameters?.Clear();
                                     // A new random id is drawn for each table, so the three tables
                                     // receive different ids for the same record.
-                                    OracleParameter loOracleparameter1 = loOraclecommand.Parameters.Add("TranscustdId", "OMD" + System.IO.Path.GetRandomFileName().Trim());
-                                    loOraclecommand.Parameters.Add("cpd_ref_no", Convert.ToDouble(loDatatable1.Rows[lnCount]["cpd_ref_no"]));
-                                    OracleParameter loOracleparameter2 = loOraclecommand.Parameters.Add("firmnumber", loLdcommon.gcFirmnumber);
+                                    loOraclecommand.Parameters.Add("TranscustdId", "OMD" + System.IO.Path.GetRandomFileName().Trim());
+                                    loOraclecommand.Parameters.Add("cpd_ref_no", Convert.ToDouble(loObligations.Rows[lnCount]["cpd_ref_no"]));
+                                    loOraclecommand.Parameters.Add("firmnumber", loLdcommon.gcFirmnumber);
                                     
 
                                     // Execute a non-query SQL statement.
-                                    int lnRowaffected = loOraclecommand.ExecuteNonQuery();
+                                    loOraclecommand.ExecuteNonQuery();
 
                                     loOraclecommand.CommandText = "UPDATE tds_details SET TranscustdId = :TranscustdId ";
                                     loOraclecommand.CommandText += "WHERE firmnumber = :firmnumber ";
@@ -344,10 +344,10 @@ namespace Custmarkunmark
                                     loOraclecommand.CommandText += "AND substr(coalesce(TranscustdId,'XXXX'),-4) <> 'DELT' and cpd_ref_no is not null";
 
                                     loOraclecommand.Parameters?.Clear();
-                                    OracleParameter loOracleparameter3 = loOraclecommand.Parameters.Add("TranscustdId", "OMD" + System.IO.Path.GetRandomFileName().Trim());
-                                    loOraclecommand.Parameters.Add("cpd_ref_no", Convert.ToDouble(loDatatable1.Rows[lnCount]["cpd_ref_no"]));
-                                    OracleParameter loOracleparameter4 = loOraclecommand.Parameters.Add("firmnumber", loLdcommon.gcFirmnumber);
-                                    int lnRowaffected1 = loOraclecommand.ExecuteNonQuery();
+                                    loOraclecommand.Parameters.Add("TranscustdId", "OMD" + System.IO.Path.GetRandomFileName().Trim());
+                                    loOraclecommand.Parameters.Add("cpd_ref_no", Convert.ToDouble(loObligations.Rows[lnCount]["cpd_ref_no"]));
+                                    loOraclecommand.Parameters.Add("firmnumber", loLdcommon.gcFirmnumber);
+                                    loOraclecommand.ExecuteNonQuery();
 
                                     loOraclecommand.CommandText = "UPDATE budget_details SET TranscustdId = :TranscustdId ";
                                     loOraclecommand.CommandText += "WHERE firmnumber = :firmnumber ";
@@ -355,9 +355,9 @@ namespace Custmarkunmark
                                     loOraclecommand.CommandText += "AND substr(coalesce(TranscustdId,'XXXX'),-4) <> 'DELT' and cpd_ref_no is not null";
 
                                     loOraclecommand.Parameters?.Clear();
-                                    OracleParameter loOracleparameter5 = loOraclecommand.Parameters.Add("TranscustdId", "OMD" + System.IO.Path.GetRandomFileName().Trim());
-                                    loOraclecommand.Parameters.Add("cpd_ref_no", Convert.ToDouble(loDatatable1.Rows[lnCount]["cpd_ref_no"]));
-                                    OracleParameter loOracleparameter6 = loOraclecommand.Parameters.Add("firmnumber", loLdcommon.gcFirmnumber);
+                                    loOraclecommand.Parameters.Add("TranscustdId", "OMD" + System.IO.Path.GetRandomFileName().Trim());
+                                    loOraclecommand.Parameters.Add("cpd_ref_no", Convert.ToDouble(loObligations.Rows[lnCount]["cpd_ref_no"]));
+                                    loOraclecommand.Parameters.Add("firmnumber", loLdcommon.gcFirmnumber);
                                     loOraclecommand.ExecuteNonQuery();
                                 }
 
@@ -400,9 +400,9 @@ namespace Custmarkunmark
                 loLdcommon.gcErrormessage = "EODEND";
                 if (loLdcommon.gcConn.State == ConnectionState.Open) loLdcommon.gcConn.Close();
 
-                lcSql1 = null;
-                loDatatable1?.Dispose();
-                loDatatable1 = null;
+                lcSql = null;
+                loObligations?.Dispose();
+                loObligations = null;
                 loDatatable?.Dispose();
                 loDatatable = null;
                 loTransaction?.Dispose();
@@ -416,7 +416,7 @@ namespace Custmarkunmark
             }
             catch (Exception ex)
             {
-                string tcModule = string.Empty;
+                string lcLineno = string.Empty;
                 // The text after ":line" plus six characters, the length of ":line" and the
                 // following space, is kept as the line marker for the error message. Without a
                 // match, the marker stays empty.
@@ -424,13 +424,13 @@ namespace Custmarkunmark
                 {
                     if (Regex.Match(ex.StackTrace, @":line").Index > 0)
                     {
-                        tcModule = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf(@":line", 0) + 6));
+                        lcLineno = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf(@":line", 0) + 6));
                     }
                 }
 
                 loLdcommon.gcErrormessage = "Error: Error During Processing. " + ex.Message + System.Environment.NewLine +
-                                            "Failed on " + System.Reflection.MethodBase.GetCurrentMethod().Name + "|Line=" + tcModule;
-                loLdcommon.WriteToErrorLog(System.Reflection.MethodBase.GetCurrentMethod().Name, ex.StackTrace, loLdcommon.gcErrormessage, "", "", lcSql1);
+                                            "Failed on " + System.Reflection.MethodBase.GetCurrentMethod().Name + "|Line=" + lcLineno;
+                loLdcommon.WriteToErrorLog(System.Reflection.MethodBase.GetCurrentMethod().Name, ex.StackTrace, loLdcommon.gcErrormessage, "", "", lcSql);
                 // Rollback is attempted only while the transaction still has a connection. A
                 // transaction already committed or rolled back has none, so this call is skipped
                 // for it.

@@ -25,8 +25,8 @@ namespace Custmarkunmark
                 // A random name keeps uploads from overwriting one another on the server. The same
                 // name is passed below as "filename" so the procedure reads this upload, e.g.
                 // "k3d2f1a0.p9q.NSE", which is 16 characters and fits the 100-character parameter.
-                string lcsourceserver = System.IO.Path.GetRandomFileName() + ".NSE";//NSE file name for the Server
-                WebRequestput.Serverfileupload("", tcStkfilename, lcsourceserver, loLdcommon);//To Upload local file to server
+                string lcServerfilename = System.IO.Path.GetRandomFileName() + ".NSE";//NSE file name for the Server
+                WebRequestput.Serverfileupload("", tcStkfilename, lcServerfilename, loLdcommon);//To Upload local file to server
 
                 // The upload reports its outcome only through gcErrormessage. Anything not
                 // starting with "OK" stops here and leaves that message for the caller.
@@ -68,7 +68,7 @@ namespace Custmarkunmark
                     loOracmd.Parameters.Add(loOraParasettlement);
 
                     OracleParameter loOraParafilename = new OracleParameter("filename", OracleDbType.Char, 100);
-                    loOraParafilename.Value = lcsourceserver;
+                    loOraParafilename.Value = lcServerfilename;
                     loOracmd.Parameters.Add(loOraParafilename);
 
                     OracleParameter loOraParadmpname = new OracleParameter("serverdumpfilename", OracleDbType.Char, 100);

@@ -60,7 +60,7 @@ namespace Custmarkunmark
 				// left-padded with spaces to 12 characters. For example, "12345" becomes seven
 				// spaces followed by "12345". A value already 12 or more characters long is left
 				// unchanged.
-				string lcClientfilteruw = tcClientfilter.PadLeft(12, ' ');
+				string lcClientboid = tcClientfilter.PadLeft(12, ' ');
 				string lcBranchfilter = String.Empty;
 				string lcSubBranchFilter = String.Empty;
 
@@ -80,21 +80,18 @@ namespace Custmarkunmark
 							{
 								lcBranchfilter = lcBranchfilter + ":subho" + i;
 								loParameters.Add(new OracleParameter("subho" + i, loLdcommon.gaSubbranchho[i]));
+								// Stops at the first blank entry, so codes after a blank slot
+								// are never bound.
+								if (i + 1 <= loLdcommon.gaSubbranchho.Length - 1)
 								{
-									var withBlockHo = loLdcommon;
-									// Stops at the first blank entry, so codes after a blank slot
-									// are never bound.
-									if (i + 1 <= withBlockHo.gaSubbranchho.Length - 1)
+									if (loLdcommon.gaSubbranchho[i + 1].Trim() != string.Empty)
 									{
-										if (withBlockHo.gaSubbranchho[i + 1].Trim() != string.Empty)
-										{
-											lcBranchfilter = lcBranchfilter + " , ";
-										}
-										else
-										{
-											lcBranchfilter = lcBranchfilter + " ) ";
-											break;
-										}
+										lcBranchfilter = lcBranchfilter + " , ";
+									}
+									else
+									{
+										lcBranchfilter = lcBranchfilter + " ) ";
+										break;
 									}
 								}
 							}
@@ -125,19 +122,16 @@ namespace Custmarkunmark
 
 
 
+									if (i + 1 <= loLdcommon.gaSubbranchcode.Length - 1)
 									{
-										var withBlockCode = loLdcommon;
-										if (i + 1 <= withBlockCode.gaSubbranchcode.Length - 1)
+										if (loLdcommon.gaSubbranchcode[i + 1].Trim() != string.Empty)
 										{
-											if (withBlockCode.gaSubbranchcode[i + 1].Trim() != string.Empty)
-											{
-												lcSubBranchFilter = lcSubBranchFilter + " , ";
-											}
-											else
-											{
-												lcSubBranchFilter = lcSubBranchFilter + " ) ";
-												break;
-											}
+											lcSubBranchFilter = lcSubBranchFilter + " , ";
+										}
+										else
+										{
+											lcSubBranchFilter = lcSubBranchFilter + " ) ";
+											break;
 										}
 									}
 								}
@@ -296,27 +290,27 @@ namespace Custmarkunmark
 				// added once even though they appear several times in the SQL.
 				loParameters.Add(new OracleParameter("firmno", loLdcommon.gcFirmnumber));
 				loParameters.Add(new OracleParameter("cashclient", tcCashclientfilter));
-				loParameters.Add(new OracleParameter("clientboid", lcClientfilteruw));
+				loParameters.Add(new OracleParameter("clientboid", lcClientboid));
 				var loCommand = new OracleCommand(lcSql, loLdcommon.gcConn);
 				loCommand.BindByName = true;
 				loCommand.Parameters.AddRange(loParameters.ToArray());
 				loLdcommon.moDataadapter = new OracleDataAdapter(loCommand);
-				var tloDatatable = new DataTable();
-				_ = loLdcommon.moDataadapter.Fill(tloDatatable);
+				var loDatatable = new DataTable();
+				loLdcommon.moDataadapter.Fill(loDatatable);
 				// An empty result is reported as a failure, returning null and setting a message,
 				// rather than returning an empty table.
-				if (tloDatatable.Rows.Count == 0)
+				if (loDatatable.Rows.Count == 0)
 				{
 					loLdcommon.gcErrormessage = "No Records found For the specificed criteria";
 					if (loLdcommon.gcConn.State == ConnectionState.Open) { loLdcommon.gcConn.Close(); }
-					tloDatatable?.Dispose();
+					loDatatable?.Dispose();
 					return null;
 				}
 				lcSql = null;
 				// On success gcErrormessage holds a row count, not an error, so callers must test
 				// the return value and not the message.
-				loLdcommon.gcErrormessage = "Total Rows Fetched - " + tloDatatable.Rows.Count.ToString();
-				return tloDatatable;
+				loLdcommon.gcErrormessage = "Total Rows Fetched - " + loDatatable.Rows.Count.ToString();
+				return loDatatable;
 			}
 			catch (Exception loEx)
 			{

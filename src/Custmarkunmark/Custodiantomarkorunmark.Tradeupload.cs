@@ -25,7 +25,7 @@ namespace Custmarkunmark
 		public bool Tradeupload(ldclasslibrary loLdcommon, string tcExchangecode, string tcBooktypecode, int tnVallan, string tcTradesxmlfile, string tcOperation, DateTime tdTransactiondate, string tcFilepath, string tcBooktype, int tnConvertqty, string tcMembercode, bool tlClienttoclient, string tcClearoperation)
 		{
 			string memberCode = string.Empty;
-			StreamWriter file = null;
+			StreamWriter loStreamwriter = null;
 			OracleTransaction transaction = null;
 			DataTable tradeXmlTable;
 			bool isReferencenoAvailable;
@@ -69,7 +69,7 @@ namespace Custmarkunmark
 				// instead of deriving them from the sign of Tenderqty.
 				isReferencenoAvailable = tradeXmlTable.Columns.Contains("Referenceno");
 				filePath = string.Empty;
-				var notUsed = loLdcommon.Createdirectory(tcFilepath);
+				loLdcommon.Createdirectory(tcFilepath);
 
 				// A blank path writes to the user's temp folder instead.
 				if (tcFilepath.Trim() == "")
@@ -113,7 +113,7 @@ namespace Custmarkunmark
 					tmpMemberCode = tcMembercode;
 				}
 
-				file = new StreamWriter(tradesFile);
+				loStreamwriter = new StreamWriter(tradesFile);
 				command = loLdcommon.gcConn.CreateCommand();
 				command.CommandType = CommandType.Text;
 				transaction = loLdcommon.gcConn.BeginTransaction();
@@ -130,7 +130,7 @@ namespace Custmarkunmark
 
 						// Book type code "02" sends "Client" as the first field, and any other
 						// code sends "CPBAL".
-						type = Convert.ToString((tcBooktypecode == "02") ? "Client" : "CPBAL");
+						type = (tcBooktypecode == "02") ? "Client" : "CPBAL";
 						remarks = string.Empty;
 						// Markqty is parsed as a double, so an empty or DBNull value throws here.
 						qty = Convert.ToDouble(tradeXmlTable.Rows[i]["Markqty"]);
@@ -143,23 +143,23 @@ namespace Custmarkunmark
 							// Referenceno itself. Without it, Tenderqty above zero gives "R" then
 							// "P", otherwise "P" then "R". Selfbenind "N" on a non-"P" operation
 							// sends "OTH" instead of the member code.
-							file.WriteLine(type + "|" + tcExchangecode + "|" + tcBooktypecode + "|" + Convert.ToString(tnVallan) + "|" + Convert.ToString(tradeXmlTable.Rows[i]["Clicode"]).Trim() + "|" + (Convert.ToString(tradeXmlTable.Rows[i]["Selfbenind"]).Trim() == "N" ? (tcOperation.Trim() == "P" ? tmpMemberCode.Trim() : "OTH") : tmpMemberCode.Trim()) + "|" + (isReferencenoAvailable ? (Convert.ToString(tradeXmlTable.Rows[i]["Referenceno"]) == "P" ? "R" : "P") : (Convert.ToDouble(tradeXmlTable.Rows[i]["Tenderqty"]) > 0 ? "R" : "P")) + "|" + Convert.ToString(tradeXmlTable.Rows[i]["Iscin"]) + "|" + (isReferencenoAvailable ? Convert.ToString(tradeXmlTable.Rows[i]["Referenceno"]) : (Convert.ToDouble(tradeXmlTable.Rows[i]["Tenderqty"]) > 0 ? "P" : "R")) + "|" + Convert.ToString(tradeXmlTable.Rows[i]["Isin"]) + "|" + Convert.ToString(tradeXmlTable.Rows[i]["Paperover"]) + "|" + Convert.ToString(tradeXmlTable.Rows[i]["Confiscationind"]) + "|" + Convert.ToString(tradeXmlTable.Rows[i]["Scripcode"]) + "|" + Convert.ToString(tradeXmlTable.Rows[i]["Cpcode"]) + "|" + Convert.ToString(tradeXmlTable.Rows[i]["Selfbenind"]) + "|" + Convert.ToString(Math.Abs(Convert.ToDouble(tradeXmlTable.Rows[i]["Tenderqty"]))) + "|" + Convert.ToString(Convert.ToDouble(tradeXmlTable.Rows[i]["Fetchqty"])) + "|" + Convert.ToString(Convert.ToString(tradeXmlTable.Rows[i]["Fetchqty"])) + "|" + Convert.ToString(Convert.ToString(tradeXmlTable.Rows[i]["Outturnqty"])) + "|" + Convert.ToString(tradeXmlTable.Rows[i]["Remarks"]).Trim() + "|" + remarks + "|" + Convert.ToString(Convert.ToDouble(tradeXmlTable.Rows[i]["Pendingqty"])) + "|" + Convert.ToString(tradeXmlTable.Rows[i]["MarkStatus"]) + "|" + Convert.ToString(tradeXmlTable.Rows[i]["Markedqty"]) + "|" + qty.ToString() + "|" + Convert.ToString(Convert.ToDouble(tradeXmlTable.Rows[i]["Tradeqty"])) + "|" + Convert.ToString(tradeXmlTable.Rows[i]["VoucherNo"]) + "|" + Convert.ToString(doBillGen) + "|" + Convert.ToString(doProBillGen) + "|" + tdTransactiondate.ToString("dd/MM/yyyy") + "|" + Convert.ToInt16(tradeXmlTable.Rows[i]["Marktype"]).ToString() + "|" + Convert.ToString(tradeXmlTable.Rows[i]["Trdseq"]) + "|" + tdTransactiondate.ToString("dd/MM/yyyy") + "|" + (isReferencenoAvailable ? Convert.ToString(tradeXmlTable.Rows[i]["Referenceno"]) + "|" : "|") + "|" + tradeXmlTable.Rows[i]["Trdreceiptno"]?.ToString() + "|");
+							loStreamwriter.WriteLine(type + "|" + tcExchangecode + "|" + tcBooktypecode + "|" + Convert.ToString(tnVallan) + "|" + Convert.ToString(tradeXmlTable.Rows[i]["Clicode"]).Trim() + "|" + (Convert.ToString(tradeXmlTable.Rows[i]["Selfbenind"]).Trim() == "N" ? (tcOperation.Trim() == "P" ? tmpMemberCode.Trim() : "OTH") : tmpMemberCode.Trim()) + "|" + (isReferencenoAvailable ? (Convert.ToString(tradeXmlTable.Rows[i]["Referenceno"]) == "P" ? "R" : "P") : (Convert.ToDouble(tradeXmlTable.Rows[i]["Tenderqty"]) > 0 ? "R" : "P")) + "|" + Convert.ToString(tradeXmlTable.Rows[i]["Iscin"]) + "|" + (isReferencenoAvailable ? Convert.ToString(tradeXmlTable.Rows[i]["Referenceno"]) : (Convert.ToDouble(tradeXmlTable.Rows[i]["Tenderqty"]) > 0 ? "P" : "R")) + "|" + Convert.ToString(tradeXmlTable.Rows[i]["Isin"]) + "|" + Convert.ToString(tradeXmlTable.Rows[i]["Paperover"]) + "|" + Convert.ToString(tradeXmlTable.Rows[i]["Confiscationind"]) + "|" + Convert.ToString(tradeXmlTable.Rows[i]["Scripcode"]) + "|" + Convert.ToString(tradeXmlTable.Rows[i]["Cpcode"]) + "|" + Convert.ToString(tradeXmlTable.Rows[i]["Selfbenind"]) + "|" + Convert.ToString(Math.Abs(Convert.ToDouble(tradeXmlTable.Rows[i]["Tenderqty"]))) + "|" + Convert.ToString(Convert.ToDouble(tradeXmlTable.Rows[i]["Fetchqty"])) + "|" + Convert.ToString(Convert.ToString(tradeXmlTable.Rows[i]["Fetchqty"])) + "|" + Convert.ToString(Convert.ToString(tradeXmlTable.Rows[i]["Outturnqty"])) + "|" + Convert.ToString(tradeXmlTable.Rows[i]["Remarks"]).Trim() + "|" + remarks + "|" + Convert.ToString(Convert.ToDouble(tradeXmlTable.Rows[i]["Pendingqty"])) + "|" + Convert.ToString(tradeXmlTable.Rows[i]["MarkStatus"]) + "|" + Convert.ToString(tradeXmlTable.Rows[i]["Markedqty"]) + "|" + qty.ToString() + "|" + Convert.ToString(Convert.ToDouble(tradeXmlTable.Rows[i]["Tradeqty"])) + "|" + Convert.ToString(tradeXmlTable.Rows[i]["VoucherNo"]) + "|" + Convert.ToString(doBillGen) + "|" + Convert.ToString(doProBillGen) + "|" + tdTransactiondate.ToString("dd/MM/yyyy") + "|" + Convert.ToInt16(tradeXmlTable.Rows[i]["Marktype"]).ToString() + "|" + Convert.ToString(tradeXmlTable.Rows[i]["Trdseq"]) + "|" + tdTransactiondate.ToString("dd/MM/yyyy") + "|" + (isReferencenoAvailable ? Convert.ToString(tradeXmlTable.Rows[i]["Referenceno"]) + "|" : "|") + "|" + tradeXmlTable.Rows[i]["Trdreceiptno"]?.ToString() + "|");
 						}
 						else
 						{
-							double qty1 = Convert.ToDouble(tradeXmlTable.Rows[i]["Scripsettype"]);
-							file.WriteLine(type + "|" + tcExchangecode + "|" + tcBooktypecode + "|" + Convert.ToString(tnVallan) + "|" + Convert.ToString(tradeXmlTable.Rows[i]["Clicode"]).Trim() + "|" + Convert.ToString(tradeXmlTable.Rows[i]["Iscin"]) + "|" + Convert.ToString(tradeXmlTable.Rows[i]["Toclicode"]) + "|" + Convert.ToString(tradeXmlTable.Rows[i]["Isin"]) + "|" + Convert.ToString(tradeXmlTable.Rows[i]["Paperover"]) + "|" + Convert.ToString(tradeXmlTable.Rows[i]["Confiscationind"]) + "|" + Convert.ToString(tradeXmlTable.Rows[i]["Scripcode"]) + "|" + Convert.ToString(tradeXmlTable.Rows[i]["Cpcode"]) + "|" + Convert.ToString(tradeXmlTable.Rows[i]["Selfbenind"]) + "|" + Math.Abs((Convert.ToDouble(tradeXmlTable.Rows[i]["Tenderqty"]))).ToString() + "|" + Convert.ToString(Convert.ToDouble(tradeXmlTable.Rows[i]["Fetchqty"])) + "|" + Convert.ToString(Convert.ToString(tradeXmlTable.Rows[i]["Outturnqty"])) + "|" + Convert.ToString(Convert.ToString(tradeXmlTable.Rows[i]["Outturnqty"])) + "|" + Convert.ToString(tradeXmlTable.Rows[i]["Remarks"]).Trim() + "|" + remarks + "|" + Convert.ToString(Convert.ToDouble(tradeXmlTable.Rows[i]["Pendingqty"])) + "|" + Convert.ToString(tradeXmlTable.Rows[i]["MarkStatus"]) + "|" + Convert.ToString(tradeXmlTable.Rows[i]["Transferqty"]) + "|" + qty.ToString() + "|" + Convert.ToString(Convert.ToDouble(tradeXmlTable.Rows[i]["Tradeqty"])) + "|" + Convert.ToString(tradeXmlTable.Rows[i]["VoucherNo"]) + "|" + Convert.ToString(doBillGen) + "|" + Convert.ToString(doProBillGen) + "|" + tdTransactiondate.ToString("dd/MM/yyyy") + "|" + Convert.ToInt16(tradeXmlTable.Rows[i]["Marktype"]).ToString() + "|" + Convert.ToString(tradeXmlTable.Rows[i]["Trdseq"]) + "|" + tdTransactiondate.ToString("dd/MM/yyyy") + "|" + Convert.ToString(tradeXmlTable.Rows[i]["Markedqty"]) + "|" + qty1.ToString() + "|" + tradeXmlTable.Rows[i]["Trdreceiptno"]?.ToString() + "|");
+							double lnScripsettype = Convert.ToDouble(tradeXmlTable.Rows[i]["Scripsettype"]);
+							loStreamwriter.WriteLine(type + "|" + tcExchangecode + "|" + tcBooktypecode + "|" + Convert.ToString(tnVallan) + "|" + Convert.ToString(tradeXmlTable.Rows[i]["Clicode"]).Trim() + "|" + Convert.ToString(tradeXmlTable.Rows[i]["Iscin"]) + "|" + Convert.ToString(tradeXmlTable.Rows[i]["Toclicode"]) + "|" + Convert.ToString(tradeXmlTable.Rows[i]["Isin"]) + "|" + Convert.ToString(tradeXmlTable.Rows[i]["Paperover"]) + "|" + Convert.ToString(tradeXmlTable.Rows[i]["Confiscationind"]) + "|" + Convert.ToString(tradeXmlTable.Rows[i]["Scripcode"]) + "|" + Convert.ToString(tradeXmlTable.Rows[i]["Cpcode"]) + "|" + Convert.ToString(tradeXmlTable.Rows[i]["Selfbenind"]) + "|" + Math.Abs((Convert.ToDouble(tradeXmlTable.Rows[i]["Tenderqty"]))).ToString() + "|" + Convert.ToString(Convert.ToDouble(tradeXmlTable.Rows[i]["Fetchqty"])) + "|" + Convert.ToString(Convert.ToString(tradeXmlTable.Rows[i]["Outturnqty"])) + "|" + Convert.ToString(Convert.ToString(tradeXmlTable.Rows[i]["Outturnqty"])) + "|" + Convert.ToString(tradeXmlTable.Rows[i]["Remarks"]).Trim() + "|" + remarks + "|" + Convert.ToString(Convert.ToDouble(tradeXmlTable.Rows[i]["Pendingqty"])) + "|" + Convert.ToString(tradeXmlTable.Rows[i]["MarkStatus"]) + "|" + Convert.ToString(tradeXmlTable.Rows[i]["Transferqty"]) + "|" + qty.ToString() + "|" + Convert.ToString(Convert.ToDouble(tradeXmlTable.Rows[i]["Tradeqty"])) + "|" + Convert.ToString(tradeXmlTable.Rows[i]["VoucherNo"]) + "|" + Convert.ToString(doBillGen) + "|" + Convert.ToString(doProBillGen) + "|" + tdTransactiondate.ToString("dd/MM/yyyy") + "|" + Convert.ToInt16(tradeXmlTable.Rows[i]["Marktype"]).ToString() + "|" + Convert.ToString(tradeXmlTable.Rows[i]["Trdseq"]) + "|" + tdTransactiondate.ToString("dd/MM/yyyy") + "|" + Convert.ToString(tradeXmlTable.Rows[i]["Markedqty"]) + "|" + lnScripsettype.ToString() + "|" + tradeXmlTable.Rows[i]["Trdreceiptno"]?.ToString() + "|");
 
 						}
 					}
 				}
 
-				if (file != null)
+				if (loStreamwriter != null)
 				{
 					// A null-character line is written as the last line of the file, after all
 					// trade lines.
-					file.WriteLine(Constants.vbNullChar);
-					file.Close();
+					loStreamwriter.WriteLine(Constants.vbNullChar);
+					loStreamwriter.Close();
 				}
 
 				// The transaction is opened before the file is handed over and is committed only
@@ -249,8 +249,8 @@ namespace Custmarkunmark
 
 				// Closes the writer so the partly written file is released when a row fails
 				// mid-loop.
-				if (file != null)
-					file.Close();
+				if (loStreamwriter != null)
+					loStreamwriter.Close();
 
 				return false;
 			}

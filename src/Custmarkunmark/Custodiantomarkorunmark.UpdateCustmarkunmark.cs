@@ -19,7 +19,7 @@ namespace Custmarkunmark
             OracleTransaction oTransaction = null;
             DataTable dt;
             OracleCommand oCommand;
-            string s;
+            string lcResult;
             try
             {
                 if ((loLdcommon.gcConn.State) != (ConnectionState.Open)) { loLdcommon.gcErrormessage = "Connection closed"; return null; }
@@ -173,7 +173,7 @@ namespace Custmarkunmark
                             lnHdrLcyamt.Add(Convert.ToDouble(dt.Rows[lnCount]["LCYAMT"]));
                             lcHdrSacode.Add(Convert.ToString(dt.Rows[lnCount]["SACODE"]));
                             lcHdrCsidcode.Add(Convert.ToString(dt.Rows[lnCount]["CSIDCODE"]));
-                            lnHdrBoxqty.Add((int)Convert.ToInt16(dt.Rows[lnCount]["BOXQTY"]));
+                            lnHdrBoxqty.Add(Convert.ToInt16(dt.Rows[lnCount]["BOXQTY"]));
                             lcHdrReference.Add(Convert.ToString(dt.Rows[lnCount]["REFERENCE"]));
                             lnHdrAdminfeerate.Add(Convert.ToDouble(dt.Rows[lnCount]["ADMINFEERATE"]));
                             lcHdrItemstatus.Add(Convert.ToString(dt.Rows[lnCount]["ITEMSTATUS"]));
@@ -213,7 +213,7 @@ namespace Custmarkunmark
                         lnDetLcyamt.Add(Convert.ToDouble(dt.Rows[lnCount]["LCYAMT"]));
                         lcDetSacode.Add(Convert.ToString(dt.Rows[lnCount]["SACODE"]));
                         lcDetCsidcode.Add(Convert.ToString(dt.Rows[lnCount]["CSIDCODE"]));
-                        lnDetBoxqty.Add((int)Convert.ToInt16(dt.Rows[lnCount]["BOXQTY"]));
+                        lnDetBoxqty.Add(Convert.ToInt16(dt.Rows[lnCount]["BOXQTY"]));
                         lcDetReference.Add(Convert.ToString(dt.Rows[lnCount]["REFERENCE"]));
                         lnDetAdminfeerate.Add(Convert.ToDouble(dt.Rows[lnCount]["ADMINFEERATE"]));
                         lcDetItemstatus.Add(Convert.ToString(dt.Rows[lnCount]["ITEMSTATUS"]));
@@ -291,7 +291,7 @@ namespace Custmarkunmark
 
                         oCommand.CommandText = lcSqlStatement;
                         oCommand.Parameters?.Clear();
-                        oCommand.ArrayBindCount = (int)Convert.ToInt16(1);
+                        oCommand.ArrayBindCount = 1;
                         oCommand.ExecuteNonQuery();
 
                         lcSqlStatement = "UPDATE NMENTRVAULT SET STATUS = 'M' ";
@@ -299,7 +299,7 @@ namespace Custmarkunmark
                         lcSqlStatement = lcSqlStatement + "AND FKACCTTYPCDE <> '" + cAccttypcde + "' " + cFilterVault;
 
                         oCommand.CommandText = lcSqlStatement;
-                        oCommand.ArrayBindCount = (int)Convert.ToInt16(1);
+                        oCommand.ArrayBindCount = 1;
                         oCommand.ExecuteNonQuery();
                     }
                     else
@@ -315,7 +315,7 @@ namespace Custmarkunmark
 
                         oCommand.CommandText = lcSqlStatement;
                         oCommand.Parameters?.Clear();
-                        oCommand.ArrayBindCount = (int)Convert.ToInt16(1);
+                        oCommand.ArrayBindCount = 1;
                         oCommand.ExecuteNonQuery();
 
                         lcSqlStatement = "UPDATE WAUNCUSTINTELLIGENTTOMARKUNMARK SET PSTFLAG = 'P' ";
@@ -323,7 +323,7 @@ namespace Custmarkunmark
                         lcSqlStatement = lcSqlStatement + "AND PROCIDHOSTMODE = '" + cCreatedBy + "' " + cFilterQueue;
 
                         oCommand.CommandText = lcSqlStatement;
-                        oCommand.ArrayBindCount = (int)Convert.ToInt16(1);
+                        oCommand.ArrayBindCount = 1;
                         oCommand.ExecuteNonQuery();
                     }
                 }
@@ -733,7 +733,7 @@ namespace Custmarkunmark
 
                         oCommand.CommandText = lcSqlStatement;
                         oCommand.Parameters?.Clear();
-                        oCommand.ArrayBindCount = (int)Convert.ToInt16(1);
+                        oCommand.ArrayBindCount = 1;
                         oCommand.ExecuteNonQuery();
 
                         lcSqlStatement = "UPDATE GENCUST SET STATUS = 'M' WHERE FKCUSTSEQ = :R_FKCUSTSEQ ";
@@ -757,7 +757,7 @@ namespace Custmarkunmark
 
                         oCommand.CommandText = lcSqlStatement;
                         oCommand.Parameters?.Clear();
-                        oCommand.ArrayBindCount = (int)Convert.ToInt16(1);
+                        oCommand.ArrayBindCount = 1;
                         oCommand.ExecuteNonQuery();
 
                         lcSqlStatement = "UPDATE WAUNCUSTINTELLIGENTTOMARKUNMARK SET PSTFLAG = 'P' ";
@@ -765,7 +765,7 @@ namespace Custmarkunmark
                         lcSqlStatement = lcSqlStatement + "AND PROCIDHOSTMODE = '" + cCreatedBy + "' " + cDetFilterQueue;
 
                         oCommand.CommandText = lcSqlStatement;
-                        oCommand.ArrayBindCount = (int)Convert.ToInt16(1);
+                        oCommand.ArrayBindCount = 1;
                         oCommand.ExecuteNonQuery();
                     }
                     oCommand_DetFkCustseq?.Dispose();
@@ -1314,7 +1314,7 @@ namespace Custmarkunmark
                 lnHdrAunit = null;
 
                 if ((loLdcommon.gcConn.State) == (ConnectionState.Open)) { loLdcommon.gcConn.Close(); }
-                s = "Successful";
+                lcResult = "Successful";
             }
             catch (Exception e)
             {
@@ -1332,7 +1332,7 @@ namespace Custmarkunmark
                 }
                 loLdcommon.gcErrormessage = "Exception error - " + e.Message + Environment.NewLine + "Error method = " + MethodBase.GetCurrentMethod().Name + " total number of rollback updates" + cMethodNameErr;
                 loLdcommon.WriteToErrorLog(MethodBase.GetCurrentMethod().Name, e.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, "", lcSqlStatement); if ((loLdcommon.gcConn.State) == (ConnectionState.Open)) { loLdcommon.gcConn.Close(); }
-                s = null;
+                lcResult = null;
             }
             finally
             {
@@ -1341,7 +1341,7 @@ namespace Custmarkunmark
                 loLdcommon.gcConn.Dispose();
                 loLdcommon.gcConn = null;
             }
-            return s;
+            return lcResult;
         }
     }
 }

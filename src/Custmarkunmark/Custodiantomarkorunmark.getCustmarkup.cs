@@ -14,7 +14,7 @@ namespace Custmarkunmark
        
         public DataTable getCustmarkup(ldclasslibrary loLdcommon, DateTime tdStartdate, DateTime tdEnddate, string tcCashsettlementFilter, string tcFoSettlementFilter, string tcTrantype,string tcClientfilter,string tcScripfilter,int tnAngleselection)
         {
-            string lcSQLQuestionBVAdmin = string.Empty;
+            string lcSql = string.Empty;
 
             try
             {
@@ -179,68 +179,67 @@ namespace Custmarkunmark
 
                 string lcDateformat = StringTable.gfGetValueFromOLEDBConnection(220200);
 
-                lcSQLQuestionBVAdmin = string.Empty;
-                lcSQLQuestionBVAdmin = StringTable.gfGetValueFromOLEDBConnection(973674);
-                lcSQLQuestionBVAdmin = gfAppendText(lcSQLQuestionBVAdmin,
+                lcSql = StringTable.gfGetValueFromOLEDBConnection(973674);
+                lcSql = gfAppendText(lcSql,
                     973699, 973780, 973887, 973998, 974109, 974194, 974275, 974366, 974447, 974534,
                     974714, 974797, 974870, 974959, 975052, 975129, 975192, 975273, 975346, 975419,
                     975500, 975585, 975658, 975769, 975899, 975988, 976099, 976204, 976325, 976422,
                     976483, 976556, 976633);
                 if(tnAngleselection==2)
                 {
-                    lcSQLQuestionBVAdmin += StringTable.gfGetValueFromOLEDBConnection(976708);
+                    lcSql += StringTable.gfGetValueFromOLEDBConnection(976708);
                 }
-                lcSQLQuestionBVAdmin += StringTable.gfGetValueFromOLEDBConnection(976779);
-                lcSQLQuestionBVAdmin = lcSQLQuestionBVAdmin + StringTable.gfGetValueFromOLEDBConnection(976872) + loLdcommon.gcFirmnumber + StringTable.gfGetValueFromOLEDBConnection(494823);
-                lcSQLQuestionBVAdmin = lcSQLQuestionBVAdmin + StringTable.gfGetValueFromOLEDBConnection(976935) + tdStartdate.ToString(lcDateformat) + StringTable.gfGetValueFromOLEDBConnection(977020);
-                lcSQLQuestionBVAdmin = lcSQLQuestionBVAdmin + StringTable.gfGetValueFromOLEDBConnection(977053) + tdEnddate.ToString(lcDateformat) + StringTable.gfGetValueFromOLEDBConnection(977020);
-                lcSQLQuestionBVAdmin = lcSQLQuestionBVAdmin + StringTable.gfGetValueFromOLEDBConnection(977140) + lcTrantypeNames + StringTable.gfGetValueFromOLEDBConnection(556);
-                lcSQLQuestionBVAdmin = lcSQLQuestionBVAdmin + StringTable.gfGetValueFromOLEDBConnection(977211) + loLdcommon.gcFirmnumber + StringTable.gfGetValueFromOLEDBConnection(494823);
-                lcSQLQuestionBVAdmin += StringTable.gfGetValueFromOLEDBConnection(977284);
-                lcSQLQuestionBVAdmin = lcSQLQuestionBVAdmin + StringTable.gfGetValueFromOLEDBConnection(977383) + loLdcommon.gcFirmnumber + StringTable.gfGetValueFromOLEDBConnection(494823);
-                lcSQLQuestionBVAdmin = lcSQLQuestionBVAdmin + StringTable.gfGetValueFromOLEDBConnection(977458) + tcCashsettlementFilter + lcClientfilter + lcScripfilter;
-                lcSQLQuestionBVAdmin += StringTable.gfGetValueFromOLEDBConnection(977559);
-                lcSQLQuestionBVAdmin = lcSQLQuestionBVAdmin + StringTable.gfGetValueFromOLEDBConnection(977695) + lcBranchcodes;
+                lcSql += StringTable.gfGetValueFromOLEDBConnection(976779);
+                lcSql = lcSql + StringTable.gfGetValueFromOLEDBConnection(976872) + loLdcommon.gcFirmnumber + StringTable.gfGetValueFromOLEDBConnection(494823);
+                lcSql = lcSql + StringTable.gfGetValueFromOLEDBConnection(976935) + tdStartdate.ToString(lcDateformat) + StringTable.gfGetValueFromOLEDBConnection(977020);
+                lcSql = lcSql + StringTable.gfGetValueFromOLEDBConnection(977053) + tdEnddate.ToString(lcDateformat) + StringTable.gfGetValueFromOLEDBConnection(977020);
+                lcSql = lcSql + StringTable.gfGetValueFromOLEDBConnection(977140) + lcTrantypeNames + StringTable.gfGetValueFromOLEDBConnection(556);
+                lcSql = lcSql + StringTable.gfGetValueFromOLEDBConnection(977211) + loLdcommon.gcFirmnumber + StringTable.gfGetValueFromOLEDBConnection(494823);
+                lcSql += StringTable.gfGetValueFromOLEDBConnection(977284);
+                lcSql = lcSql + StringTable.gfGetValueFromOLEDBConnection(977383) + loLdcommon.gcFirmnumber + StringTable.gfGetValueFromOLEDBConnection(494823);
+                lcSql = lcSql + StringTable.gfGetValueFromOLEDBConnection(977458) + tcCashsettlementFilter + lcClientfilter + lcScripfilter;
+                lcSql += StringTable.gfGetValueFromOLEDBConnection(977559);
+                lcSql = lcSql + StringTable.gfGetValueFromOLEDBConnection(977695) + lcBranchcodes;
                 if (tnAngleselection == 2)
                 {
-                    lcSQLQuestionBVAdmin = gfAppendText(lcSQLQuestionBVAdmin, 977839, 977942, 978037);
+                    lcSql = gfAppendText(lcSql, 977839, 977942, 978037);
                 }
-                lcSQLQuestionBVAdmin = gfAppendText(lcSQLQuestionBVAdmin,
+                lcSql = gfAppendText(lcSql,
                     978106, 978139, 978226, 978331, 978440, 978549, 978640, 978727, 978820, 978907,
                     978996, 979190, 979279, 979358, 979453, 979552, 979635, 979700, 979787, 979866,
                     979945, 980032, 980123, 980202, 980319, 980400, 980495, 980606, 980717, 980844,
                     980947, 981048, 981131, 981210);
                 if (tnAngleselection == 2)
                 {
-                    lcSQLQuestionBVAdmin += StringTable.gfGetValueFromOLEDBConnection(981287);
+                    lcSql += StringTable.gfGetValueFromOLEDBConnection(981287);
                 }
-                lcSQLQuestionBVAdmin += StringTable.gfGetValueFromOLEDBConnection(981360);
-                lcSQLQuestionBVAdmin = lcSQLQuestionBVAdmin + StringTable.gfGetValueFromOLEDBConnection(981447) + loLdcommon.gcFirmnumber + StringTable.gfGetValueFromOLEDBConnection(494823);
-                lcSQLQuestionBVAdmin = lcSQLQuestionBVAdmin + StringTable.gfGetValueFromOLEDBConnection(981516) + tdStartdate.ToString(lcDateformat) + StringTable.gfGetValueFromOLEDBConnection(977020);
-                lcSQLQuestionBVAdmin = lcSQLQuestionBVAdmin + StringTable.gfGetValueFromOLEDBConnection(981599) + tdEnddate.ToString(lcDateformat) + StringTable.gfGetValueFromOLEDBConnection(977020);
-                lcSQLQuestionBVAdmin = lcSQLQuestionBVAdmin + StringTable.gfGetValueFromOLEDBConnection(981684) + lcTrantypeNames + StringTable.gfGetValueFromOLEDBConnection(556);
-                lcSQLQuestionBVAdmin = lcSQLQuestionBVAdmin + StringTable.gfGetValueFromOLEDBConnection(981753) + loLdcommon.gcFirmnumber + StringTable.gfGetValueFromOLEDBConnection(494823);
-                lcSQLQuestionBVAdmin += StringTable.gfGetValueFromOLEDBConnection(981820);
-                lcSQLQuestionBVAdmin = lcSQLQuestionBVAdmin + StringTable.gfGetValueFromOLEDBConnection(981917) + loLdcommon.gcFirmnumber + StringTable.gfGetValueFromOLEDBConnection(494823) + lcBranchcodesho;
-                lcSQLQuestionBVAdmin = lcSQLQuestionBVAdmin + StringTable.gfGetValueFromOLEDBConnection(981986) + tcFoSettlementFilter + lcClientfilterSett + lcScripfilterSett;
+                lcSql += StringTable.gfGetValueFromOLEDBConnection(981360);
+                lcSql = lcSql + StringTable.gfGetValueFromOLEDBConnection(981447) + loLdcommon.gcFirmnumber + StringTable.gfGetValueFromOLEDBConnection(494823);
+                lcSql = lcSql + StringTable.gfGetValueFromOLEDBConnection(981516) + tdStartdate.ToString(lcDateformat) + StringTable.gfGetValueFromOLEDBConnection(977020);
+                lcSql = lcSql + StringTable.gfGetValueFromOLEDBConnection(981599) + tdEnddate.ToString(lcDateformat) + StringTable.gfGetValueFromOLEDBConnection(977020);
+                lcSql = lcSql + StringTable.gfGetValueFromOLEDBConnection(981684) + lcTrantypeNames + StringTable.gfGetValueFromOLEDBConnection(556);
+                lcSql = lcSql + StringTable.gfGetValueFromOLEDBConnection(981753) + loLdcommon.gcFirmnumber + StringTable.gfGetValueFromOLEDBConnection(494823);
+                lcSql += StringTable.gfGetValueFromOLEDBConnection(981820);
+                lcSql = lcSql + StringTable.gfGetValueFromOLEDBConnection(981917) + loLdcommon.gcFirmnumber + StringTable.gfGetValueFromOLEDBConnection(494823) + lcBranchcodesho;
+                lcSql = lcSql + StringTable.gfGetValueFromOLEDBConnection(981986) + tcFoSettlementFilter + lcClientfilterSett + lcScripfilterSett;
                 if (tnAngleselection == 2)
                 {
-                    lcSQLQuestionBVAdmin = gfAppendText(lcSQLQuestionBVAdmin, 982085, 671751, 982186);
+                    lcSql = gfAppendText(lcSql, 982085, 671751, 982186);
                 }
-                lcSQLQuestionBVAdmin = gfAppendText(lcSQLQuestionBVAdmin,
+                lcSql = gfAppendText(lcSql,
                     982249, 982379, 982519, 982586, 982645, 982712, 982787, 982858, 982925, 983004,
                     983071, 983146, 983213, 983284, 983343, 983420, 983499, 983562, 983637, 983704,
                     983763, 983822, 983889, 983960, 984019, 984118, 984233, 984308, 984383, 984476,
                     984555, 984646, 984753, 984860, 984943, 985062, 985143, 985313);
-                lcSQLQuestionBVAdmin = lcSQLQuestionBVAdmin + StringTable.gfGetValueFromOLEDBConnection(985394) + loLdcommon.gcFirmnumber + StringTable.gfGetValueFromOLEDBConnection(556);
-                lcSQLQuestionBVAdmin = gfAppendText(lcSQLQuestionBVAdmin, 985465, 985572, 985659);
-                lcSQLQuestionBVAdmin = lcSQLQuestionBVAdmin + StringTable.gfGetValueFromOLEDBConnection(985744) + loLdcommon.gcFirmnumber + StringTable.gfGetValueFromOLEDBConnection(556);
-                lcSQLQuestionBVAdmin = gfAppendText(lcSQLQuestionBVAdmin, 985835, 985944);
-                lcSQLQuestionBVAdmin = lcSQLQuestionBVAdmin + StringTable.gfGetValueFromOLEDBConnection(986071) + loLdcommon.gcFirmnumber + StringTable.gfGetValueFromOLEDBConnection(556);
-                lcSQLQuestionBVAdmin = gfAppendText(lcSQLQuestionBVAdmin, 986158, 986271, 986322, 986379, 986432);
+                lcSql = lcSql + StringTable.gfGetValueFromOLEDBConnection(985394) + loLdcommon.gcFirmnumber + StringTable.gfGetValueFromOLEDBConnection(556);
+                lcSql = gfAppendText(lcSql, 985465, 985572, 985659);
+                lcSql = lcSql + StringTable.gfGetValueFromOLEDBConnection(985744) + loLdcommon.gcFirmnumber + StringTable.gfGetValueFromOLEDBConnection(556);
+                lcSql = gfAppendText(lcSql, 985835, 985944);
+                lcSql = lcSql + StringTable.gfGetValueFromOLEDBConnection(986071) + loLdcommon.gcFirmnumber + StringTable.gfGetValueFromOLEDBConnection(556);
+                lcSql = gfAppendText(lcSql, 986158, 986271, 986322, 986379, 986432);
 
-                loLdcommon.moDataadapter = new OracleDataAdapter(lcSQLQuestionBVAdmin, loLdcommon.gcConn);
-                int lnFillrecord = loLdcommon.moDataadapter.Fill(loDatatable);
+                loLdcommon.moDataadapter = new OracleDataAdapter(lcSql, loLdcommon.gcConn);
+                loLdcommon.moDataadapter.Fill(loDatatable);
 
                 if (loDatatable.Rows.Count == 0)
                 {
@@ -253,7 +252,7 @@ namespace Custmarkunmark
                     return null;
                 }
                 loLdcommon.gcErrormessage = StringTable.gfGetValueFromOLEDBConnection(495448) + loDatatable.Rows.Count.ToString();
-                lcSQLQuestionBVAdmin = null;
+                lcSql = null;
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
                 {
                     loLdcommon.gcConn.Close();
@@ -274,7 +273,7 @@ namespace Custmarkunmark
 
                 loLdcommon.gcErrormessage = (StringTable.gfGetValueFromOLEDBConnection(222406) + ex.Message + Environment.NewLine + StringTable.gfGetValueFromOLEDBConnection(222453) + MethodBase.GetCurrentMethod().Name + StringTable.gfGetValueFromOLEDBConnection(495541) + lcLineNo);
 
-                loLdcommon.WriteToErrorLog(MethodBase.GetCurrentMethod().Name, ex.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, StringTable.gfGetValueFromOLEDBConnection(5273), lcSQLQuestionBVAdmin);
+                loLdcommon.WriteToErrorLog(MethodBase.GetCurrentMethod().Name, ex.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, StringTable.gfGetValueFromOLEDBConnection(5273), lcSql);
 
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
                 {
