@@ -4,7 +4,7 @@ namespace Institutionondemandexcel
     public partial class Instexcelgenerate: BLL.BllDisposable
     {
         /// <summary>
-        /// Parameterless constructor takes no setup; the other partial part defines all behaviour.
+        /// Parameterless constructor; the class holds no other member.
         /// </summary>
         public Instexcelgenerate() { }
     }

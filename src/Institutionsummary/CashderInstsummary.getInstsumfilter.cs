@@ -172,14 +172,14 @@ namespace Institutionsummary
                 foreach (OracleParameter loParameter in loParameters)
                     loCommand.Parameters.Add(loParameter);
                 loLdcommon.moDataadapter = new OracleDataAdapter(loCommand);
-                DataTable ldtInstsumSQl = new DataTable();
+                DataTable loInstsum = new DataTable();
                 // The adapter is stored on the shared ldclasslibrary object, so it replaces
                 // whatever adapter that object held before.
-                int lnRowsAffected = loLdcommon.moDataadapter.Fill(ldtInstsumSQl);
-                ldtInstsumSQl.TableName = "CashInst_GetInstsumfilter";
+                loLdcommon.moDataadapter.Fill(loInstsum);
+                loInstsum.TableName = "CashInst_GetInstsumfilter";
                 // On success gcErrormessage carries the row count, not an error. For example,
                 // "No.of Rows Fetched: 0" is a valid empty result.
-                loLdcommon.gcErrormessage = "No.of Rows Fetched: " + ldtInstsumSQl.Rows.Count;
+                loLdcommon.gcErrormessage = "No.of Rows Fetched: " + loInstsum.Rows.Count;
 
                 // The connection is closed on every exit path after it is found open. Callers must
                 // reopen it before the next call.
@@ -187,25 +187,25 @@ namespace Institutionsummary
                     loLdcommon.gcConn.Close();
                 // A copy taken through DefaultView is returned. Its rows keep the fill order and
                 // it does not keep the table name set above.
-                return ldtInstsumSQl.DefaultView.ToTable();
+                return loInstsum.DefaultView.ToTable();
             }
-            catch (Exception lse)
+            catch (Exception ex)
             {
                 string lcErrorLineNumber = string.Empty;
                 // The catch block takes the text after "line " in the stack trace as the line
                 // number. For example, "...cs:line 144" gives "144". If there is no match, the
                 // line number is left empty.
-                if (Regex.IsMatch(lse.StackTrace, @"line [0-9]+"))
+                if (Regex.IsMatch(ex.StackTrace, @"line [0-9]+"))
                 {
-                    if (Regex.Match(lse.StackTrace, @"line [0-9]+").Index > 0)
+                    if (Regex.Match(ex.StackTrace, @"line [0-9]+").Index > 0)
                     {
-                        lcErrorLineNumber = Convert.ToString(lse.StackTrace.Substring(lse.StackTrace.IndexOf("line", 0) + 6));
+                        lcErrorLineNumber = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 6));
                     }
                 }
-                loLdcommon.gcErrormessage = "Exception Cashder getInstsumexport: " + lse.Message + Environment.NewLine + "Error Module/Error Field = " + MethodBase.GetCurrentMethod().Name + ", Line No = " + lcErrorLineNumber;
+                loLdcommon.gcErrormessage = "Exception Cashder getInstsumexport: " + ex.Message + Environment.NewLine + "Error Module/Error Field = " + MethodBase.GetCurrentMethod().Name + ", Line No = " + lcErrorLineNumber;
                 // The log entry includes the SQL text built so far, so the query that failed can
                 // be seen there.
-                loLdcommon.WriteToErrorLog(MethodBase.GetCurrentMethod().Name, lse.StackTrace, loLdcommon.gcErrormessage, "", EODErrorCodes.Otherlogic, lcGetInstsumSQl);
+                loLdcommon.WriteToErrorLog(MethodBase.GetCurrentMethod().Name, ex.StackTrace, loLdcommon.gcErrormessage, "", EODErrorCodes.Otherlogic, lcGetInstsumSQl);
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
                     loLdcommon.gcConn.Close();
                 return null;

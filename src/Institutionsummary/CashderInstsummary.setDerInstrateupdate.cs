@@ -123,12 +123,12 @@ namespace Institutionsummary
 
 
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlstatement, loLdcommon.gcConn);
-                DataTable loDes = new DataTable();
-                int Count = loLdcommon.moDataadapter.Fill(loDes);
-                short lnispwd = 0;
-                if (loDes.Rows.Count != 0)
+                DataTable loProsplfield = new DataTable();
+                loLdcommon.moDataadapter.Fill(loProsplfield);
+                short lnIsprosplfield = 0;
+                if (loProsplfield.Rows.Count != 0)
                 {
-                    lnispwd = Convert.ToInt16(loDes.Rows[0]["isprosplfeild"]);
+                    lnIsprosplfield = Convert.ToInt16(loProsplfield.Rows[0]["isprosplfeild"]);
                 }
 
 
@@ -174,7 +174,7 @@ namespace Institutionsummary
                         llUpdate = false;
                         lnOrderno = 0;
                     }
-                    short LnMsgActoin = Convert.ToInt16(loContract.Rows[i]["Msg Ac Action"]);
+                    short lnMsgaction = Convert.ToInt16(loContract.Rows[i]["Msg Ac Action"]);
                     string lcOrderNo = Convert.ToString(loContract.Rows[i]["Org Ord No"]).PadRight(10);
                     string lcTaggingValue = Convert.ToString(loContract.Rows[i]["Tag 50"]);
 
@@ -190,7 +190,7 @@ namespace Institutionsummary
                         if (tnClearingmethod == 0)
                         {
                             cmd.CommandText = cmd.CommandText + StringTable.Get(690602);
-                            if (lnispwd == 1)
+                            if (lnIsprosplfield == 1)
                             {
                                 cmd.CommandText = cmd.CommandText + StringTable.Get(703798);
                             }
@@ -202,7 +202,7 @@ namespace Institutionsummary
                         else
                         {
                             cmd.CommandText = cmd.CommandText + StringTable.Get(691438);
-                            if (lnispwd == 1)
+                            if (lnIsprosplfield == 1)
                             {
                                 cmd.CommandText = cmd.CommandText + StringTable.Get(703798);
                             }
@@ -231,7 +231,7 @@ namespace Institutionsummary
                         if (tnClearingmethod == 0)
                         {
                             cmd.CommandText = cmd.CommandText + StringTable.Get(690602);
-                            if (lnispwd == 1)
+                            if (lnIsprosplfield == 1)
                             {
                                 cmd.CommandText = cmd.CommandText + StringTable.Get(703798);
                             }
@@ -243,7 +243,7 @@ namespace Institutionsummary
                         else
                         {
                             cmd.CommandText = cmd.CommandText + StringTable.Get(691438);
-                            if (lnispwd == 1)
+                            if (lnIsprosplfield == 1)
                             {
                                 cmd.CommandText = cmd.CommandText + StringTable.Get(703798);
                             }
@@ -274,7 +274,7 @@ namespace Institutionsummary
                             {
                                 if (llUpdate == false)
                                 {
-                                    DataRow[] lnselect = loDes.Select("Der_instrument = '" + Convert.ToString(loContract.Rows[i]["Int Ord ID"]) + "' and Der_exchangeordno = '"
+                                    DataRow[] lnselect = loProsplfield.Select("Der_instrument = '" + Convert.ToString(loContract.Rows[i]["Int Ord ID"]) + "' and Der_exchangeordno = '"
                                                             + Convert.ToString(loContract.Rows[i]["Org Ord No"]) + "' and Der_symbol = '" + lcExchcode + "' and Der_series = '" + lcInstname
                                                             + "' and Der_strikeprice = " + lnStrkprice.ToString() + StringTable.Get(692547) + lnMTplier.ToString());
                                     if (lnselect.Length != 0)
@@ -299,7 +299,7 @@ namespace Institutionsummary
                                         cmd.CommandText = cmd.CommandText + StringTable.Get(704949);
                                         cmd.CommandText = cmd.CommandText + StringTable.Get(705022);
                                         cmd.CommandText = cmd.CommandText + StringTable.Get(705093);
-                                        if (lnispwd == 1)
+                                        if (lnIsprosplfield == 1)
                                         {
                                             cmd.CommandText = cmd.CommandText + StringTable.Get(703798);
                                         }
@@ -325,7 +325,7 @@ namespace Institutionsummary
                                         cmd.CommandText = cmd.CommandText + StringTable.Get(706533);
                                         cmd.CommandText = cmd.CommandText + StringTable.Get(704949);
                                         cmd.CommandText = cmd.CommandText + StringTable.Get(705022);
-                                        if (lnispwd == 1)
+                                        if (lnIsprosplfield == 1)
                                         {
                                             cmd.CommandText = cmd.CommandText + StringTable.Get(703798);
                                         }
@@ -356,7 +356,7 @@ namespace Institutionsummary
                                     cmd.Parameters.Add("Int Ord ID", lcDer_instrutment);
                                     cmd.Parameters.Add("Org Ord No", lcOrderNo);
                                     cmd.Parameters.Add("Tag 50", lcTaggingValue);
-                                    cmd.Parameters.Add(StringTable.Get(694965), LnMsgActoin);
+                                    cmd.Parameters.Add(StringTable.Get(694965), lnMsgaction);
                                     cmd.Parameters.Add("Current Mkt Pr in P", lnMarketPrice);
                                     cmd.Parameters.Add("BankRemarks", lcBankRemarks);
                                     cmd.Parameters.Add("Mkt Rpt Ord 2", lnMTplier);
@@ -373,7 +373,7 @@ namespace Institutionsummary
                                         cmd.CommandText = cmd.CommandText + StringTable.Get(704746);
                                         cmd.CommandText = cmd.CommandText + StringTable.Get(704815);
                                         cmd.CommandText = cmd.CommandText + StringTable.Get(704888);
-                                        if (lnispwd == 1)
+                                        if (lnIsprosplfield == 1)
                                         {
                                             cmd.CommandText = cmd.CommandText + StringTable.Get(703798);
                                         }
@@ -403,7 +403,7 @@ namespace Institutionsummary
                                         cmd.CommandText = cmd.CommandText + StringTable.Get(706533);
                                         cmd.CommandText = cmd.CommandText + StringTable.Get(704949);
                                         cmd.CommandText = cmd.CommandText + StringTable.Get(705022);
-                                        if (lnispwd == 1)
+                                        if (lnIsprosplfield == 1)
                                         {
                                             cmd.CommandText = cmd.CommandText + StringTable.Get(703798);
                                         }
@@ -435,7 +435,7 @@ namespace Institutionsummary
                                     cmd.Parameters.Add("Int Ord ID", lcDer_instrutment);
                                     cmd.Parameters.Add("Org Ord No", lcOrderNo);
                                     cmd.Parameters.Add("Tag 50", lcTaggingValue);
-                                    cmd.Parameters.Add(StringTable.Get(694965), LnMsgActoin);
+                                    cmd.Parameters.Add(StringTable.Get(694965), lnMsgaction);
                                     cmd.Parameters.Add("Current Mkt Pr in P", lnMarketPrice);
                                     cmd.Parameters.Add("BankRemarks", lcBankRemarks);
                                     cmd.Parameters.Add("Mkt Rpt Ord 2", lnMTplier);
@@ -455,7 +455,7 @@ namespace Institutionsummary
                                         cmd.CommandText = cmd.CommandText + StringTable.Get(704888);
                                         cmd.CommandText = cmd.CommandText + StringTable.Get(704949);
                                         cmd.CommandText = cmd.CommandText + StringTable.Get(705022);
-                                        if (lnispwd == 1)
+                                        if (lnIsprosplfield == 1)
                                         {
                                             cmd.CommandText = cmd.CommandText + StringTable.Get(703798);
                                         }
@@ -486,7 +486,7 @@ namespace Institutionsummary
                                         cmd.CommandText = cmd.CommandText + StringTable.Get(706533);
                                         cmd.CommandText = cmd.CommandText + StringTable.Get(704949);
                                         cmd.CommandText = cmd.CommandText + StringTable.Get(705022);
-                                        if (lnispwd == 1)
+                                        if (lnIsprosplfield == 1)
                                         {
                                             cmd.CommandText = cmd.CommandText + StringTable.Get(703798);
                                         }
@@ -521,7 +521,7 @@ namespace Institutionsummary
                                     cmd.Parameters.Add("Int Ord ID", lcDer_instrutment);
                                     cmd.Parameters.Add("Org Ord No", lcOrderNo);
                                     cmd.Parameters.Add("Tag 50", lcTaggingValue);
-                                    cmd.Parameters.Add(StringTable.Get(694965), LnMsgActoin);
+                                    cmd.Parameters.Add(StringTable.Get(694965), lnMsgaction);
                                     cmd.Parameters.Add("Current Mkt Pr in P", lnMarketPrice);
                                     cmd.Parameters.Add("BankRemarks", lcBankRemarks);
                                     cmd.Parameters.Add("Mkt Rpt Ord 2", lnMTplier);
@@ -548,7 +548,7 @@ namespace Institutionsummary
                                 cmd.Parameters.Add("Strike Pri", lnStrkprice);
                                 cmd.Parameters.Add("Int Ord ID", lcDer_instrutment);
                                 cmd.Parameters.Add("Org Ord No", lcOrderNo);
-                                cmd.Parameters.Add(StringTable.Get(694965), LnMsgActoin);
+                                cmd.Parameters.Add(StringTable.Get(694965), lnMsgaction);
                                 cmd.Parameters.Add("Current Mkt Pr in P", lnMarketPrice);
                                 cmd.Parameters.Add("BankRemarks", lcBankRemarks);
                                 cmd.Parameters.Add("Symbol", lcSymbol);
@@ -559,7 +559,7 @@ namespace Institutionsummary
                         }
                         if (Convert.ToInt16(loContract.Rows[i]["Msg Ac Action"]) == 0)
                         {
-                            DataRow[] lnselect = loDes.Select("Der_instrument = '" + Convert.ToString(loContract.Rows[i]["Int Ord ID"]) + "' and Der_exchangeordno = '"
+                            DataRow[] lnselect = loProsplfield.Select("Der_instrument = '" + Convert.ToString(loContract.Rows[i]["Int Ord ID"]) + "' and Der_exchangeordno = '"
                                                         + Convert.ToString(loContract.Rows[i]["Org Ord No"]) + "' and Der_symbol = '" + lcExchcode + "' and Der_series = '" + lcInstname
                                                         + "' and Der_strikeprice = " + lnStrkprice.ToString() + StringTable.Get(692547) + lnMTplier.ToString());
                             if (lnselect.Length != 0)
@@ -583,7 +583,7 @@ namespace Institutionsummary
                                     cmd.CommandText = cmd.CommandText + StringTable.Get(705022);
                                     cmd.CommandText = cmd.CommandText + StringTable.Get(705093);
                                     cmd.CommandText = cmd.CommandText + StringTable.Get(705158);
-                                    if (lnispwd == 1)
+                                    if (lnIsprosplfield == 1)
                                     {
                                         cmd.CommandText = cmd.CommandText + StringTable.Get(703798);
                                     }
@@ -609,7 +609,7 @@ namespace Institutionsummary
                                     cmd.CommandText = cmd.CommandText + StringTable.Get(704949);
                                     cmd.CommandText = cmd.CommandText + StringTable.Get(705022);
                                     cmd.CommandText = cmd.CommandText + StringTable.Get(705093);
-                                    if (lnispwd == 1)
+                                    if (lnIsprosplfield == 1)
                                     {
                                         cmd.CommandText = cmd.CommandText + StringTable.Get(703798);
                                     }
@@ -639,7 +639,7 @@ namespace Institutionsummary
                                 cmd.Parameters.Add("Int Ord ID", lcDer_instrutment);
                                 cmd.Parameters.Add("Org Ord No", lcOrderNo);
                                 cmd.Parameters.Add("Tag 50", lcTaggingValue);
-                                cmd.Parameters.Add(StringTable.Get(694965), LnMsgActoin);
+                                cmd.Parameters.Add(StringTable.Get(694965), lnMsgaction);
                                 cmd.Parameters.Add("Current Mkt Pr in P", lnMarketPrice);
                                 cmd.Parameters.Add("BankRemarks", lcBankRemarks);
                                 cmd.Parameters.Add("Mkt Rpt Ord 2", lnMTplier);
@@ -658,7 +658,7 @@ namespace Institutionsummary
                                     cmd.CommandText = cmd.CommandText + StringTable.Get(704888);
                                     cmd.CommandText = cmd.CommandText + StringTable.Get(704949);
                                     cmd.CommandText = cmd.CommandText + StringTable.Get(705022);
-                                    if (lnispwd == 1)
+                                    if (lnIsprosplfield == 1)
                                     {
                                         cmd.CommandText = cmd.CommandText + StringTable.Get(703798);
                                     }
@@ -687,7 +687,7 @@ namespace Institutionsummary
                                     cmd.CommandText = cmd.CommandText + StringTable.Get(704949);
                                     cmd.CommandText = cmd.CommandText + StringTable.Get(705022);
                                     cmd.CommandText = cmd.CommandText + StringTable.Get(705093);
-                                    if (lnispwd == 1)
+                                    if (lnIsprosplfield == 1)
                                     {
                                         cmd.CommandText = cmd.CommandText + StringTable.Get(703798);
                                     }
@@ -718,7 +718,7 @@ namespace Institutionsummary
                                 cmd.Parameters.Add("Int Ord ID", lcDer_instrutment);
                                 cmd.Parameters.Add("Org Ord No", lcOrderNo);
                                 cmd.Parameters.Add("Tag 50", lcTaggingValue);
-                                cmd.Parameters.Add(StringTable.Get(694965), LnMsgActoin);
+                                cmd.Parameters.Add(StringTable.Get(694965), lnMsgaction);
                                 cmd.Parameters.Add("Current Mkt Pr in P", lnMarketPrice);
                                 cmd.Parameters.Add("BankRemarks", lcBankRemarks);
                                 cmd.Parameters.Add("Mkt Rpt Ord 2", lnMTplier);
@@ -745,7 +745,7 @@ namespace Institutionsummary
                             cmd.Parameters.Add("Strike Pri", lnStrkprice);
                             cmd.Parameters.Add("Int Ord ID", lcDer_instrutment);
                             cmd.Parameters.Add("Org Ord No", lcOrderNo);
-                            cmd.Parameters.Add(StringTable.Get(694965), LnMsgActoin);
+                            cmd.Parameters.Add(StringTable.Get(694965), lnMsgaction);
                             cmd.Parameters.Add("Current Mkt Pr in P", lnMarketPrice);
                             cmd.Parameters.Add("BankRemarks", lcBankRemarks);
                             cmd.Parameters.Add("Symbol", lcSymbol);
@@ -764,8 +764,8 @@ namespace Institutionsummary
 
                 loContract?.Dispose();
                 loContract = null;
-                loDes?.Dispose();
-                loDes = null;
+                loProsplfield?.Dispose();
+                loProsplfield = null;
                 cmd?.Parameters?.Clear();
                 cmd?.Dispose();
                 cmd = null;

@@ -160,9 +160,9 @@ namespace Institutionsummary
                         double ln_execQty = Convert.ToDouble(loDtbl.Rows[i]["EXECQTY"]);
 
 
-                        Boolean lncon = Convert.ToString(loDtbl.Rows[i]["COVERORDER"]) == "Y";
-                        Boolean lnREG = Convert.ToString(loDtbl.Rows[i]["REGORDER"]) == "Y";
-                        Boolean lnCSO = Convert.ToString(loDtbl.Rows[i]["CSO"]) == "Y";
+                        Boolean llCoverorder = Convert.ToString(loDtbl.Rows[i]["COVERORDER"]) == "Y";
+                        Boolean llRegorder = Convert.ToString(loDtbl.Rows[i]["REGORDER"]) == "Y";
+                        Boolean llCso = Convert.ToString(loDtbl.Rows[i]["CSO"]) == "Y";
 
                         string lcclientcode;
                         string lcBuySellIndicator;
@@ -201,7 +201,7 @@ namespace Institutionsummary
                         string lntraversesysloginname = Convert.ToString(loDtbl.Rows[i]["TRAVERSESYSLOGINNAME"]).PadRight(6, ' ');
                         string lncustomtag = Convert.ToString(loDtbl.Rows[i]["CUSTOMTAG"]).PadRight(16, ' ');
 
-                        if (lncon == true && lnREG == false)
+                        if (llCoverorder == true && llRegorder == false)
                         {
                             if (tnClearingmethod == 0)
                             {
@@ -244,7 +244,7 @@ namespace Institutionsummary
                             OracleParameter loOraparam_USRTERMINALCODE = loOracmd2.Parameters.Add("USRTERMINALCODE", lnusrterminalcode);
                             loOracmd2.ExecuteNonQuery();
                         }
-                        else if (lncon == true && lnREG == true)
+                        else if (llCoverorder == true && llRegorder == true)
                         {
                             if (tnClearingmethod == 0)
                             {
@@ -287,7 +287,7 @@ namespace Institutionsummary
                             OracleParameter loOraparam_USRTERMINALCODE = loOracmd2.Parameters.Add("USRTERMINALCODE", lnusrterminalcode);
                             loOracmd2.ExecuteNonQuery();
                         }
-                        else if (lnREG == true && lncon == false && lnCSO == false)
+                        else if (llRegorder == true && llCoverorder == false && llCso == false)
                         {
                             DataRow[] loRow;
                             if (Convert.ToInt16(loDtbl.Rows[i]["ORDERSTATUS"]) == 0)
@@ -640,7 +640,7 @@ namespace Institutionsummary
                                         loOracmd2.Parameters.Add(StringTable.GetString(698651), lnAmendcounter);
                                         loOracmd2.Parameters.Add(StringTable.GetString(698670), lnCanclcounter);
                                         loOracmd2.Parameters.Add(StringTable.GetString(698693), lnexchordrid);
-                                        int laz = loOracmd2.ExecuteNonQuery();
+                                        loOracmd2.ExecuteNonQuery();
                                     }
 
                                     loOracmd2.CommandText = StringTable.GetString(698720);
@@ -983,7 +983,7 @@ namespace Institutionsummary
                                         loOracmd2.Parameters.Add(StringTable.GetString(489024), lnAmendcounter);
                                         loOracmd2.Parameters.Add("CANCELCOUNTER", lnCanclcounter);
                                         loOracmd2.Parameters.Add("EXCH_ORDERID", lnexchordrid);
-                                        int laz = loOracmd2.ExecuteNonQuery();
+                                        loOracmd2.ExecuteNonQuery();
                                     }
                                     else
                                     {

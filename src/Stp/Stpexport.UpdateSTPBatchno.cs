@@ -62,7 +62,7 @@ namespace Stp
                 cmd.ArrayBindCount = 0;
                 // The row count is not checked, so a call that matches no rows still commits and
                 // reports success.
-                var result = cmd.ExecuteNonQuery();
+                cmd.ExecuteNonQuery();
 
                 trans.Commit();
 
