@@ -20,102 +20,102 @@ namespace contract
             /// </summary>
             public exchangecontract Owner;
             public Ldcommon.ldclasslibrary CommonLibrary;
-            public string TextOne;
-            public string TextTwo;
-            public string TextThree;
-            public string TextFour;
-            public string TextFive;
-            public string TextSix;
-            public string TextSeven;
-            public string TextEight;
-            public string TextNine;
+            public string Cashsettlementfilter;
+            public string Fosettlementfilter;
+            public string Settlementfilter;
+            public string Ledgerfilter;
+            public string Digitalfilter;
+            public string ContractFilter;
+            public string Billchargesfilter;
+            public string Clientfilter;
+            public string Exchangefilter;
             /// <summary>
-            /// In this variant StartDate is the only date set, and it is passed three times: once
+            /// In this variant Transactiondate is the only date set, and it is passed three times: once
             /// in its own place and twice at the end of the call.
             /// </summary>
-            public DateTime StartDate;
-            public int CountOne;
-            public int CountTwo;
-            public int CountThree;
-            public bool Flag;
-            public string TextTen;
-            public string TextEleven;
-            public int CountFour;
-            public int CountFive;
-            public double AmountOne;
-            public double AmountTwo;
-            public int CountSix;
-            public int CountSeven;
-            public int CountEight;
-            public string TextTwelve;
+            public DateTime Transactiondate;
+            public int Printbouncedcontract;
+            public int Onlyfailures;
+            public int Angleselection;
+            public bool Contbillcombine;
+            public string ExchangeOperation;
+            public string Scripfilter;
+            public int Sortorder;
+            public int Entirecontract;
+            public double Startcontractno;
+            public double Endcontractno;
+            public int Ignoresubbroker;
+            public int Ignoreeconfirm;
+            public int IgnoreFamily;
+            public string Cliinstfilter;
             public LdAddon.ldclasslibrary AddonLibrary;
-            public string TextThirteen;
-            public int CountNine;
-            public string TextFourteen;
-            public string TextFifteen;
-            public int CountTen;
+            public string InclFilter;
+            public int Ignoreinstitution;
+            public string Startclientcode;
+            public string Endclientcode;
+            public int Globalcontract;
 
             internal void RunMerge()
             {
                 // The last seven arguments are fixed here: an empty string, three zeros and false,
-                // with StartDate passed for both trailing date parameters. Adding a field for any
+                // with Transactiondate passed for both trailing date parameters. Adding a field for any
                 // of them changes what this variant sends.
-                Owner.Mergecontractstt(CommonLibrary, TextOne, TextTwo, TextThree, TextFour, TextFive, TextSix, TextSeven, TextEight, TextNine, StartDate, CountOne, CountTwo, CountThree, Flag, TextTen, TextEleven, CountFour, CountFive, AmountOne, AmountTwo, CountSix, CountSeven, CountEight, TextTwelve, AddonLibrary, TextThirteen, CountNine, TextFourteen, TextFifteen, CountTen, "", 0, 0, 0, false, StartDate, StartDate);
+                Owner.Mergecontractstt(CommonLibrary, Cashsettlementfilter, Fosettlementfilter, Settlementfilter, Ledgerfilter, Digitalfilter, ContractFilter, Billchargesfilter, Clientfilter, Exchangefilter, Transactiondate, Printbouncedcontract, Onlyfailures, Angleselection, Contbillcombine, ExchangeOperation, Scripfilter, Sortorder, Entirecontract, Startcontractno, Endcontractno, Ignoresubbroker, Ignoreeconfirm, IgnoreFamily, Cliinstfilter, AddonLibrary, InclFilter, Ignoreinstitution, Startclientcode, Endclientcode, Globalcontract, "", 0, 0, 0, false, Transactiondate, Transactiondate);
             }
         }
 
         /// <summary>
-        /// Same inputs as MergeContractScopeOne plus ExtraText, three extra counts and EndDate,
+        /// Same inputs as MergeContractScopeOne plus Buysellindicator, three extra flags and EndDate,
         /// which fill the trailing parameters that the first variant fixes to constants.
         /// </summary>
         private sealed class MergeContractScopeTwo
         {
             public exchangecontract Owner;
             public Ldcommon.ldclasslibrary CommonLibrary;
-            public string TextOne;
-            public string TextTwo;
-            public string TextThree;
-            public string TextFour;
-            public string TextFive;
-            public string TextSix;
-            public string TextSeven;
-            public string TextEight;
-            public string TextNine;
-            public DateTime StartDate;
-            public int CountOne;
-            public int CountTwo;
-            public int CountThree;
-            public bool Flag;
-            public string TextTen;
-            public string TextEleven;
-            public int CountFour;
-            public int CountFive;
-            public double AmountOne;
-            public double AmountTwo;
-            public int CountSix;
-            public int CountSeven;
-            public int CountEight;
-            public string TextTwelve;
+            public string Cashsettlementfilter;
+            public string Fosettlementfilter;
+            public string Settlementfilter;
+            public string Ledgerfilter;
+            public string Digitalfilter;
+            public string ContractFilter;
+            public string Billchargesfilter;
+            public string Clientfilter;
+            public string Exchangefilter;
+            public DateTime Transactiondate;
+            public int Printbouncedcontract;
+            public int Onlyfailures;
+            public int Angleselection;
+            public bool Contbillcombine;
+            public string ExchangeOperation;
+            public string Scripfilter;
+            public int Sortorder;
+            public int Entirecontract;
+            public double Startcontractno;
+            public double Endcontractno;
+            public int Ignoresubbroker;
+            public int Ignoreeconfirm;
+            public int IgnoreFamily;
+            public string Cliinstfilter;
             public LdAddon.ldclasslibrary AddonLibrary;
-            public string TextThirteen;
-            public int CountNine;
-            public string TextFourteen;
-            public string TextFifteen;
-            public int CountTen;
-            public string ExtraText;
-            public int ExtraCountOne;
-            public int ExtraCountTwo;
-            public int ExtraCountThree;
+            public string InclFilter;
+            public int Ignoreinstitution;
+            public string Startclientcode;
+            public string Endclientcode;
+            public int Globalcontract;
+            public string Buysellindicator;
+            public int Enableclearcorp;
+            public int ExcludeGstclients;
+            public int OnlyQrcodeclients;
             public DateTime EndDate;
 
             /// <summary>
-            /// Here the flag after ExtraCountThree is still always false. EndDate, not StartDate,
+            /// Here the flag after OnlyQrcodeclients is still always false. EndDate, not Transactiondate,
             /// goes to both trailing date parameters, so a default EndDate of DateTime.MinValue
             /// reaches the merge unchanged.
             /// </summary>
             internal void RunMerge()
             {
-                Owner.Mergecontractstt(CommonLibrary, TextOne, TextTwo, TextThree, TextFour, TextFive, TextSix, TextSeven, TextEight, TextNine, StartDate, CountOne, CountTwo, CountThree, Flag, TextTen, TextEleven, CountFour, CountFive, AmountOne, AmountTwo, CountSix, CountSeven, CountEight, TextTwelve, AddonLibrary, TextThirteen, CountNine, TextFourteen, TextFifteen, CountTen, ExtraText, ExtraCountOne, ExtraCountTwo, ExtraCountThree, false, EndDate, EndDate);
+                Owner.Mergecontractstt(CommonLibrary, Cashsettlementfilter, Fosettlementfilter, Settlementfilter, Ledgerfilter, Digitalfilter, ContractFilter, Billchargesfilter, Clientfilter, Exchangefilter, Transactiondate, Printbouncedcontract, Onlyfailures, Angleselection, Contbillcombine, ExchangeOperation, Scripfilter, Sortorder, Entirecontract, Startcontractno, Endcontractno, Ignoresubbroker, Ignoreeconfirm, IgnoreFamily, Cliinstfilter, AddonLibrary, InclFilter, Ignoreinstitution, Startclientcode, Endclientcode, Globalcontract, Buysellindicator, Enableclearcorp, ExcludeGstclients, OnlyQrcodeclients, false, EndDate, EndDate);
             }
         }
 
@@ -127,45 +127,45 @@ namespace contract
         {
             public exchangecontract Owner;
             public Ldcommon.ldclasslibrary CommonLibrary;
-            public string TextOne;
-            public string TextTwo;
-            public string TextThree;
-            public string TextFour;
-            public string TextFive;
-            public string TextSix;
-            public string TextSeven;
-            public string TextEight;
-            public string TextNine;
-            public DateTime StartDate;
-            public int CountOne;
-            public int CountTwo;
-            public int CountThree;
-            public bool Flag;
-            public string TextTen;
-            public string TextEleven;
-            public int CountFour;
-            public int CountFive;
-            public double AmountOne;
-            public double AmountTwo;
-            public int CountSix;
-            public int CountSeven;
-            public int CountEight;
-            public string TextTwelve;
+            public string Cashsettlementfilter;
+            public string Fosettlementfilter;
+            public string Settlementfilter;
+            public string Ledgerfilter;
+            public string Digitalfilter;
+            public string ContractFilter;
+            public string Billchargesfilter;
+            public string Clientfilter;
+            public string Exchangefilter;
+            public DateTime Transactiondate;
+            public int Printbouncedcontract;
+            public int Onlyfailures;
+            public int Angleselection;
+            public bool Contbillcombine;
+            public string ExchangeOperation;
+            public string Scripfilter;
+            public int Sortorder;
+            public int Entirecontract;
+            public double Startcontractno;
+            public double Endcontractno;
+            public int Ignoresubbroker;
+            public int Ignoreeconfirm;
+            public int IgnoreFamily;
+            public string Cliinstfilter;
             public LdAddon.ldclasslibrary AddonLibrary;
-            public string TextThirteen;
-            public int CountNine;
-            public string TextFourteen;
-            public string TextFifteen;
-            public int CountTen;
-            public string ExtraText;
-            public int ExtraCountOne;
-            public int ExtraCountTwo;
-            public int ExtraCountThree;
+            public string InclFilter;
+            public int Ignoreinstitution;
+            public string Startclientcode;
+            public string Endclientcode;
+            public int Globalcontract;
+            public string Buysellindicator;
+            public int Enableclearcorp;
+            public int ExcludeGstclients;
+            public int OnlyQrcodeclients;
             public DateTime EndDate;
 
             internal void RunMerge()
             {
-                Owner.Mergecontractstt(CommonLibrary, TextOne, TextTwo, TextThree, TextFour, TextFive, TextSix, TextSeven, TextEight, TextNine, StartDate, CountOne, CountTwo, CountThree, Flag, TextTen, TextEleven, CountFour, CountFive, AmountOne, AmountTwo, CountSix, CountSeven, CountEight, TextTwelve, AddonLibrary, TextThirteen, CountNine, TextFourteen, TextFifteen, CountTen, ExtraText, ExtraCountOne, ExtraCountTwo, ExtraCountThree, false, EndDate, EndDate);
+                Owner.Mergecontractstt(CommonLibrary, Cashsettlementfilter, Fosettlementfilter, Settlementfilter, Ledgerfilter, Digitalfilter, ContractFilter, Billchargesfilter, Clientfilter, Exchangefilter, Transactiondate, Printbouncedcontract, Onlyfailures, Angleselection, Contbillcombine, ExchangeOperation, Scripfilter, Sortorder, Entirecontract, Startcontractno, Endcontractno, Ignoresubbroker, Ignoreeconfirm, IgnoreFamily, Cliinstfilter, AddonLibrary, InclFilter, Ignoreinstitution, Startclientcode, Endclientcode, Globalcontract, Buysellindicator, Enableclearcorp, ExcludeGstclients, OnlyQrcodeclients, false, EndDate, EndDate);
             }
         }
     }
