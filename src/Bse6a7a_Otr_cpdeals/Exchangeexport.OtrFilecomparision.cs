@@ -102,7 +102,7 @@ namespace Bse6a7a_Otr_cpdeals
 			    // The query is run only for its column schema and its process_level 0 rows. File
 			    // lines are then appended after those rows, so any rows already in the database
 			    // are compared too.
-			    int lnExchangerows = loLdcommon.moDataadapter.Fill(loDataTableExpOtr);
+			    loLdcommon.moDataadapter.Fill(loDataTableExpOtr);
 			    loStreamReader = File.OpenText(tcExchangeOtrFile);
 			    // The first line of each file is read and discarded as a header row.
 			    string lcExchangeheader = loStreamReader.ReadLine();
@@ -190,7 +190,7 @@ namespace Bse6a7a_Otr_cpdeals
 			    loSqlstring += "vehicle.first_char";
 			    loLdcommon.moDataadapter = new OracleDataAdapter(loSqlstring, loLdcommon.gcConn);
 			    DataTable loDataTableLdExpOtr = new DataTable();
-			    int lnDealerrows = loLdcommon.moDataadapter.Fill(loDataTableLdExpOtr);
+			    loLdcommon.moDataadapter.Fill(loDataTableLdExpOtr);
 			    loStreamReader = File.OpenText(tcLdOtrFile);
 			    string lcDealerheader = loStreamReader.ReadLine();
 			    while (loStreamReader.Peek() != -1)
