@@ -750,7 +750,7 @@ namespace Institutionsummary
                             cmd.Parameters.Add("BankRemarks", lcBankRemarks);
                             cmd.Parameters.Add("Symbol", lcSymbol);
                             cmd.Parameters.Add("Mkt Rpt Ord 2", lnMTplier);
-                            int lnrecordupdate = cmd.ExecuteNonQuery();
+                            cmd.ExecuteNonQuery();
                         }
                     }
                 }

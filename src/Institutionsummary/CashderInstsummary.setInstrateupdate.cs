@@ -238,9 +238,9 @@ namespace Institutionsummary
                             OracleParameter loOraparam_CLIENTCODE = loOracmd2.Parameters.Add("CLIENTCODE", lcclientcode);
                             OracleParameter loOraparam_BUYSELLINDICATOR = loOracmd2.Parameters.Add("BUYSELLINDICATOR", lcBuySellIndicator);
                             OracleParameter loOraparam_ORDERNO = loOracmd2.Parameters.Add("ORDERNO", lnOrderno);
-                            OracleParameter loOraparam_SCRIPCODE = loOracmd2.Parameters.Add("SCRIPCODE", tcScripcode_Old);
-                            OracleParameter loOraparam_MATCHCODE = loOracmd2.Parameters.Add(StringTable.GetString(488026), lcMatchcode);
-                            OracleParameter loOraparam_EXCH_ORDERID = loOracmd2.Parameters.Add("EXCH_ORDERID", lnexchordrid);
+                            loOracmd2.Parameters.Add("SCRIPCODE", tcScripcode_Old);
+                            loOracmd2.Parameters.Add(StringTable.GetString(488026), lcMatchcode);
+                            loOracmd2.Parameters.Add("EXCH_ORDERID", lnexchordrid);
                             OracleParameter loOraparam_USRTERMINALCODE = loOracmd2.Parameters.Add("USRTERMINALCODE", lnusrterminalcode);
                             loOracmd2.ExecuteNonQuery();
                         }
@@ -666,7 +666,7 @@ namespace Institutionsummary
                                     loOracmd2.Parameters.Add(StringTable.GetString(489024), lnAmendcounter);
                                     loOracmd2.Parameters.Add("CANCELCOUNTER", lnCanclcounter);
                                     loOracmd2.Parameters.Add("EXCH_ORDERID", lnexchordrid);
-                                    int lnUpdated = loOracmd2.ExecuteNonQuery();
+                                    loOracmd2.ExecuteNonQuery();
                                 }
                                 else
                                 {
