@@ -231,13 +231,13 @@ namespace contract
             }
             catch (Exception ex)
             {
-                string lccase = string.Empty;
+                string lcLocation = string.Empty;
 
                 if (Regex.IsMatch(ex.StackTrace, " in "))
                     if (Regex.Match(ex.StackTrace, " in ").Index > 0)
-                        lccase = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf("in ", 0) + 6));
+                        lcLocation = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf("in ", 0) + 6));
 
-                loLdcommon.gcErrormessage = "Error Message: " + ex.Message + Environment.NewLine + "Error Location: " + MethodInfo.GetCurrentMethod().Name + "=>" + lccase;
+                loLdcommon.gcErrormessage = "Error Message: " + ex.Message + Environment.NewLine + "Error Location: " + MethodInfo.GetCurrentMethod().Name + "=>" + lcLocation;
 
                 loLdcommon.WriteToErrorLog(MethodInfo.GetCurrentMethod().Name, ex.StackTrace, loLdcommon.gcErrormessage, string.Empty, "200126.002", lcPath: lcBasket);
 

@@ -91,19 +91,19 @@ namespace contract
 
                         if (loLdcommon.gnSubho == 1)
                         {
-                            int loinner = 1;
+                            int lnIndex = 1;
                             lcsubbrquery = " AND (";
                             lcCliclicquery = " AND (";
                             lcCurSubbrquery = " AND (";
-                            loinner = 0;
-                            while (loinner <= loLdcommon.gaSubbranchho.Length - 1)
+                            lnIndex = 0;
+                            while (lnIndex <= loLdcommon.gaSubbranchho.Length - 1)
                             {
-                                lcsubbrquery = lcsubbrquery + "S.BRANCH_CD IN (" + "'" + loLdcommon.gaSubbranchho[loinner] + "'" + ")";
-                                lcCliclicquery = lcCliclicquery + "CLICLIC.BRANCH_CD IN (" + "'" + loLdcommon.gaSubbranchho[loinner] + "'" + ")";
-                                lcCurSubbrquery = lcCurSubbrquery + "S.BRANCH_CD IN (" + "'" + loLdcommon.gaSubbranchho[loinner] + "'" + ")";
-                                if ((loinner + 1) <= loLdcommon.gaSubbranchho.Length - 1)
+                                lcsubbrquery = lcsubbrquery + "S.BRANCH_CD IN (" + "'" + loLdcommon.gaSubbranchho[lnIndex] + "'" + ")";
+                                lcCliclicquery = lcCliclicquery + "CLICLIC.BRANCH_CD IN (" + "'" + loLdcommon.gaSubbranchho[lnIndex] + "'" + ")";
+                                lcCurSubbrquery = lcCurSubbrquery + "S.BRANCH_CD IN (" + "'" + loLdcommon.gaSubbranchho[lnIndex] + "'" + ")";
+                                if ((lnIndex + 1) <= loLdcommon.gaSubbranchho.Length - 1)
                                 {
-                                    if (loLdcommon.gaSubbranchho[loinner + 1].Trim() != string.Empty)
+                                    if (loLdcommon.gaSubbranchho[lnIndex + 1].Trim() != string.Empty)
                                     {
                                         lcsubbrquery =lcsubbrquery + " OR ";
                                         lcCliclicquery =lcCliclicquery + " OR ";
@@ -118,49 +118,49 @@ namespace contract
                                     }
 
                                 }
-                                loinner += 1;
+                                lnIndex += 1;
                             }
                             // A list with no blank entry is closed here.
-                            if (loinner == loLdcommon.gaSubbranchho.Length) { lcsubbrquery += ")"; lcCliclicquery += ")"; lcCurSubbrquery += ")"; }
+                            if (lnIndex == loLdcommon.gaSubbranchho.Length) { lcsubbrquery += ")"; lcCliclicquery += ")"; lcCurSubbrquery += ")"; }
                             if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1)
                             {
-                                loinner = 0;
+                                lnIndex = 0;
                                 lcCurCliclicquery =lcCurCliclicquery + " AND (";
-                                loinner = 0;
-                                while (loinner <= loLdcommon.gaSubbranchcode.Length - 1)
+                                lnIndex = 0;
+                                while (lnIndex <= loLdcommon.gaSubbranchcode.Length - 1)
                                 {
                                     if (loLdcommon.gnFamilyfilter == 1)
                                     {
-                                        lcCurCliclicquery = lcCurCliclicquery + "FAMILY IN" + "(" + "'" + loLdcommon.gaSubbranchcode[loinner] + "'" + ")";
+                                        lcCurCliclicquery = lcCurCliclicquery + "FAMILY IN" + "(" + "'" + loLdcommon.gaSubbranchcode[lnIndex] + "'" + ")";
                                     }
                                     else if (loLdcommon.gnSubFamilyfilter == 1)
                                     {
-                                        lcCurCliclicquery = lcCurCliclicquery + "SUB_FAMILY IN" + "(" + "'" + loLdcommon.gaSubbranchcode[loinner] + "'" + ")";
+                                        lcCurCliclicquery = lcCurCliclicquery + "SUB_FAMILY IN" + "(" + "'" + loLdcommon.gaSubbranchcode[lnIndex] + "'" + ")";
                                     }
                                     else if (loLdcommon.gnDealerfilter == 1)
                                     {
-                                        lcCurCliclicquery = lcCurCliclicquery + "DEALER_ID IN" + "(" + "'" + loLdcommon.gaSubbranchcode[loinner] + "'" + ")";
+                                        lcCurCliclicquery = lcCurCliclicquery + "DEALER_ID IN" + "(" + "'" + loLdcommon.gaSubbranchcode[lnIndex] + "'" + ")";
                                     }
                                     else if (loLdcommon.gnCurDealerfilter == 1)
                                     {
-                                        lcCurCliclicquery = lcCurCliclicquery + "O.SBDCODE IN" + "(" + "'" + loLdcommon.gaSubbranchcode[loinner] + "'" + ")";
+                                        lcCurCliclicquery = lcCurCliclicquery + "O.SBDCODE IN" + "(" + "'" + loLdcommon.gaSubbranchcode[lnIndex] + "'" + ")";
                                     }
                                     else if (loLdcommon.gnTeamleaderfilter == 1)
                                     {
-                                        lcCurCliclicquery = lcCurCliclicquery + "TEAM_LEADER IN" + "(" + "'" + loLdcommon.gaSubbranchcode[loinner] + "'" + ")";
+                                        lcCurCliclicquery = lcCurCliclicquery + "TEAM_LEADER IN" + "(" + "'" + loLdcommon.gaSubbranchcode[lnIndex] + "'" + ")";
                                     }
                                     else if (loLdcommon.gnIntroducerfilter == 1)
                                     {
-                                        lcCurCliclicquery = lcCurCliclicquery + "INTRODUCER_ID IN" + "(" + "'" + loLdcommon.gaSubbranchcode[loinner] + "'" + ")";
+                                        lcCurCliclicquery = lcCurCliclicquery + "INTRODUCER_ID IN" + "(" + "'" + loLdcommon.gaSubbranchcode[lnIndex] + "'" + ")";
                                     }
                                     else
                                     {
-                                        lcCurCliclicquery = lcCurCliclicquery + "BROKER_ID IN" + "(" + "'" + loLdcommon.gaSubbranchcode[loinner] + "'" + ")";
+                                        lcCurCliclicquery = lcCurCliclicquery + "BROKER_ID IN" + "(" + "'" + loLdcommon.gaSubbranchcode[lnIndex] + "'" + ")";
                                     }
 
-                                    if ((loinner + 1) <= loLdcommon.gaSubbranchcode.Length - 1)
+                                    if ((lnIndex + 1) <= loLdcommon.gaSubbranchcode.Length - 1)
                                     {
-                                        if (loLdcommon.gaSubbranchcode[loinner + 1].Trim() != string.Empty)
+                                        if (loLdcommon.gaSubbranchcode[lnIndex + 1].Trim() != string.Empty)
                                         {
                                             lcCurCliclicquery = lcCurCliclicquery + " OR ";
                                         }
@@ -171,9 +171,9 @@ namespace contract
                                         }
 
                                     }
-                                    loinner += 1;
+                                    lnIndex += 1;
                                 }
-                                if (loinner == loLdcommon.gaSubbranchcode.Length) lcCurCliclicquery += ")";
+                                if (lnIndex == loLdcommon.gaSubbranchcode.Length) lcCurCliclicquery += ")";
                             }
                             // The family, dealer or introducer restriction goes with the branch restriction.
                             lcsubbrquery = lcsubbrquery + lcCurCliclicquery;

@@ -242,7 +242,7 @@ namespace contract
                 lcStr += StringTable.GetString(2104879);
 
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcStr, loLdcommon.gcConn);
-                int nrows = loLdcommon.moDataadapter.Fill(loDt);
+                loLdcommon.moDataadapter.Fill(loDt);
 
                 return loDt;
             }

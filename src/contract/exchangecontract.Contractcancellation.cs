@@ -234,12 +234,12 @@ namespace contract
                 // or execution fails with a bind error.
                 loLdcommon.moDataadapter.SelectCommand.Parameters.AddRange(loParameters.ToArray());
 
-                DataTable loDtema = new DataTable();
-                loLdcommon.moDataadapter.Fill(loDtema);
+                DataTable loCancellations = new DataTable();
+                loLdcommon.moDataadapter.Fill(loCancellations);
 
                 // An empty result is reported as a message with a null return, not as an empty
                 // table. Callers must check for null and read gcErrormessage.
-                if (loDtema.Rows.Count == 0)
+                if (loCancellations.Rows.Count == 0)
                 {
                     loLdcommon.gcErrormessage = "해당조건에 맞는 데이터가 없습니다.";
                     if (loLdcommon.gcConn.State == ConnectionState.Open)
@@ -247,8 +247,8 @@ namespace contract
                         loLdcommon.gcConn.Close();
                     }
 
-                    loDtema?.Dispose();
-                    loDtema = null;
+                    loCancellations?.Dispose();
+                    loCancellations = null;
                     lcSqlstr = null;
                     return null;
                 }
@@ -260,7 +260,7 @@ namespace contract
                 }
 
                 lcSqlstr = null;
-                return loDtema;
+                return loCancellations;
 
             }
             catch (Exception loException)

@@ -43,63 +43,63 @@ namespace contract
                     return false;
                 }
 
-                OracleCommand lccmd;
-                lccmd = new OracleCommand();
-                lccmd.CommandText = "SP_INSERT_TEMP_TABLE_TRADE_FILES";
-                lccmd.CommandType = CommandType.StoredProcedure;
-                lccmd.Connection = loLdcommon.gcConn;
+                OracleCommand loCommand;
+                loCommand = new OracleCommand();
+                loCommand.CommandText = "SP_INSERT_TEMP_TABLE_TRADE_FILES";
+                loCommand.CommandType = CommandType.StoredProcedure;
+                loCommand.Connection = loLdcommon.gcConn;
                 // The transaction starts only after a good upload, so a failed upload leaves
                 // nothing in the database. The procedure needs an open gcConn here.
                 loTran = loLdcommon.gcConn.BeginTransaction();
-                lccmd.Transaction = loTran;
-                OracleParameter prmObj1 = new OracleParameter("prm_firmnumber", OracleDbType.Varchar2, 10);
-                lccmd.Parameters.Add(prmObj1).Value = loLdcommon.gcFirmnumber;
+                loCommand.Transaction = loTran;
+                OracleParameter prmFirmnumber = new OracleParameter("prm_firmnumber", OracleDbType.Varchar2, 10);
+                loCommand.Parameters.Add(prmFirmnumber).Value = loLdcommon.gcFirmnumber;
                 // The parameter name keeps the spelling "fiancialyear", so it binds to the
                 // procedure argument of that name.
-                OracleParameter prmObj2 = new OracleParameter("prm_fiancialyear", OracleDbType.Varchar2, 9);
-                lccmd.Parameters.Add(prmObj2).Value = loLdcommon.gcFinancialyear;
-                OracleParameter prmObj3 = new OracleParameter("prm_exchangecode", OracleDbType.Varchar2, 4);
-                lccmd.Parameters.Add(prmObj3).Value = tcExchangecode;
-                OracleParameter prmObj4 = new OracleParameter("prm_date", OracleDbType.Date, 15);
-                lccmd.Parameters.Add(prmObj4).Value = Convert.ToDateTime(tdTransactiondate);
-                OracleParameter prmObj5 = new OracleParameter("prm_file_name", OracleDbType.Varchar2, 100);
-                lccmd.Parameters.Add(prmObj5).Value = lcServerfilename;
-                OracleParameter prmObj6 = new OracleParameter("prm_dir_name", OracleDbType.Varchar2, 100);
-                lccmd.Parameters.Add(prmObj6).Value = loLdcommon.gcOracledmpdir;
+                OracleParameter prmFinancialyear = new OracleParameter("prm_fiancialyear", OracleDbType.Varchar2, 9);
+                loCommand.Parameters.Add(prmFinancialyear).Value = loLdcommon.gcFinancialyear;
+                OracleParameter prmExchangecode = new OracleParameter("prm_exchangecode", OracleDbType.Varchar2, 4);
+                loCommand.Parameters.Add(prmExchangecode).Value = tcExchangecode;
+                OracleParameter prmDate = new OracleParameter("prm_date", OracleDbType.Date, 15);
+                loCommand.Parameters.Add(prmDate).Value = Convert.ToDateTime(tdTransactiondate);
+                OracleParameter prmFilename = new OracleParameter("prm_file_name", OracleDbType.Varchar2, 100);
+                loCommand.Parameters.Add(prmFilename).Value = lcServerfilename;
+                OracleParameter prmDirname = new OracleParameter("prm_dir_name", OracleDbType.Varchar2, 100);
+                loCommand.Parameters.Add(prmDirname).Value = loLdcommon.gcOracledmpdir;
 
 
                 // The record is committed here: the caller has no hold of loTran.
-                int lnRowscount4 = lccmd.ExecuteNonQuery();
+                loCommand.ExecuteNonQuery();
                 loTran.Commit();
-                if (prmObj1 != null)
+                if (prmFirmnumber != null)
                 {
-                    prmObj1.Dispose();
-                    prmObj1 = null;
+                    prmFirmnumber.Dispose();
+                    prmFirmnumber = null;
                 }
-                if (prmObj2 != null)
+                if (prmFinancialyear != null)
                 {
-                    prmObj2.Dispose();
-                    prmObj2 = null;
+                    prmFinancialyear.Dispose();
+                    prmFinancialyear = null;
                 }
-                if (prmObj3 != null)
+                if (prmExchangecode != null)
                 {
-                    prmObj3.Dispose();
-                    prmObj3 = null;
+                    prmExchangecode.Dispose();
+                    prmExchangecode = null;
                 }
-                if (prmObj4 != null)
+                if (prmDate != null)
                 {
-                    prmObj4.Dispose();
-                    prmObj4 = null;
+                    prmDate.Dispose();
+                    prmDate = null;
                 }
-                if (prmObj5 != null)
+                if (prmFilename != null)
                 {
-                    prmObj5.Dispose();
-                    prmObj5 = null;
+                    prmFilename.Dispose();
+                    prmFilename = null;
                 }
-                if (prmObj6 != null)
+                if (prmDirname != null)
                 {
-                    prmObj6.Dispose();
-                    prmObj6 = null;
+                    prmDirname.Dispose();
+                    prmDirname = null;
                 }
 
 
@@ -128,7 +128,7 @@ namespace contract
             }
             catch (Exception ex)
             {
-                string sLineNO = string.Empty;
+                string lcLineno = string.Empty;
 
                 if (Regex.IsMatch(ex.StackTrace, ":line"))
                 {
@@ -137,11 +137,11 @@ namespace contract
                         // This keeps everything after the first ":line " in the stack trace. For
                         // "...:line 58\r\n   at ..." it gives "58" followed by the rest of the
                         // trace.
-                        sLineNO = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf(":line", 0) + 6));
+                        lcLineno = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf(":line", 0) + 6));
                     }
                 }
 
-                loLdcommon.gcErrormessage = "Exception : " + ex.Message + Environment.NewLine + "Source :" + MethodBase.GetCurrentMethod().Name + "Line :" + sLineNO;
+                loLdcommon.gcErrormessage = "Exception : " + ex.Message + Environment.NewLine + "Source :" + MethodBase.GetCurrentMethod().Name + "Line :" + lcLineno;
 
                 if (loTran != null && loTran.Connection != null ) loTran.Rollback();
                 if (loLdcommon.gcConn.State == ConnectionState.Open) loLdcommon.gcConn.Close();

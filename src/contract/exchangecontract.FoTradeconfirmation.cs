@@ -96,7 +96,7 @@ namespace contract
                 // the table is empty.
                 lcSql = "Select Count(*) reccount From Foparfile_Old";
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSql, loLdcommon.gcConn);
-                int lnresult = loLdcommon.moDataadapter.Fill(loTransaction);
+                loLdcommon.moDataadapter.Fill(loTransaction);
                 // A zero count means the copied file produced no rows. loTransaction is set to
                 // null before it is returned, so the caller still gets null.
                 if (Convert.ToDouble(loTransaction.Rows[0]["reccount"]) == 0)
@@ -327,7 +327,7 @@ namespace contract
                 loLdcommon.moDataadapter.SelectCommand.Parameters.Add(new OracleParameter("pExchangecode", tcExchangecode));
                 loLdcommon.moDataadapter.SelectCommand.Parameters.Add(new OracleParameter("pBooktypecode", tcBooktypecode));
                 DataTable loDatatable = new DataTable();
-                int lnResult = loLdcommon.moDataadapter.Fill(loDatatable);
+                loLdcommon.moDataadapter.Fill(loDatatable);
                 // No rows at all and rows that all carry an error description lead to the same
                 // null result and the same message.
                 if (loDatatable.Rows.Count == 0)

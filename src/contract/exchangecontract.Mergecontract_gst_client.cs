@@ -1385,7 +1385,7 @@ namespace contract
                 }
 
                 loLdcommon.moDataadapter = new Oracle.ManagedDataAccess.Client.OracleDataAdapter(lcSqlStatement, loLdcommon.gcConn);
-                int intval = loLdcommon.moDataadapter.Fill(loDatachk);
+                loLdcommon.moDataadapter.Fill(loDatachk);
                 if (loDatachk.Rows.Count == 0)
                 {
                     loLdcommon.gcErrormessage = "Contract Notes Not Found, Please Check The Client.Code In The Entered Period.";

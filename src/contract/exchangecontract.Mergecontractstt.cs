@@ -633,22 +633,22 @@ namespace contract
                     + StringTable.Get(2258266) + StringTable.Get(2258327) + StringTable.Get(2258392) + StringTable.Get(2258455) + StringTable.Get(2258518)
                     + StringTable.Get(2258581) + StringTable.Get(2258650) + StringTable.Get(2258719) + StringTable.Get(2258786);
                 loLdcommon.moDataadapter = new OracleDataAdapter(loSql, loLdcommon.gcConn.ConnectionString + "/" + loLdcommon.gcPassword);
-                int lnFillcount = loLdcommon.moDataadapter.Fill(loDTab);
+                loLdcommon.moDataadapter.Fill(loDTab);
                 dataTable = loDTab;
                 loLdcommon.gcErrormessage = "Records Selected & Contract Generation is Completed. Count is = " + loDTab.Rows.Count;
             }
-            catch (Exception lestrerr)
+            catch (Exception ex)
             {
                 string stackTrace = string.Empty;
-                if (System.Text.RegularExpressions.Regex.IsMatch(lestrerr.StackTrace, "\\d{4,}"))
+                if (System.Text.RegularExpressions.Regex.IsMatch(ex.StackTrace, "\\d{4,}"))
                 {
-                    if (System.Text.RegularExpressions.Regex.Match(lestrerr.StackTrace, "\\d{4,}").Index > 0)
+                    if (System.Text.RegularExpressions.Regex.Match(ex.StackTrace, "\\d{4,}").Index > 0)
                     {
-                        stackTrace = Convert.ToString(lestrerr.StackTrace.Substring(lestrerr.StackTrace.IndexOf(StringTable.Get(222393), 0) + 6));
+                        stackTrace = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf(StringTable.Get(222393), 0) + 6));
                     }
                 }
-                loLdcommon.gcErrormessage = "DB Error " + lestrerr.Message + System.Environment.NewLine + "in function: " + MethodBase.GetCurrentMethod().Name + "()" + stackTrace;
-                loLdcommon.WriteToErrorLog(MethodBase.GetCurrentMethod().Name, lestrerr.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, "", loSql);
+                loLdcommon.gcErrormessage = "DB Error " + ex.Message + System.Environment.NewLine + "in function: " + MethodBase.GetCurrentMethod().Name + "()" + stackTrace;
+                loLdcommon.WriteToErrorLog(MethodBase.GetCurrentMethod().Name, ex.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, "", loSql);
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
                     loLdcommon.gcConn.Close();
             }

@@ -19,8 +19,8 @@ namespace contract
                 string lcSubbranchcode;
                 DataTable loTable;
                 DataTable loTable1;
-                System.IO.StreamWriter gsw;
-                System.IO.StreamWriter gswsplit;
+                System.IO.StreamWriter loStreamwriter;
+                System.IO.StreamWriter loSplitwriter;
                 string lcFile;
                 string lcBooknumber;
                 string lcParty = string.Empty;
@@ -150,12 +150,12 @@ namespace contract
                 loTable.TableName = "tmp_contractcharge_";
 
                 loTable1 = new System.Data.DataTable();
-                gsw = null;
-                gswsplit = null;
+                loStreamwriter = null;
+                loSplitwriter = null;
                 lcFile = fileBasePath + "/exchangecontract_" + DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".ssi";
 
 
-                gsw = new System.IO.StreamWriter(lcFile);
+                loStreamwriter = new System.IO.StreamWriter(lcFile);
                 lcParty = string.Empty;
                 lcSubbranchcode = string.Empty;
                 lcLine = string.Empty;
@@ -187,19 +187,19 @@ namespace contract
 
                             if (loTable1.Rows.Count == 0)
                             {
-                                if (gsw != null)
-                                    gsw.Close();
-                                if (gswsplit != null)
-                                    gswsplit.Close();
+                                if (loStreamwriter != null)
+                                    loStreamwriter.Close();
+                                if (loSplitwriter != null)
+                                    loSplitwriter.Close();
                                 loLdcommon.gcErrormessage = "Series number not found in generating contract charges";
                                 if (loLdcommon.gcConn.State == ConnectionState.Open)
                                 {
                                     loLdcommon.gcConn.Close();
                                 }
-                                gsw?.Dispose();
-                                gsw = null;
-                                gswsplit?.Dispose();
-                                gswsplit = null;
+                                loStreamwriter?.Dispose();
+                                loStreamwriter = null;
+                                loSplitwriter?.Dispose();
+                                loSplitwriter = null;
                                 dataTable?.Dispose();
                                 dataTable = null;
                                 loTable1?.Dispose();
@@ -220,42 +220,42 @@ namespace contract
 
                             lnTotalamount += lnCgstamount + lnSgstamount + lnUgstamount + lnIgstamount;
 
-                            gsw.WriteLine(lcLine + "|" + tdJournaldate.ToString("dd/MM/yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + lcParty + "|" + tcSpecialjv + "|" + lcSubbranchcode + "|" + (lnAmount + lnTotalamount).ToString() +
+                            loStreamwriter.WriteLine(lcLine + "|" + tdJournaldate.ToString("dd/MM/yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + lcParty + "|" + tcSpecialjv + "|" + lcSubbranchcode + "|" + (lnAmount + lnTotalamount).ToString() +
                                 "|D|" + tcNarrationline1 + "|" + tcNarrationline2 + "|" + tcNarrationline3 + "|" + tcNarrationline4 +
                                 "||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||" +
                                 "||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||");
 
                             if (lnContractcharges != 0)
                             {
-                                gsw.WriteLine(lcLine + "|" + tdJournaldate.ToString("dd/MM/yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + lcParty + "|" + tcSpecialjv + "|" + tcOffsetaccount +
+                                loStreamwriter.WriteLine(lcLine + "|" + tdJournaldate.ToString("dd/MM/yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + lcParty + "|" + tcSpecialjv + "|" + tcOffsetaccount +
                                     "|" + lnContractcharges.ToString() + "|C|" + tcNarrationline1 + "|" + tcNarrationline2 + "|" + tcNarrationline3 + "|" + tcNarrationline4 +
                                     "||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||" +
                                     "||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||");
                             }
                             if (lnCgstamount != 0)
                             {
-                                gsw.WriteLine(lcLine + "|" + tdJournaldate.ToString("dd/MM/yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + lcParty + "|" + tcSpecialjv + "|" + tcCgstoffsetaccount +
+                                loStreamwriter.WriteLine(lcLine + "|" + tdJournaldate.ToString("dd/MM/yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + lcParty + "|" + tcSpecialjv + "|" + tcCgstoffsetaccount +
                                     "|" + lnCgstamount.ToString() + "|C|" + tcNarrationline1 + "|" + tcNarrationline2 + "|" + tcNarrationline3 + "|" + tcNarrationline4 +
                                     "||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||" +
                                     "||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||");
                             }
                             if (lnSgstamount != 0)
                             {
-                                gsw.WriteLine(lcLine + "|" + tdJournaldate.ToString("dd/MM/yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + lcParty + "|" + tcSpecialjv + "|" + tcSgstoffsetaccount +
+                                loStreamwriter.WriteLine(lcLine + "|" + tdJournaldate.ToString("dd/MM/yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + lcParty + "|" + tcSpecialjv + "|" + tcSgstoffsetaccount +
                                     "|" + lnSgstamount.ToString() + "|C|" + tcNarrationline1 + "|" + tcNarrationline2 + "|" + tcNarrationline3 + "|" + tcNarrationline4 +
                                     "||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||" +
                                     "||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||");
                             }
                             if (lnUgstamount != 0)
                             {
-                                gsw.WriteLine(lcLine + "|" + tdJournaldate.ToString("dd/MM/yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + lcParty + "|" + tcSpecialjv + "|" + tcUgstoffsetaccount +
+                                loStreamwriter.WriteLine(lcLine + "|" + tdJournaldate.ToString("dd/MM/yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + lcParty + "|" + tcSpecialjv + "|" + tcUgstoffsetaccount +
                                     "|" + lnUgstamount.ToString() + "|C|" + tcNarrationline1 + "|" + tcNarrationline2 + "|" + tcNarrationline3 + "|" + tcNarrationline4 +
                                     "||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||" +
                                     "||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||");
                             }
                             if (lnIgstamount != 0)
                             {
-                                gsw.WriteLine(lcLine + "|" + tdJournaldate.ToString("dd/MM/yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + lcParty + "|" + tcSpecialjv + "|" + tcIgstoffsetaccount +
+                                loStreamwriter.WriteLine(lcLine + "|" + tdJournaldate.ToString("dd/MM/yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + lcParty + "|" + tcSpecialjv + "|" + tcIgstoffsetaccount +
                                     "|" + lnIgstamount.ToString() + "|C|" + tcNarrationline1 + "|" + tcNarrationline2 + "|" + tcNarrationline3 + "|" + tcNarrationline4 +
                                     "||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||" +
                                     "||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||");
@@ -291,14 +291,14 @@ namespace contract
                     lcSqlcmd += "AND YEAR_CODE = '" + loLdcommon.gcFinancialyear?.Replace("'", "''") + "' AND SERIESCODE = '" + tcSeriescode?.Replace("'", "''") + "' AND SERIESTAG = '" + tcSeriestag?.Replace("'", "''") + "'";
 
                     loLdcommon.moDataadapter = new Oracle.ManagedDataAccess.Client.OracleDataAdapter(lcSqlcmd, loLdcommon.gcConn);
-                    int lnresults = loLdcommon.moDataadapter.Fill(loTable1);
+                    loLdcommon.moDataadapter.Fill(loTable1);
 
                     if (loTable1.Rows.Count == 0)
                     {
-                        if (gsw != null)
-                            gsw.Close();
-                        if (gswsplit != null)
-                            gswsplit.Close();
+                        if (loStreamwriter != null)
+                            loStreamwriter.Close();
+                        if (loSplitwriter != null)
+                            loSplitwriter.Close();
                         loLdcommon.gcErrormessage = "Series number not found in generating contract charges";
                         if (loLdcommon.gcConn.State == ConnectionState.Open)
                         {
@@ -306,10 +306,10 @@ namespace contract
                         }
 
                         tcOutputfile = lcFile;
-                        gsw?.Dispose();
-                        gsw = null;
-                        gswsplit?.Dispose();
-                        gswsplit = null;
+                        loStreamwriter?.Dispose();
+                        loStreamwriter = null;
+                        loSplitwriter?.Dispose();
+                        loSplitwriter = null;
                         dataTable?.Dispose();
                         dataTable = null;
                         loTable1?.Dispose();
@@ -329,7 +329,7 @@ namespace contract
 
                     lnTotalamount += lnCgstamount + lnSgstamount + lnUgstamount + lnIgstamount;
 
-                    gsw.WriteLine(lcLine + "|" + tdJournaldate.ToString("dd/MM/yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + lcParty + "|" + tcSpecialjv + "|" + lcSubbranchcode + "|" + (lnAmount + lnTotalamount).ToString() +
+                    loStreamwriter.WriteLine(lcLine + "|" + tdJournaldate.ToString("dd/MM/yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + lcParty + "|" + tcSpecialjv + "|" + lcSubbranchcode + "|" + (lnAmount + lnTotalamount).ToString() +
                        "|D|" + tcNarrationline1 + "|" + tcNarrationline2 + "|" + tcNarrationline3 + "|" + tcNarrationline4 +
                        "||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||" +
                        "||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||");
@@ -337,46 +337,46 @@ namespace contract
 
                 if (lnContractcharges != 0)
                 {
-                    gsw.WriteLine(lcLine + "|" + tdJournaldate.ToString("dd/MM/yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + lcParty + "|" + tcSpecialjv + "|" + tcOffsetaccount +
+                    loStreamwriter.WriteLine(lcLine + "|" + tdJournaldate.ToString("dd/MM/yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + lcParty + "|" + tcSpecialjv + "|" + tcOffsetaccount +
                         "|" + lnContractcharges.ToString() + "|C|" + tcNarrationline1 + "|" + tcNarrationline2 + "|" + tcNarrationline3 + "|" + tcNarrationline4 +
                         "||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||" +
                         "||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||");
                 }
                 if (lnCgstamount != 0)
                 {
-                    gsw.WriteLine(lcLine + "|" + tdJournaldate.ToString("dd/MM/yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + lcParty + "|" + tcSpecialjv + "|" + tcCgstoffsetaccount +
+                    loStreamwriter.WriteLine(lcLine + "|" + tdJournaldate.ToString("dd/MM/yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + lcParty + "|" + tcSpecialjv + "|" + tcCgstoffsetaccount +
                         "|" + lnCgstamount.ToString() + "|C|" + tcNarrationline1 + "|" + tcNarrationline2 + "|" + tcNarrationline3 + "|" + tcNarrationline4 +
                         "||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||" +
                         "||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||");
                 }
                 if (lnSgstamount != 0)
                 {
-                    gsw.WriteLine(lcLine + "|" + tdJournaldate.ToString("dd/MM/yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + lcParty + "|" + tcSpecialjv + "|" + tcSgstoffsetaccount +
+                    loStreamwriter.WriteLine(lcLine + "|" + tdJournaldate.ToString("dd/MM/yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + lcParty + "|" + tcSpecialjv + "|" + tcSgstoffsetaccount +
                         "|" + lnSgstamount.ToString() + "|C|" + tcNarrationline1 + "|" + tcNarrationline2 + "|" + tcNarrationline3 + "|" + tcNarrationline4 +
                         "||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||" +
                         "||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||");
                 }
                 if (lnUgstamount != 0)
                 {
-                    gsw.WriteLine(lcLine + "|" + tdJournaldate.ToString("dd/MM/yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + lcParty + "|" + tcSpecialjv + "|" + tcUgstoffsetaccount +
+                    loStreamwriter.WriteLine(lcLine + "|" + tdJournaldate.ToString("dd/MM/yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + lcParty + "|" + tcSpecialjv + "|" + tcUgstoffsetaccount +
                         "|" + lnUgstamount.ToString() + "|C|" + tcNarrationline1 + "|" + tcNarrationline2 + "|" + tcNarrationline3 + "|" + tcNarrationline4 +
                         "||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||" +
                         "||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||");
                 }
                 if (lnIgstamount != 0)
                 {
-                    gsw.WriteLine(lcLine + "|" + tdJournaldate.ToString("dd/MM/yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + lcParty + "|" + tcSpecialjv + "|" + tcIgstoffsetaccount +
+                    loStreamwriter.WriteLine(lcLine + "|" + tdJournaldate.ToString("dd/MM/yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + lcParty + "|" + tcSpecialjv + "|" + tcIgstoffsetaccount +
                         "|" + lnIgstamount.ToString() + "|C|" + tcNarrationline1 + "|" + tcNarrationline2 + "|" + tcNarrationline3 + "|" + tcNarrationline4 +
                         "||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||" +
                         "||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||||");
                 }
-                if (gsw != null)
-                    gsw.Close();
+                if (loStreamwriter != null)
+                    loStreamwriter.Close();
                 tcOutputfile = lcFile;
-                gsw?.Dispose();
-                gsw = null;
-                gswsplit?.Dispose();
-                gswsplit = null;
+                loStreamwriter?.Dispose();
+                loStreamwriter = null;
+                loSplitwriter?.Dispose();
+                loSplitwriter = null;
                 dataTable?.Dispose();
                 dataTable = null;
                 loTable1?.Dispose();
