@@ -107,8 +107,6 @@ namespace Custmarkunmark
                             DateTime tdTodate = tdTransactiondate;
                             
                             string tcIsin = "NA";
-                            string tcSccode = "" .PadLeft(12 ,' ');
-                            int tnScrip = 0;
 
                             // The same table is refilled for each exchange. Clearing it keeps rows
                             // from the previous exchange out of this file and out of the updates.
@@ -255,8 +253,6 @@ namespace Custmarkunmark
                                 // Writing records to the stream writer and updating the database.
                                 for (int lnCount = 0; lnCount <= loObligations.Rows.Count - 1; lnCount++)
                                 {
-                                    string lcOprecn = tcClientsettlementtypecode[i] == "C" ? "M" : "U";
-                                    string lcCommasepratedcode = string.Empty;
                                     string lcUniqueid = "C";
                                     string lcOtheroprn_mvin = "F";
                                     double lnExcesstdsableamt = 0;
