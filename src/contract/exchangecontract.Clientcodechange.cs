@@ -96,11 +96,11 @@ namespace contract
                 DataTable loDtsettlement = new DataTable();
                 // This value is passed unchanged to both settlement lookups, and it is reset
                 // before the second lookup so both calls receive the same argument.
-                int iop_charge = 5;
+                int lnQueryoption = 5;
                 
                 // The settlement lookup is keyed to the transaction date. The regular book type and
                 // settlement are checked first, then the odd-lot pair.
-                loDtsettlement = loLdAddon.getSettlementmaster(tnDatasessionid, iop_charge, tcExchangecode, tcBooktypecode, tnSettlement, tdTransactiondate, loLdcommon);
+                loDtsettlement = loLdAddon.getSettlementmaster(tnDatasessionid, lnQueryoption, tcExchangecode, tcBooktypecode, tnSettlement, tdTransactiondate, loLdcommon);
                 if (loLdcommon.gcErrormessage.Substring(0, 2) != StringTable.GetString(488580))
                 {
                     if (loLdcommon.gcConn.State == ConnectionState.Open)
@@ -136,8 +136,8 @@ namespace contract
                 // mattered. The same variable is then reused for the odd-lot settlement lookup.
                 loDtsettlement?.Clear();
                 
-                iop_charge = 5;
-                loDtsettlement = loLdAddon.getSettlementmaster(tnDatasessionid, iop_charge, tcExchangecode, tcOddlotbooktypecode, tnOddlotSettlement, tdTransactiondate, loLdcommon);
+                lnQueryoption = 5;
+                loDtsettlement = loLdAddon.getSettlementmaster(tnDatasessionid, lnQueryoption, tcExchangecode, tcOddlotbooktypecode, tnOddlotSettlement, tdTransactiondate, loLdcommon);
                 if (loLdcommon.gcErrormessage.Substring(0, 2) != StringTable.GetString(488580))
                 {
                     if (loLdcommon.gcConn.State == ConnectionState.Open)
